@@ -1,0 +1,9 @@
+/// <summary>
+/// logo is 0, the default value.
+/// </summary>
+public enum FBPictureType
+{
+    logo,
+    charactersColor,
+    charactersBlack,
+}

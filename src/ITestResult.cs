@@ -1,0 +1,16 @@
+/// <summary>
+/// IsSuccess and ResultState are separate members, so implementers must keep them consistent.
+/// </summary>
+public interface ITestResult
+{
+    UnityTest.TestResultState ResultState { get; }
+    string Message { get; }
+    string Logs { get; }
+    bool Executed { get; }
+    string Name { get; }
+    string FullName { get; }
+    string Id { get; }
+    bool IsSuccess { get; }
+    double Duration { get; }
+    string StackTrace { get; }
+}

@@ -1,0 +1,15 @@
+namespace LitJson
+{
+    /// <summary>
+    /// Non-generic forms are internal; the generic ones below are public.
+    /// </summary>
+    internal delegate void ExporterFunc(object obj, JsonWriter writer);
+
+    public delegate void ExporterFunc<T>(T obj, JsonWriter writer);
+
+    internal delegate object ImporterFunc(object input);
+
+    public delegate TValue ImporterFunc<TJson, TValue>(TJson input);
+
+    public delegate IJsonWrapper WrapperFactory();
+}
