@@ -90,9 +90,9 @@ public class AchievementsMenu : MonoBehaviour
 
     public void Refresh()
     {
-        foreach (var listElem in listElems)
+        foreach (var elem in listElems)
         {
-            listElem.Sync();
+            elem.Sync();
         }
 
         // Order: claimed always last; among unclaimed, completed before uncompleted; ties broken

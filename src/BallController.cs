@@ -56,7 +56,7 @@ public class BallController : MonoBehaviour {
 	/// Resets first so a repeated Show starts from the hidden state instead of continuing an
 	/// earlier one.
 	/// </summary>
-	public void Show(System.Action callback) {
+	public void Show(System.Action callback = null) {
 		this.Reset();
 
 		showFinishedCallback = callback;

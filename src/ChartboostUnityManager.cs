@@ -57,7 +57,7 @@ public class ChartboostUnityManager : MonoBehaviour
 		onInterstitialDismissed = callback;
 	}
 	
-	public void ShowRewardedVideo(OnRewardVideoShowed callback)
+	public void ShowRewardedVideo(OnRewardVideoShowed callback = null)
 	{
 		Chartboost.showRewardedVideo(location);
 		onRewardVideoShowedCallback = callback;

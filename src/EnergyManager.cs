@@ -267,7 +267,7 @@ public class EnergyManager : MonoBehaviour
     /// it shows the not-enough popup and records an energy roadblock for the current map. The
     /// cancel callback is not called here.
     /// </summary>
-    public void EnergyUseConfirmationPopup(int _energyPrice, Action acceptCallback, Action cancelCallback)
+    public void EnergyUseConfirmationPopup(int _energyPrice, Action acceptCallback, Action cancelCallback = null)
     {
         if (Instance.Energy >= _energyPrice)
         {

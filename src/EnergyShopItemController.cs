@@ -25,7 +25,7 @@ public class EnergyShopItemController : MonoBehaviour
 	public void SetItem(int index, int id, string name, string description, float price, CurrencyType currency, float y, bool isPVP)
 	{
         // The coin icon is shown only for coin prices.
-        currencyIcon.gameObject.SetActive(currency == CurrencyType.coins ? true : false);
+        currencyIcon.gameObject.SetActive(currency == CurrencyType.soft ? true : false);
 
         Name = name;
 		Index = index;

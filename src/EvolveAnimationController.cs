@@ -107,7 +107,7 @@ public class EvolveAnimationController : MonoBehaviour
 	/// </summary>
 	private void SetPlayerBeforeEvolve()
 	{
-		if(playerBefore.Gender == Gender.Man)
+		if(playerBefore.Gender == GenderType.Male)
 		{
 			PlayerSkeleton.SetupFromEntity(playerBefore);
             PlayerSkeleton.gameObject.SetActive(true);
@@ -130,7 +130,7 @@ public class EvolveAnimationController : MonoBehaviour
 	/// </summary>
 	private void SetPlayerAfterEvolve()
 	{
-		if(playerAfter.Gender == Gender.Man)
+		if(playerAfter.Gender == GenderType.Male)
 		{
             PlayerSkeleton.SetupFromEntity(playerAfter);
             PlayerSkeleton.gameObject.SetActive(true);
@@ -157,7 +157,7 @@ public class EvolveAnimationController : MonoBehaviour
 	private void PlayerMoveIn()
 	{
 		//skeleton animations
-		if (playerBefore.Gender ==  Gender.Man)
+		if (playerBefore.Gender ==  GenderType.Male)
 		{
 			PlayerSkeleton.SetAnimation(PlayerAnimations.Run_new_1);	
 		} else {
@@ -180,7 +180,7 @@ public class EvolveAnimationController : MonoBehaviour
 	private void PlayerMoveFinished()
 	{
 
-		if ( playerBefore.Gender ==  Gender.Man) {
+		if ( playerBefore.Gender ==  GenderType.Male) {
 			PlayerSkeleton.SetAnimation(PlayerAnimations.kick_small_up_2);
 		} else {
 			PlayerSkeletonWoman.SetAnimation(PlayerAnimations.kick_small_up_2);

@@ -931,9 +931,9 @@ public class GameManager : MonoBehaviour {
     AudioManager.Instance.PlaySupportersIdle();
 
     if(TutorialManager.Instance.IsInitialTutorialCompleted) {
-      AudioManager.Instance.FadeBetweenMusicTracks(SoundEffects.GameplayMusic, fadeOutTime: 2.5f, fadeInTime: 1.5f);
+      AudioManager.Instance.FadeBetweenMusicTracks(SoundEffects.GameplayMusic, timeOut: 2.5f, timeIn: 1.5f);
     } else {
-      AudioManager.Instance.FadeInMusic(SoundEffects.GameplayMusic, fadeTime: 0.5f);
+      AudioManager.Instance.FadeInMusic(SoundEffects.GameplayMusic, time: 0.5f);
     }
 
     PowerupsManager.Instance.PowerupsActions.Clear();
@@ -1272,7 +1272,7 @@ public class GameManager : MonoBehaviour {
     AudioManager.Instance.StopSupportersIdle();
     AudioManager.Instance.FadeOutMusic(2f);
 
-    TutorialManager.Instance.NotifyTutorialStep(TutorialStepCondition.FinalWhistle, firstAtempt: true);
+    TutorialManager.Instance.NotifyTutorialStep(TutorialStepCondition.FinalWhistle, hideGuide: true);
 
     // A normal finish waits two seconds for the animations. Surrendering leaves at once, and the
     // tutorial can hold the normal path.

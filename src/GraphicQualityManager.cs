@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Boomlagoon.JSON;
 
 public class GraphicQualityManager : MonoBehaviour {
 	private bool HighEndDevice = true;

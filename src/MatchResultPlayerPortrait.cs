@@ -20,7 +20,7 @@ public class MatchResultPlayerPortrait : MonoBehaviour
 	/// </summary>
 	public void InitializePortrait(PlayerEntity entity, bool shouldLoadClothesCollectionData = true, bool AllowReposition = false)
 	{
-		if (entity.Gender == PlayerGender.Male)
+		if (entity.Gender == GenderType.Male)
 		{			
 			SkeletonMale.SetupFromEntity(entity, shouldLoadClothesCollectionData);
 			SkeletonMale.gameObject.SetActive(true);

@@ -3,9 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Belvinia;
-using Belvinia.Buzzes;
 using Belvinia.Entities;
-using Belvinia.Notifications.Services;
 using Belvinia.Services;
 using Belvinia.Managers;
 using UnityEngine;
@@ -505,7 +503,7 @@ public partial class NetworkManagerUnity : MonoBehaviour
     /// </summary>
     private void CreateProfile()
     {
-        string teamName = SaveLoadManager.Instance.GetString(Commons.TEAM_NAME, string.Empty);
+        string teamName = SaveLoadManager.Instance.GetString(Constants.SaveTeamName, string.Empty);
         if (string.IsNullOrEmpty(teamName)) {
             teamName = Localization.instance.Get("ID_LABEL_PLAYER");
         }
@@ -837,7 +835,7 @@ public partial class NetworkManagerUnity : MonoBehaviour
     {
         if (!this.IsInitiated)
         {
-            CallbackTools.NotifyError<BelviniaGameProfile[]>(new InvalidOperationException("Not logged in"), errorCallback);
+            CallbackTools.NotifyError(new Belvinia.InvalidOperationException("Not logged in"), errorCallback);
             return;
         }
 
@@ -855,7 +853,7 @@ public partial class NetworkManagerUnity : MonoBehaviour
                                                     }
                                                     else
                                                     {
-                                                        CallbackTools.NotifyError<BelviniaGameProfile[]>(new ArgumentException("Not enough Profiles registered in Belvinia - functionality disabled"), errorCallback);
+                                                        CallbackTools.NotifyError(new ArgumentException("Not enough Profiles registered in Belvinia - functionality disabled"), errorCallback);
                                                     }
                                                 }, errorCallback, true);
     }
@@ -868,7 +866,7 @@ public partial class NetworkManagerUnity : MonoBehaviour
     {
         if (!this.IsInitiated)
         {
-            CallbackTools.NotifyError<BelviniaGameProfile[]>(new InvalidOperationException("Not logged in"), errorCallback);
+            CallbackTools.NotifyError(new Belvinia.InvalidOperationException("Not logged in"), errorCallback);
             return;
         }
 
@@ -1017,7 +1015,7 @@ public partial class NetworkManagerUnity : MonoBehaviour
 
         if (string.IsNullOrEmpty(relationID))
         {
-            CallbackTools.NotifyError<Score<BelviniaGameProfile>[]>(new InvalidSDKUsageException("Friend relation not initialized for current profile. Call SynchronizeFacebookFriends method first"), errorCallback);
+            CallbackTools.NotifyError(new InvalidSDKUsageException("Friend relation not initialized for current profile. Call SynchronizeFacebookFriends method first"), errorCallback);
             return;
         }
         this.GetGlobalLadderRelationsScores(relationID, callback, errorCallback, limit, offset, customProfileJoinFields);
@@ -1027,7 +1025,7 @@ public partial class NetworkManagerUnity : MonoBehaviour
     {
         if (string.IsNullOrEmpty(relationID))
         {
-            CallbackTools.NotifyError<Score<BelviniaGameProfile>[]>(new InvalidSDKUsageException("Relation ID is null"), errorCallback);
+            CallbackTools.NotifyError(new InvalidSDKUsageException("Relation ID is null"), errorCallback);
             return;
         }
 

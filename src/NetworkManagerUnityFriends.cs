@@ -44,7 +44,7 @@ public partial class NetworkManagerUnity
             {
                 this._synchronizeAttempts = 0;
                 CallbackTools.NotifyError(
-                    new InvalidOperationException(
+                    new Belvinia.InvalidOperationException(
                         "IsInitiated: false. Try again later from Facebook callback"),
                     errorCallback);
                 return;

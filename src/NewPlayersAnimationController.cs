@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using TORMETROClient.Scripts.Utils;
 using UnityEngine;
 
 public class NewPlayersAnimationController : MonoBehaviour
@@ -161,13 +160,13 @@ public class NewPlayersAnimationController : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Default and any nationality not listed fall back to Europe.
+	/// England and any nationality not listed fall back to Europe.
 	/// </summary>
 	private Continent CountryToContinet(EnumNationality nationality)
 	{
 		var result = Continent.Europe;
 
-		if(nationality == EnumNationality.Default ||
+		if(nationality == EnumNationality.England ||
             nationality == EnumNationality.France || 
             nationality == EnumNationality.Italy || 
 		    nationality == EnumNationality.Germany || 

@@ -463,7 +463,7 @@ public class NewPlayersController : MonoBehaviour {
 				
 				// The first-item flag is read before IncreaseTotalItemsSC, so this order must
 				// stay.
-				VaultManager.Instance.ItemBought(ScoutingPassBoughtForSoftCurrencyItem.GetAnalyticsName(), "N/a", 0, ScoutingPassBoughtForSoftCurrencyItem.Price, ParametersManager.Instance.TotalItemsSC == 0);
+				VaultManager.Instance.ItemBought(ScoutingPassBoughtForSoftCurrencyItem.GetAnalyticsName(), "N/a", 0, ScoutingPassBoughtForSoftCurrencyItem.Price, ParametersManager.Instance.TotalItemsSC == 0, false);
 				FlurryUnityManager.Instance.ItemBought(ScoutingPassBoughtForSoftCurrencyItem.GetAnalyticsName());
 				AppsFlyerUnityManager.Instance.SendPurchaseEvent("purchase_" + ScoutingPassBoughtForSoftCurrencyItem.GetAdXAnalyticsName(), ScoutingPassBoughtForSoftCurrencyItem.Price.ToString(), CurrencyType.soft.GetAppsFlyerName());
 				SwrveManager.Instance.ReportPurchase(ScoutingPassBoughtForSoftCurrencyItem.GetAnalyticsName(),

@@ -205,7 +205,7 @@ public class NewPlayersPlayerController : MonoBehaviour
     {
 
         // Any gender other than Male uses the woman skeleton; the unused one is always hidden.
-        if (entity.Gender == Gender.Male)
+        if (entity.Gender == GenderType.Male)
         {
             PlayerSkeleton.SetupFromEntity(entity, true);
             PlayerSkeleton.gameObject.SetActive(true);

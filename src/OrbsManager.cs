@@ -461,8 +461,8 @@ public class OrbsManager : MonoBehaviour
 		int twosidedPitchPosition = pitchPosition;
 		// Positions outside the OwnGoal..OpponentGoal range leave the previous probability table
 		// untouched.
-		if (twosidedPitchPosition < (int)PitchPosition.OwnGoal
-			|| twosidedPitchPosition > (int)PitchPosition.OpponentGoal)
+		if (twosidedPitchPosition < (int)BallTrackPosition.OwnGoal
+			|| twosidedPitchPosition > (int)BallTrackPosition.OpponentGoal)
 		{
 			return;
 		}
@@ -1081,7 +1081,7 @@ public class OrbsManager : MonoBehaviour
 
 					if ((GameManager.Instance.PlayersController.PlayerCurrentStamina >= GameManager.Instance.CurrentOpponentPower)
 						&& (AvgPwr >= GameManager.Instance.PlayersController.OpponentStaminaAfterHit)
-						&& (GameManager.Instance.CurrentPitchPosition < (int)PitchPosition.OpponentGoal))
+						&& (GameManager.Instance.CurrentPitchPosition < (int)BallTrackPosition.OpponentGoal))
 					{
 						isWon = true;
 						isReadyToGenerateNew = true;
@@ -1112,11 +1112,11 @@ public class OrbsManager : MonoBehaviour
 				// Refill probabilities are based on that position, not on the goal.
 				if (isGoal && isWon)
 				{
-					newPitchPosition = (int)PitchPosition.CenterOwnerPlayers;
+					newPitchPosition = (int)BallTrackPosition.CenterOwnerPlayers;
 				}
 				else if (isGoal && !isWon)
 				{
-					newPitchPosition = (int)PitchPosition.CenterOwnerOpponents;
+					newPitchPosition = (int)BallTrackPosition.CenterOwnerOpponents;
 				}
 				GenerateProbabilities(newPitchPosition);
 			}
@@ -1514,7 +1514,7 @@ public class OrbsManager : MonoBehaviour
 				Orb orb = Board[i, j];
 				if (orb != null)
 				{
-					if (orb.State == OrbState.Active)
+					if (orb.State == OrbState.Selected)
 					{
 						orb.SetShine(2f);
 					}

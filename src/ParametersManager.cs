@@ -3,14 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
-using UnityEngine.SceneManagement;
-
-public enum CurrencyType
-{
-    hard,
-    soft,
-    realMoney
-}
 
 public static class CurrencyTypeExtension
 {
@@ -52,12 +44,6 @@ public static class CurrencyTypeExtension
                 return "ERROR";
         }
     }
-}
-
-public enum CurrencyOperationType
-{
-    earned,
-    bought
 }
 
 /// <summary>

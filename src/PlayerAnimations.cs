@@ -116,5 +116,21 @@ public enum PlayerAnimations
     /// <summary>
     /// None is 77; inserting any animation above it renumbers it and every later entry.
     /// </summary>
-    None
+    None,
+
+    //WIN (each group's members must stay contiguous)
+    win_idle_30,
+    win_idle_31,
+    win_idle_32,
+    win_idle_33,
+    win_idle_34,
+    win_idle_35,
+    win_sad,
+    win_sad_1,
+    win_sad_2,
+
+    //RUN FAST
+    Run_fast_1,
+    Run_fast_2,
+    Run_fast_3
 }

@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
 using System;
 
 /// <summary>
@@ -370,7 +369,7 @@ public class PlayerController : MonoBehaviour {
     {
         if (this.Skeleton.gameObject.activeSelf)
         {
-            if (Type == PitchPosition.GK)
+            if (Type == PitchPosition.Goalkeeping)
             {
                 this.Skeleton.SetAnimation(PlayerAnimations.goalkeeper_idle_1, true);
             }
@@ -385,7 +384,7 @@ public class PlayerController : MonoBehaviour {
     {
         if (this.Skeleton.gameObject.activeSelf)
         {
-            if (Type == PitchPosition.GK)
+            if (Type == PitchPosition.Goalkeeping)
             {
                 this.Skeleton.SetAnimation(PlayerAnimations.goalkeeper_idle_dizzy, true);
             }
@@ -572,7 +571,7 @@ public class PlayerController : MonoBehaviour {
 
         // Goalkeepers and forced calls skip the run and snap straight into place, yet still fire
         // the finish callback in the same call.
-        if (Type == PitchPosition.GK || forceNoAnimation)
+        if (Type == PitchPosition.Goalkeeping || forceNoAnimation)
         {
             this.Skeleton.PlayIdle(false);
 

@@ -83,7 +83,7 @@ public class PlayerDataEntity
 			entity.Variant = int.Parse(entity.ID.Substring(entity.ID.Length-1, 1));
 			// Order matters: MIDDEF and MIDOFF are tested by their full prefixes, and any ID
 			// matching none of the four becomes ATT.
-			entity.PlayerType = entity.ID.StartsWith("GK") ? PitchPosition.GK : entity.ID.StartsWith("DEF") ? PitchPosition.DEF : entity.ID.StartsWith("MIDDEF") ? PitchPosition.MIDDEF : entity.ID.StartsWith("MIDOFF") ? PitchPosition.MIDOFF : PitchPosition.ATT;
+			entity.PlayerType = entity.ID.StartsWith("GK") ? PitchPosition.Goalkeeping : entity.ID.StartsWith("DEF") ? PitchPosition.Defending : entity.ID.StartsWith("MIDDEF") ? PitchPosition.MidFieldDefending : entity.ID.StartsWith("MIDOFF") ? PitchPosition.MidFieldOffense : PitchPosition.Offense;
 		}
 		if(playerEntityData.ContainsKey("Nationality"))
 		{

@@ -1,8 +1,5 @@
 using System;
-using ES2Types;
 using UnityEngine;
-using PowerSlerp;
-using Com.IxviTor.Utils;
 using System.Linq;
 
 /// <summary>

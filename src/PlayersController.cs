@@ -1098,7 +1098,7 @@ public class PlayersController : MonoBehaviour
     public void EndManipulationWithCombo()
     {
         // Win outcomes only. A draw or a loss just resets the ball to idle.
-        if (GameManager.Instance.CurrentDuelResult != DuelResult.Draw && GameManager.Instance.CurrentDuelResult != DuelResult.Lose)
+        if (GameManager.Instance.CurrentDuelResult != DuelResult.Spare && GameManager.Instance.CurrentDuelResult != DuelResult.Lose)
         {
             if (GameManager.Instance.IsPlayerInPossessionOfBall)
             {

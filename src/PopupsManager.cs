@@ -967,7 +967,7 @@ public class PopupsManager : MonoBehaviour {
     /// When the inventory has reached squad capacity, the "max" text is used unless forceGeneric is
     /// set.
     /// </summary>
-    public void ShowExpandYourClubPopup(bool forceGeneric, bool finalChanceAwaiting = false, Action callback = null, Action tutorialCallback = null) {
+    public void ShowExpandYourClubPopup(bool forceGeneric = false, bool finalChanceAwaiting = false, Action callback = null, Action tutorialCallback = null) {
         finalChance = finalChanceAwaiting;
 
         afterBuyingCallback = callback;

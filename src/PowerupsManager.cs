@@ -362,7 +362,7 @@ public class PowerupsManager : MonoBehaviour
         {
             HUDManager.Instance.RegisterPopup(ShopManager.Instance.HideShopPopup);
             ShopManager.Instance.ShowShopPopup(ShopManager.ShopType.PowerupsShop, null, null);
-            HUDManager.Instance.ShowHUDTopContainer();
+            HUDManager.Instance.ShowHUDTopContainer(true);
             if (WeatherManager.Instance != null)
             {
                 WeatherManager.Instance.gameObject.SetActive(false);

@@ -299,7 +299,7 @@ public class PvpEnergyManager : MonoBehaviour {
 		}
 	}
 	
-	public void PVPEnergyUseConfirmationPopup(int _energyPrice, Action acceptCallback , Action cancelCallback)
+	public void PVPEnergyUseConfirmationPopup(int _energyPrice, Action acceptCallback , Action cancelCallback = null)
 	{
 		// Energy is deducted before the accept callback runs; the cancel callback is never
 		// invoked.

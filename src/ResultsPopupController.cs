@@ -1037,9 +1037,8 @@ public class ResultsPopupController : MonoBehaviour
 			}
 		}
 		int formationOverall = 0;
-		// Adds up every stat of every player in the positions from Attack to Keeper, using the
-		// enum's integer order.
-		for (int position = (int)PitchPosition.Attack; position <= (int)PitchPosition.Keeper; position++)
+		// Adds up every stat of every player in every position, from Goalkeeping to Offense.
+		for (int position = (int)PitchPosition.Goalkeeping; position <= (int)PitchPosition.Offense; position++)
 		{
 			foreach (PlayerEntity p in FormationManager.Instance.GetSelectedFormation.Players[(PitchPosition)position])
 			{

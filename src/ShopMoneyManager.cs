@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 #if UNITY_IPHONE || UNITY_ANDROID
-using SK.Utils;
 #endif
 #if UNITY_IOS
 using Prime31;

@@ -191,7 +191,7 @@ public class SquadController : MonoBehaviour
     {
 
         FieldController.UnloadAllCollectionData();
-        if (PlayerDetails.entity.Gender == PlayerGender.Male)
+        if (PlayerDetails.entity.Gender == GenderType.Male)
         {
             PlayerDetails.SkeletonMale.SetupFromEntity(PlayerDetails.entity, true);
         }

@@ -93,7 +93,7 @@ public class SquadMiniPortraitController : MonoBehaviour
         HairReference.gameObject.SetActive(EvolutionManager.Instance.GetIsHairVisible((int)entity.PlayerType, entity.Variant - 1, entity.EvolutionLevel));
         HairReference.transform.localPosition = GameGlobals.DefaultHairPosition((int)entity.Skin, HairReference.transform.localPosition.z);
 
-        string headClothesSpriteName = EvolutionManager.Instance.GetClothSpriteName((int)entity.PlayerType, entity.Variant - 1, entity.EvolutionLevel, (int)ClothGroup.Head);
+        string headClothesSpriteName = EvolutionManager.Instance.GetClothSpriteName((int)entity.PlayerType, entity.Variant - 1, entity.EvolutionLevel, (int)ClothPart.HeadCloth);
 
         // "none" in any letter case means this evolution wears no head clothes.
         if (headClothesSpriteName.ToLower() == "none")
@@ -104,7 +104,7 @@ public class SquadMiniPortraitController : MonoBehaviour
         {
             HeadClothesReference.gameObject.SetActive(true);
             HeadClothesReference.SetSprite(EvolutionManager.Instance.GetCollectionData((int)entity.PlayerType, entity.Variant - 1, entity.EvolutionLevel), headClothesSpriteName);
-            Vector3 offsetNudge = EvolutionManager.Instance.GetClothOffset((int)entity.PlayerType, entity.Variant - 1, entity.EvolutionLevel, (int)ClothGroup.Head);
+            Vector3 offsetNudge = EvolutionManager.Instance.GetClothOffset((int)entity.PlayerType, entity.Variant - 1, entity.EvolutionLevel, (int)ClothPart.HeadCloth);
             // The nudge is added on x but subtracted on y, and it goes onto the current position,
             // so running Initialize twice on the same portrait shifts the clothes twice.
             Vector3 position = new Vector3(HeadClothesReference.gameObject.transform.localPosition.x + offsetNudge.x, HeadClothesReference.gameObject.transform.localPosition.y - offsetNudge.y, HeadClothesReference.gameObject.transform.localPosition.z);

@@ -189,7 +189,7 @@ public class SquadSwapPlayersController : MonoBehaviour
 
     public void Hide(System.Action callback = null)
     {       
-        SquadController_.ShowMainScreen();
+        SquadController_.ShowMainScreen(true);
         ScrollableArea.Value = 0f;
         SquadController_.FieldController.Initialize();
 		iTween.MoveTo(gameObject, iTween.Hash("time", 0.35f,

@@ -120,7 +120,7 @@ public class SwapPlayerDetailsUIController : MonoBehaviour
 		GameGlobals.SetStars(StarsIcons, this.entity, false);
 		
 		//skeleton
-		if(this.entity.Gender == Gender.Male)
+		if(this.entity.Gender == GenderType.Male)
 		{
 			this.SkeletonMale.SetupSkinColor(this.entity.Skin, this.entity.Gender);
 

@@ -473,7 +473,7 @@ public class SwrveManager : MonoBehaviour, ISwrvePushNotificationListener, ISwrv
 	 * Simple passthrough wrapped behind a status check. 
 	 */
 
-    public void ReportIap(string productId, float productPrice, string currency, string purchaseData, string dataSignature, string rewardCurrency, int rewardAmount)
+    public void ReportIap(string productId, float productPrice, string currency, string purchaseData, string dataSignature, string rewardCurrency = null, int rewardAmount = 0)
     {
         SwrveLog.Log("Iap! productId:" + productId + " productPrice:" + productPrice + " currency:" + currency + " rewardCurrency:" + rewardCurrency + " rewardAmount:" + rewardAmount);
         if (SDKInitialised)

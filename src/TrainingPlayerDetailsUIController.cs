@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using System;
-using JsonWebService;
-using JsonWebService.AllPlayersWebService;
 using Hashtable = System.Collections.Hashtable;
 
 /// <summary>

@@ -969,7 +969,7 @@ public class TutorialManager : MonoBehaviour
                         {
                             this.ApplyTutorialStep();
                         }
-                    }, confirm: false);
+                    }, switchOptions: false);
                 // Cleared so the confirmation popup is raised only once per entry.
                 this.keybord = null;
             }

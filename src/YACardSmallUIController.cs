@@ -51,7 +51,7 @@ public class YACardSmallUIController : MonoBehaviour {
                 PlayerEntity playerAlreadyClaimed = PlayerEntity.CreateFromInventoryJSON(SaveLoadManager.Instance.GetString("YouthAcademyPlayerJsonDay" + index.ToString(), string.Empty));
 
                 // Only the skeleton that matches the gender stays active.
-                if (playerAlreadyClaimed.Gender == EnumGender.Male) {
+                if (playerAlreadyClaimed.Gender == GenderType.Male) {
                     PlayerSkeletonWoman.gameObject.SetActive(false);
                     Player.gameObject.SetActive(true);
                     Player.SetupFromEntity(playerAlreadyClaimed, true);

@@ -74,7 +74,7 @@ namespace Belvinia
             uint weeks = 0, days = 0, hours = 0, minutes = 0, seconds = 0;
 
             // Parse intervals
-            if ( !ValidatorTools.StringArgumentIsNotNullOrEmpty(s) )
+            if ( !ValidatorTools.StringArgumentIsNotNullOrEmpty(s, "s", null) )
                 throw new ArgumentException("String is null or empty");
 
             uint value = 0;

@@ -8,7 +8,7 @@ namespace Belvinia
     public class InvalidSDKUsageException : Exception
     {
         #region Constructor
-        public InvalidSDKUsageException() : base() { }
+        public InvalidSDKUsageException() : base("Some of provided arguments had a null value, or do not meet Belvinia platform requirements") { }
 
         public InvalidSDKUsageException(string message) : base(message) { }
 

@@ -74,7 +74,7 @@ namespace Belvinia.Managers
 		{
 			// Re-read from ProfilesService on every access, so it may be null, and notifies an
 			// error when it is.
-			get { return ProfilesService.GetCurrentProfileOrNullAndNotifyError<TProfile>(); }
+			get { return ProfilesService.GetCurrentProfileOrNullAndNotifyError<TProfile>(null); }
 		}
 
         /// <see cref="Belvinia.Managers.ISingleProfileGameManager.MyAccount"/>

@@ -141,7 +141,7 @@ namespace Belvinia.Services
 			// The inner callback can be null; then the response of the create is not parsed at
 			// all.
 			var cb = _constructCreateAccountCallback(callback, setAsMyAccount);
-			Create(account, cb, errorCallback);
+			Create(account, cb, errorCallback, false);
 		}
 
 		/// <summary>

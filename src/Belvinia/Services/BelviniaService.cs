@@ -80,10 +80,10 @@ namespace Belvinia.Services
 		/// </summary>
 		public void Get(Criteria criteria, Action<string> callback, Action<Exception> errorCallback = null, bool isSessionRequired = true)
 		{
-			if (!this.ValidatorTools.ArgumentIsNotNull(criteria, "criteria", errorCallback)) {
+			if (!ValidatorTools.ArgumentIsNotNull(criteria, "criteria", errorCallback)) {
 				return;
 			}
-			if (!this.ValidatorTools.ArgumentIsNotNull(callback, "callback", errorCallback)) {
+			if (!ValidatorTools.ArgumentIsNotNull(callback, "callback", errorCallback)) {
 				return;
 			}
 			if (!checkSession(errorCallback, isSessionRequired)) {
@@ -129,7 +129,7 @@ namespace Belvinia.Services
 		/// </summary>
 		public void Count(Criteria criteria, Action<uint> callback, Action<Exception> errorCallback = null, bool isSessionRequired = true)
 		{
-			if (!this.ValidatorTools.ArgumentIsNotNull(criteria, "criteria", errorCallback)) {
+			if (!ValidatorTools.ArgumentIsNotNull(criteria, "criteria", errorCallback)) {
 				return;
 			}
 			if (!checkSession(errorCallback, isSessionRequired)) {
@@ -158,7 +158,7 @@ namespace Belvinia.Services
         /// </summary>
         public void Create(Belvinia.Entities.Entity entity, System.Action<string> callback = null, System.Action<System.Exception> errorCallback = null, bool isSessionRequired = true, string actionParameter = null, bool arrayReceived = false)
         {
-            if (!this.ValidatorTools.ArgumentIsNotNull(entity, "entity", errorCallback))
+            if (!ValidatorTools.ArgumentIsNotNull(entity, "entity", errorCallback))
             {
                 return;
             }
@@ -179,12 +179,12 @@ namespace Belvinia.Services
             {
                 this._processPostResponseAsText(request, response, callback, errorCallback, arrayReceived);
             }
-            , errorCallback, contentAsJSON : entitySerialized);
+            , errorCallback, body: entitySerialized);
         }
 
         public void Delete(string id, System.Action callback = null, System.Action<System.Exception> errorCallback = null, System.Collections.Generic.Dictionary<string, object> additionalQueryParameters = null)
         {
-            if (!this.ValidatorTools.StringArgumentIsNotNullOrEmpty(id, "id", errorCallback))
+            if (!ValidatorTools.StringArgumentIsNotNullOrEmpty(id, "id", errorCallback))
             {
                 return;
             }
@@ -206,11 +206,11 @@ namespace Belvinia.Services
 
         public void Update(string id, Belvinia.Entities.Entity updateCriteria, System.Action<System.Exception> errorCallback = null, string domainParameter = null, System.Action callback = null)
         {
-            if (!this.ValidatorTools.StringArgumentIsNotNullOrEmpty(id, "id", errorCallback))
+            if (!ValidatorTools.StringArgumentIsNotNullOrEmpty(id, "id", errorCallback))
             {
                 return;
             }
-            if (!this.ValidatorTools.ArgumentIsNotNull(updateCriteria, "updateCriteria", errorCallback))
+            if (!ValidatorTools.ArgumentIsNotNull(updateCriteria, "updateCriteria", errorCallback))
             {
                 return;
             }
@@ -238,7 +238,7 @@ namespace Belvinia.Services
             {
                 this._processEditResponse(request, response, callback, errorCallback);
             }
-            , errorCallback, contentAsJSON : entitySerialized);
+            , errorCallback, body: entitySerialized);
         }
 
         #endregion
@@ -426,13 +426,13 @@ namespace Belvinia.Services
 		/// </summary>
 		public string GetCurrentApplicationId() {
 			InvalidOperationException exc =  new InvalidOperationException("Can't determine current application id");
-			if (!ValidatorTools.ArgumentIsNotNull(SessionsService, "session service")) {
+			if (!ValidatorTools.ArgumentIsNotNull(SessionsService, "session service", null)) {
 				throw exc;
 			}
-			if (!ValidatorTools.ArgumentIsNotNull(SessionsService.CurrentSession, "current session")) {
+			if (!ValidatorTools.ArgumentIsNotNull(SessionsService.CurrentSession, "current session", null)) {
 				throw exc;
 			}
-			if (!ValidatorTools.StringArgumentIsNotNullOrEmpty(SessionsService.CurrentSession.application_id, "application id")) {
+			if (!ValidatorTools.StringArgumentIsNotNullOrEmpty(SessionsService.CurrentSession.application_id, "application id", null)) {
 				throw exc;
 			}
 			return SessionsService.CurrentSession.application_id;

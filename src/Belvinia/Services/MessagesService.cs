@@ -171,10 +171,10 @@ namespace Belvinia.Services
 			// Errors are sent nowhere here. Without a current profile, the message keeps whatever
 			// sender and application_id it already had.
 			var profile = this.ProfilesService.GetCurrentProfileOrNullAndNotifyError<Belvinia.Entities.Profile>(null);
-			if (!Belvinia.Services.ValidatorTools.ArgumentIsNotNull(profile, "profile", null)) {
+			if (!Belvinia.ValidatorTools.ArgumentIsNotNull(profile, "profile", null)) {
 				return;
 			}
-			if (!Belvinia.Services.ValidatorTools.StringArgumentIsNotNullOrEmpty(profile.ID, "profile id", null)) {
+			if (!Belvinia.ValidatorTools.StringArgumentIsNotNullOrEmpty(profile.ID, "profile id", null)) {
 				return;
 			}
 			// application_id is set only after the profile and its ID have both passed validation.

@@ -151,7 +151,7 @@ namespace Belvinia.Services
 					}
 				}
 			}
-			, errorCallback, contentAsJSON:entitySerialized, isFullURL:true);
+			, errorCallback, body: entitySerialized, isFullURL:true);
 		}
 
 		/// <summary>
@@ -160,16 +160,16 @@ namespace Belvinia.Services
 		/// </summary>
 		public void LogIn(string providerName, string userID, string accessToken, Action<Session> callback, Action<Exception> errorCallback = null)
 		{
-			if (!this.ValidatorTools.StringArgumentIsNotNullOrEmpty(userID, "userID", errorCallback)) {
+			if (!ValidatorTools.StringArgumentIsNotNullOrEmpty(userID, "userID", errorCallback)) {
 				return;
 			}
-			if (!this.ValidatorTools.StringArgumentIsNotNullOrEmpty(accessToken, "accessToken", errorCallback)) {
+			if (!ValidatorTools.StringArgumentIsNotNullOrEmpty(accessToken, "accessToken", errorCallback)) {
 				return;
 			}
 			// The label is mapped first, so an unknown label fails the empty check below as
 			// "providerName". No InvalidSDKUsageException is raised for it here.
 			providerName = MapLabelToBelviniaProviderName(providerName);
-			if (!this.ValidatorTools.StringArgumentIsNotNullOrEmpty(providerName, "providerName", errorCallback)) {
+			if (!ValidatorTools.StringArgumentIsNotNullOrEmpty(providerName, "providerName", errorCallback)) {
 				return;
 			}
 			OAuthLoginData data = new OAuthLoginData ();
@@ -197,7 +197,7 @@ namespace Belvinia.Services
 			}
 			// This check only fails when a supported label has no mapping. The name is then mapped
 			// a second time for the request body.
-			if (!this.ValidatorTools.StringArgumentIsNotNullOrEmpty(this.MapLabelToBelviniaProviderName(providerName), "provider name", errorCallback)) {
+			if (!ValidatorTools.StringArgumentIsNotNullOrEmpty(this.MapLabelToBelviniaProviderName(providerName), "provider name", errorCallback)) {
 				return;
 			}
 			var uri = createBaseUri();
@@ -241,14 +241,14 @@ namespace Belvinia.Services
 		/// <param name="errorCallback">Called in case of error or of non valid status code is returned from the platform</param>
 		public void EnableAuthorization(string providerName, string userID, string accessToken, Action<OAuthAccount> callback, Action<Exception> errorCallback = null)
 		{
-			if (!this.ValidatorTools.StringArgumentIsNotNullOrEmpty(userID, "userID", errorCallback)) {
+			if (!ValidatorTools.StringArgumentIsNotNullOrEmpty(userID, "userID", errorCallback)) {
 				return;
 			}
-			if (!this.ValidatorTools.StringArgumentIsNotNullOrEmpty(accessToken, "accessToken", errorCallback)) {
+			if (!ValidatorTools.StringArgumentIsNotNullOrEmpty(accessToken, "accessToken", errorCallback)) {
 				return;
 			}
 			providerName = MapLabelToBelviniaProviderName(providerName);
-			if (!this.ValidatorTools.StringArgumentIsNotNullOrEmpty(providerName, "providerName", errorCallback)) {
+			if (!ValidatorTools.StringArgumentIsNotNullOrEmpty(providerName, "providerName", errorCallback)) {
 				return;
 			}
 			OAuthLoginData data = new OAuthLoginData ();
@@ -285,7 +285,7 @@ namespace Belvinia.Services
 
 			// The account id itself is not sent in the URL. It is validated only so the call fails
 			// early when the session has none.
-			if (!this.ValidatorTools.StringArgumentIsNotNullOrEmpty(this.SessionsService.CurrentSession.account_id, "account id", errorCallback)) {
+			if (!ValidatorTools.StringArgumentIsNotNullOrEmpty(this.SessionsService.CurrentSession.account_id, "account id", errorCallback)) {
 				return;
 			}
 
@@ -312,7 +312,7 @@ namespace Belvinia.Services
 			if (!checkSession(errorCallback)) {
 				return;
 			}
-			if (!this.ValidatorTools.StringArgumentIsNotNullOrEmpty(this.SessionsService.CurrentSession.account_id, "account id", errorCallback)) {
+			if (!ValidatorTools.StringArgumentIsNotNullOrEmpty(this.SessionsService.CurrentSession.account_id, "account id", errorCallback)) {
 				return;
 			}
 			var uri = createBaseUri();
@@ -337,7 +337,7 @@ namespace Belvinia.Services
 		/// </summary>
 		public void GetOAuthAccountById(string id, Action<OAuthAccount> callback, Action<Exception> errorCallback)
 		{
-			if (!this.ValidatorTools.StringArgumentIsNotNullOrEmpty(id, "oauth account id", errorCallback)) {
+			if (!ValidatorTools.StringArgumentIsNotNullOrEmpty(id, "oauth account id", errorCallback)) {
 				return;
 			}
 			var url = Settings.BaseUri.AbsoluteUri;

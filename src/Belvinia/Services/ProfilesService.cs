@@ -72,7 +72,7 @@ namespace Belvinia.Services
 			// checkSession, because it reads CurrentSession.
 			this._fillCommonProfileEntityFields (profile, errorCallback);
 			Action<string> createCallback = this._constructCreateProfileCallback (callback, setAsMyProfile);
-			this.Create (profile, createCallback, errorCallback);
+			base.Create (profile, createCallback, errorCallback);
 		}
 
 		/// <summary>

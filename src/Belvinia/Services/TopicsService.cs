@@ -146,7 +146,7 @@ namespace Belvinia.Services
 				HTTPMethods.Post,
 				callback: CallbackTools.Convert( callback ),
 				errorCallback: errorCallback,
-				postMessage: payload
+				body: payload
 			);
 		}
 
@@ -236,7 +236,7 @@ namespace Belvinia.Services
 				HTTPMethods.Put,
 				callback: CallbackTools.Convert( callback ),
 				errorCallback: errorCallback,
-				postMessage: payload
+				body: payload
 			);
 		}
 		

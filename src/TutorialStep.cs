@@ -1,0 +1,7 @@
+/// <summary>
+/// Tutorial step indices (positions in tutorial_data) that other code tests against.
+/// </summary>
+public enum TutorialStep
+{
+    BuyFirstCoinBooster = 30
+}

@@ -1,0 +1,243 @@
+// Part of the Unity engine stand-in: math structs (Vector2/3/4, Quaternion, Color, Color32, Rect, Bounds), Mathf and Random.
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+	public struct Vector2
+	{
+		public float x, y;
+		public Vector2(float x, float y) { this.x = x; this.y = y; }
+		public static Vector2 zero => new Vector2(0, 0);
+		public static Vector2 one => new Vector2(1, 1);
+		public float magnitude => Mathf.Sqrt(x * x + y * y);
+		public float sqrMagnitude => x * x + y * y;
+		public Vector2 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
+		public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
+		public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
+		public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
+		public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
+		public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
+		public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
+		public static Vector2 operator *(float d, Vector2 a) => new Vector2(a.x * d, a.y * d);
+		public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
+		public static bool operator ==(Vector2 a, Vector2 b) => (a - b).sqrMagnitude < 9.99999944E-11f;
+		public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
+		public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
+		public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
+		public override bool Equals(object o) => o is Vector2 v && x.Equals(v.x) && y.Equals(v.y);
+		public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() << 2);
+		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1})", x, y);
+	}
+
+	public struct Vector3
+	{
+		public float x, y, z;
+		public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
+		public Vector3(float x, float y) { this.x = x; this.y = y; z = 0; }
+		public static Vector3 zero => new Vector3(0, 0, 0);
+		public static Vector3 one => new Vector3(1, 1, 1);
+		public static Vector3 up => new Vector3(0, 1, 0);
+		public static Vector3 right => new Vector3(1, 0, 0);
+		public static Vector3 forward => new Vector3(0, 0, 1);
+		public float this[int i]
+		{
+			get => i == 0 ? x : i == 1 ? y : z;
+			set { if (i == 0) x = value; else if (i == 1) y = value; else z = value; }
+		}
+		public float magnitude => Mathf.Sqrt(x * x + y * y + z * z);
+		public float sqrMagnitude => x * x + y * y + z * z;
+		public Vector3 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
+		public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
+		public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
+		public static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
+		public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
+		public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
+		public static float Angle(Vector3 a, Vector3 b)
+		{
+			float d = Mathf.Sqrt(a.sqrMagnitude * b.sqrMagnitude);
+			return d < 1e-15f ? 0 : (float)Math.Acos(Mathf.Clamp(Dot(a, b) / d, -1, 1)) * Mathf.Rad2Deg;
+		}
+		public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
+		public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
+		public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
+		public static Vector3 operator *(Vector3 a, float d) => new Vector3(a.x * d, a.y * d, a.z * d);
+		public static Vector3 operator *(float d, Vector3 a) => new Vector3(a.x * d, a.y * d, a.z * d);
+		public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
+		public static bool operator ==(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 9.99999944E-11f;
+		public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
+		public override bool Equals(object o) => o is Vector3 v && x.Equals(v.x) && y.Equals(v.y) && z.Equals(v.z);
+		public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2);
+		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", x, y, z);
+	}
+
+	public struct Vector4
+	{
+		public float x, y, z, w;
+		public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+		public static implicit operator Vector4(Vector3 v) => new Vector4(v.x, v.y, v.z, 0);
+		public static implicit operator Vector3(Vector4 v) => new Vector3(v.x, v.y, v.z);
+		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);
+	}
+
+	public struct Quaternion
+	{
+		public float x, y, z, w;
+		public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
+		public static Quaternion identity => new Quaternion(0, 0, 0, 1);
+
+		// Unity's order: rotate around z, then x, then y (degrees).
+		public static Quaternion Euler(float ex, float ey, float ez) => AngleAxis(ey, Vector3.up) * AngleAxis(ex, Vector3.right) * AngleAxis(ez, Vector3.forward);
+		public static Quaternion Euler(Vector3 e) => Euler(e.x, e.y, e.z);
+		// Legacy (Unity 4): the same in radians.
+		public static Quaternion EulerAngles(Vector3 e) => Euler(e * Mathf.Rad2Deg);
+		public static Quaternion AngleAxis(float angle, Vector3 axis)
+		{
+			axis = axis.normalized;
+			float h = angle * Mathf.Deg2Rad * 0.5f, s = (float)Math.Sin(h);
+			return new Quaternion(axis.x * s, axis.y * s, axis.z * s, (float)Math.Cos(h));
+		}
+		public static Quaternion Inverse(Quaternion q) { float n = Dot(q, q); if (n == 0) n = 1; return new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n); }
+		public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
+		public static float Angle(Quaternion a, Quaternion b) => (float)Math.Acos(Math.Min(Math.Abs(Dot(a, b)), 1f)) * 2f * Mathf.Rad2Deg;
+		public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
+		{
+			t = Mathf.Clamp01(t);
+			float d = Dot(a, b);
+			if (d < 0) { b = new Quaternion(-b.x, -b.y, -b.z, -b.w); d = -d; }
+			if (d > 0.9995f) return Lerp(a, b, t);
+			float th = (float)Math.Acos(d), sn = (float)Math.Sin(th);
+			float wa = (float)Math.Sin((1 - t) * th) / sn, wb = (float)Math.Sin(t * th) / sn;
+			return new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb);
+		}
+		public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
+		{
+			t = Mathf.Clamp01(t);
+			if (Dot(a, b) < 0) b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
+			var q = new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t);
+			float m = Mathf.Sqrt(Dot(q, q));
+			return m < 1e-6f ? identity : new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
+		}
+		public Vector3 eulerAngles
+		{
+			get
+			{
+				// inverse of Euler(): q = Ry * Rx * Rz
+				float sinx = 2 * (w * x - y * z);
+				float ex = Math.Abs(sinx) >= 1 ? (float)Math.CopySign(Math.PI / 2, sinx) : (float)Math.Asin(sinx);
+				float ey = (float)Math.Atan2(2 * (w * y + x * z), 1 - 2 * (x * x + y * y));
+				float ez = (float)Math.Atan2(2 * (w * z + x * y), 1 - 2 * (x * x + z * z));
+				return new Vector3(Wrap(ex * Mathf.Rad2Deg), Wrap(ey * Mathf.Rad2Deg), Wrap(ez * Mathf.Rad2Deg));
+			}
+			set { this = Euler(value); }
+		}
+		static float Wrap(float a) { a %= 360f; if (a < 0) a += 360f; if (a >= 359.9999f) a = 0; return a; }
+		public static Quaternion operator *(Quaternion a, Quaternion b) => new Quaternion(
+			a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
+			a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
+			a.w * b.z + a.z * b.w + a.x * b.y - a.y * b.x,
+			a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
+		public static Vector3 operator *(Quaternion q, Vector3 v)
+		{
+			var u = new Vector3(q.x, q.y, q.z);
+			var t = 2f * Vector3.Cross(u, v);
+			return v + q.w * t + Vector3.Cross(u, t);
+		}
+		public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 0.999999f;
+		public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
+		public override bool Equals(object o) => o is Quaternion q && x.Equals(q.x) && y.Equals(q.y) && z.Equals(q.z) && w.Equals(q.w);
+		public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2) ^ (w.GetHashCode() >> 1);
+		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);
+	}
+
+	public struct Color
+	{
+		public float r, g, b, a;
+		public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+		public Color(float r, float g, float b) : this(r, g, b, 1f) { }
+		public static Color white => new Color(1, 1, 1, 1);
+		public static Color black => new Color(0, 0, 0, 1);
+		public static Color red => new Color(1, 0, 0, 1);
+		public static Color green => new Color(0, 1, 0, 1);
+		public static Color blue => new Color(0, 0, 1, 1);
+		public static Color yellow => new Color(1, 0.921568632f, 0.0156862754f, 1);
+		public static Color cyan => new Color(0, 1, 1, 1);
+		public static Color clear => new Color(0, 0, 0, 0);
+		public static Color Lerp(Color x, Color y, float t) { t = Mathf.Clamp01(t); return new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t); }
+		public static Color operator +(Color x, Color y) => new Color(x.r + y.r, x.g + y.g, x.b + y.b, x.a + y.a);
+		public static Color operator *(Color x, float d) => new Color(x.r * d, x.g * d, x.b * d, x.a * d);
+		public static bool operator ==(Color x, Color y) => x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a;
+		public static bool operator !=(Color x, Color y) => !(x == y);
+		public override bool Equals(object o) => o is Color c && this == c;
+		public override int GetHashCode() => r.GetHashCode() ^ (g.GetHashCode() << 2) ^ (b.GetHashCode() >> 2) ^ (a.GetHashCode() >> 1);
+		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
+	}
+
+	public struct Color32
+	{
+		public byte r, g, b, a;
+		public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
+		public static implicit operator Color(Color32 c) => new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
+		public static implicit operator Color32(Color c) => new Color32(B(c.r), B(c.g), B(c.b), B(c.a));
+		static byte B(float f) => (byte)Mathf.Clamp(Mathf.RoundToInt(f * 255f), 0, 255);
+	}
+
+	public struct Rect
+	{
+		public float x, y, width, height;
+		public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
+		public Vector2 center => new Vector2(x + width / 2, y + height / 2);
+		public bool Contains(Vector2 p) => p.x >= x && p.x < x + width && p.y >= y && p.y < y + height;
+		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
+	}
+
+	public struct Bounds
+	{
+		Vector3 _center, _extents;
+		public Bounds(Vector3 center, Vector3 size) { _center = center; _extents = size * 0.5f; }
+		public Vector3 center { get => _center; set => _center = value; }
+		public Vector3 size { get => _extents * 2f; set => _extents = value * 0.5f; }
+		public Vector3 extents { get => _extents; set => _extents = value; }
+		public Vector3 min => _center - _extents;
+		public Vector3 max => _center + _extents;
+		public override string ToString() => "Center: " + _center + ", Extents: " + _extents;
+	}
+
+	public static class Mathf
+	{
+		public const float PI = (float)Math.PI;
+		public const float Deg2Rad = PI / 180f;
+		public const float Rad2Deg = 180f / PI;
+		public static float Abs(float f) => Math.Abs(f);
+		public static int Abs(int i) => Math.Abs(i);
+		public static float Sqrt(float f) => (float)Math.Sqrt(f);
+		public static float Pow(float f, float p) => (float)Math.Pow(f, p);
+		public static float Sin(float f) => (float)Math.Sin(f);
+		public static float Cos(float f) => (float)Math.Cos(f);
+		public static float Min(float a, float b) => a < b ? a : b;
+		public static int Min(int a, int b) => a < b ? a : b;
+		public static float Max(float a, float b) => a > b ? a : b;
+		public static int Max(int a, int b) => a > b ? a : b;
+		public static int CeilToInt(float f) => (int)Math.Ceiling(f);
+		public static int RoundToInt(float f) => (int)Math.Round(f);
+		public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
+		public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
+		public static float Clamp01(float v) => v < 0 ? 0 : v > 1 ? 1 : v;
+		public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
+	}
+
+	// Unity's global generator: Range(int,int) excludes max, Range(float,float) includes it.
+	public static class Random
+	{
+		static System.Random _rng = new System.Random();
+		static int _seed;
+		public static int seed { get => _seed; set { _seed = value; _rng = new System.Random(value); } }
+		public static float value => (float)(_rng.Next() / (double)(int.MaxValue - 1));
+		public static float Range(float min, float max) => min + (max - min) * value;
+		public static int Range(int min, int max)
+		{
+			if (min == max) return min;
+			return min < max ? _rng.Next(min, max) : _rng.Next(max + 1, min + 1);
+		}
+	}
+}
