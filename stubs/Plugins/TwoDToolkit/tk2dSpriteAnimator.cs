@@ -62,11 +62,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
 	int nextFrame;	// frames shown so far, counting loops
 	int playCount;
 
-	public tk2dSpriteAnimationClip CurrentClip
-	{
-		get { return currentClip; }
-	}
-
 	public bool Playing
 	{
 		get { return playing; }

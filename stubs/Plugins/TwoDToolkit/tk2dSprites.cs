@@ -225,7 +225,10 @@ public class tk2dBaseSprite : MonoBehaviour
 			if (collection == null)
 			{
 				collection = tk2dSpriteCollectionData.Placeholder;
-				_spriteId = 0;
+				if (collection.GetDefinition(_spriteId) == null)
+				{
+					_spriteId = 0;
+				}
 			}
 			return collection;
 		}
@@ -233,7 +236,7 @@ public class tk2dBaseSprite : MonoBehaviour
 
 	public int spriteId
 	{
-		get { return Collection == null ? -1 : _spriteId; }
+		get { return Collection.GetDefinition(_spriteId) == null ? -1 : _spriteId; }
 	}
 
 	public Color color

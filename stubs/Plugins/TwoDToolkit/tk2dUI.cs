@@ -27,11 +27,6 @@ public class tk2dUIItem : MonoBehaviour
 
 	bool isPressed;
 
-	public bool IsPressed
-	{
-		get { return isPressed; }
-	}
-
 	/// <summary>Whether a touch would reach this item.</summary>
 	public bool AcceptsInput
 	{
