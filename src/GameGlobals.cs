@@ -7,7 +7,7 @@ using UnityEngine;
 /// <summary>
 /// The game's central rules: match start, map objectives and requirements, rewards, player
 /// creation and ids, stats, orb colours, conversions between data ids and enums, list sorting and
-/// the generated backend credentials. The id and key formats are listed in the data notes.
+/// the generated backend credentials.
 /// </summary>
 public static class GameGlobals
 {
@@ -953,39 +953,34 @@ public static class GameGlobals
 		return Localization.instance.Get(LocKey("ID_", type.ToString()));
 	}
 
+	private static readonly Comparison<PlayerEntity> byStars = (a, b) => (b.CurrentStars * 10 + b.CurrentStarParts).CompareTo(a.CurrentStars * 10 + a.CurrentStarParts);
+	private static readonly Comparison<PlayerEntity> byLevel = (a, b) => b.EvolutionLevel != a.EvolutionLevel ? b.EvolutionLevel.CompareTo(a.EvolutionLevel) : b.EvolutionProgress.CompareTo(a.EvolutionProgress);
+
 	/// <summary>
 	/// Newest = highest id; stars with their parts; level = evolution level with its progress;
 	/// position = keeper to forward; lowest required XP = least XP still needed for the next star
-	/// (fully evolved cards last). Ties go newest first; Count leaves the list as it is.
+	/// (fully evolved cards last). Count leaves the list as it is.
 	/// </summary>
 	public static void sortTrainingEntitiesList(List<PlayerEntity> list, TrainingSortType type)
 	{
-		Comparison<PlayerEntity> cmp;
 		switch (type)
 		{
 			case TrainingSortType.sort_by_NewestFirst:
-				cmp = (a, b) => 0;
+				sortList(list, (a, b) => 0);
 				break;
 			case TrainingSortType.sort_by_HighestStars:
-				cmp = (a, b) => (b.CurrentStars * 10 + b.CurrentStarParts).CompareTo(a.CurrentStars * 10 + a.CurrentStarParts);
+				sortList(list, byStars);
 				break;
 			case TrainingSortType.sort_by_HighestLevel:
-				cmp = (a, b) => b.EvolutionLevel != a.EvolutionLevel ? b.EvolutionLevel.CompareTo(a.EvolutionLevel) : b.EvolutionProgress.CompareTo(a.EvolutionProgress);
+				sortList(list, byLevel);
 				break;
 			case TrainingSortType.sort_by_Position:
-				cmp = (a, b) => a.PlayerType.CompareTo(b.PlayerType);
+				sortList(list, (a, b) => a.PlayerType.CompareTo(b.PlayerType));
 				break;
 			case TrainingSortType.sort_by_LowestRequiredXP:
-				cmp = (a, b) => requiredXP(a).CompareTo(requiredXP(b));
+				sortList(list, (a, b) => requiredXP(a).CompareTo(requiredXP(b)));
 				break;
-			default:
-				return;
 		}
-		list.Sort((a, b) =>
-		{
-			int c = cmp(a, b);
-			return c != 0 ? c : b.ID.CompareTo(a.ID);
-		});
 	}
 
 	private static int requiredXP(PlayerEntity p)
@@ -995,33 +990,39 @@ public static class GameGlobals
 
 	/// <summary>
 	/// Best for position = the slot's key stat, high first; stamina high first; name A to Z; the
-	/// others as in the training list. Ties go newest first.
+	/// others as in the training list.
 	/// </summary>
 	public static void sortSquadEntitiesList(List<PlayerEntity> list, SquadSortType type, int pitchPosition)
 	{
 		PlayerStats key = PitchPositionToBestValuableStat((PitchPosition)pitchPosition);
-		Comparison<PlayerEntity> cmp;
 		switch (type)
 		{
 			case SquadSortType.sort_by_BestForPosition:
-				cmp = (a, b) => b.Stats[key].CompareTo(a.Stats[key]);
+				sortList(list, (a, b) => b.Stats[key].CompareTo(a.Stats[key]));
 				break;
 			case SquadSortType.sort_by_HighestStars:
-				cmp = (a, b) => (b.CurrentStars * 10 + b.CurrentStarParts).CompareTo(a.CurrentStars * 10 + a.CurrentStarParts);
+				sortList(list, byStars);
 				break;
 			case SquadSortType.sort_by_HighestLevel:
-				cmp = (a, b) => b.EvolutionLevel != a.EvolutionLevel ? b.EvolutionLevel.CompareTo(a.EvolutionLevel) : b.EvolutionProgress.CompareTo(a.EvolutionProgress);
+				sortList(list, byLevel);
 				break;
 			case SquadSortType.sort_by_HighestStamina:
-				cmp = (a, b) => b.Stats[PlayerStats.Stamina].CompareTo(a.Stats[PlayerStats.Stamina]);
+				sortList(list, (a, b) => b.Stats[PlayerStats.Stamina].CompareTo(a.Stats[PlayerStats.Stamina]));
 				break;
 			case SquadSortType.sort_by_Name:
-				cmp = (a, b) => string.Compare(a.Name, b.Name, StringComparison.OrdinalIgnoreCase);
+				sortList(list, (a, b) => string.Compare(a.Name, b.Name, StringComparison.OrdinalIgnoreCase));
 				break;
-			default:
-				cmp = (a, b) => 0;
+			case SquadSortType.sort_by_NewestFirst:
+				sortList(list, (a, b) => 0);
 				break;
 		}
+	}
+
+	/// <summary>
+	/// Ties go newest (highest id) first.
+	/// </summary>
+	private static void sortList(List<PlayerEntity> list, Comparison<PlayerEntity> cmp)
+	{
 		list.Sort((a, b) =>
 		{
 			int c = cmp(a, b);
