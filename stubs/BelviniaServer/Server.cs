@@ -148,6 +148,9 @@ namespace BelviniaServer
 			{
 				reply = Err(500, e.GetType().Name + ": " + e.Message).ToReply();
 			}
+			// Logged before the reply goes out, so a client that has its answer finds the line.
+			var log = Log;
+			if (log != null) log(req.HttpMethod + " " + path + req.Url.Query + " -> " + reply.Status);
 			var resp = ctx.Response;
 			try
 			{
@@ -163,8 +166,6 @@ namespace BelviniaServer
 			{
 				// The client went away; nothing to tell it.
 			}
-			var log = Log;
-			if (log != null) log(req.HttpMethod + " " + path + req.Url.Query + " -> " + reply.Status);
 		}
 
 		private Reply Route(Call c)
