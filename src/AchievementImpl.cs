@@ -129,6 +129,7 @@ public class AchievementImpl
 		// Negative increments are treated as zero, so progress never goes down through a relative
 		// call.
 		inc = Mathf.Max(0, inc);
+		int steps = inc;
 		if (absolute)
 		{
 			if (max)
@@ -167,7 +168,7 @@ public class AchievementImpl
 		// a percentage.
 		if (!absolute && Application.platform == RuntimePlatform.Android)
 		{
-			PlayGamesPlatform.Instance.IncrementAchievement(AndroidId, inc, emptyCallback);
+			PlayGamesPlatform.Instance.IncrementAchievement(AndroidId, steps, emptyCallback);
 		}
 		else
 		{

@@ -173,6 +173,11 @@ public class AchievementsManager : MonoBehaviour
 		consecutiveDuelsWon = 0;
 		duelsLostThisMatch = 0;
 		goalsConcededThisMatch = 0;
+		// A match left without results (e.g. the tutorial's) leaves no per-match progress behind.
+		foreach (AchievementImpl a in achievements.Values)
+		{
+			a.OnMatchEnd();
+		}
 	}
 
 	public void HandleAchievementsOnNewRound()
@@ -270,7 +275,8 @@ public class AchievementsManager : MonoBehaviour
 			if (isTournament)
 			{
 				UnlockAchievement(AchievementType.Qualified);
-				if (tournamentStage >= 4)
+				// The stage is the number of players left before this match: the final is played at 2.
+				if (tournamentStage == 2)
 				{
 					UnlockAchievement(AchievementType.TheWinnerTakesItAll);
 					IncrementAchievement(AchievementType.RegionalChamp);
