@@ -9,41 +9,86 @@ namespace Host
 {
 	static class FreshProcess
 	{
-		// Static fields of the game's types (and its stand-ins') with their values before the first boot.
-		static List<(FieldInfo Field, object Value, bool EmptyCollection)> snapshot;
+		const BindingFlags Statics = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
+		static List<(FieldInfo Field, object Value)> snapshot;
+		// A data table's text as read from the store: a new process reads it again.
+		static readonly FieldInfo DataCache = typeof(JSONFileDataManager).GetField("_dataCache", BindingFlags.Instance | BindingFlags.NonPublic);
+
+		/// <summary>The static fields' values (and the contents of read-only lists and sets), to put back with Put.</summary>
+		public static List<(FieldInfo Field, object Value)> Take()
+		{
+			List<(FieldInfo, object)> taken = new List<(FieldInfo, object)>();
+			foreach (Type t in typeof(GameManager).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
+			{
+				foreach (FieldInfo f in t.GetFields(Statics).Where(f => !f.IsLiteral))
+				{
+					object value = f.GetValue(null);
+					taken.Add((f, f.IsInitOnly && IsRecords(value) ? ((IEnumerable)value).Cast<object>().ToList() : value));
+					if (value is JSONFileDataManager data)
+					{
+						taken.Add((DataCache, (data, DataCache.GetValue(data))));
+					}
+				}
+			}
+			return taken;
+		}
+
+		public static void Put(List<(FieldInfo Field, object Value)> taken)
+		{
+			foreach ((FieldInfo f, object value) in taken)
+			{
+				if (f == DataCache)
+				{
+					(JSONFileDataManager data, object text) = ((JSONFileDataManager, object))value;
+					DataCache.SetValue(data, text);
+				}
+				else if (!f.IsInitOnly)
+				{
+					f.SetValue(null, value);
+				}
+				else if (IsRecords(f.GetValue(null)))
+				{
+					object records = f.GetValue(null);
+					records.GetType().GetMethod("Clear").Invoke(records, null);
+					foreach (object item in (List<object>)value)
+					{
+						records.GetType().GetMethod("Add").Invoke(records, new[] { item });
+					}
+				}
+			}
+		}
+
+		static bool IsRecords(object value)
+		{
+			return value != null && value.GetType().IsGenericType && (value.GetType().GetGenericTypeDefinition() == typeof(List<>) || value.GetType().GetGenericTypeDefinition() == typeof(HashSet<>));
+		}
+
+		/// <summary>The game's and its stand-ins' static fields as the process had them at its first boot (a new
+		/// process's values cannot be had again: a type's initializer runs once), with the record lists and sets
+		/// emptied and the flags the game keeps for its first scene cleared.</summary>
 		public static void Restore()
 		{
 			if (snapshot == null)
 			{
-				snapshot = new List<(FieldInfo, object, bool)>();
-				foreach (Type t in typeof(GameManager).Assembly.GetTypes().Where(t => !t.ContainsGenericParameters))
-				{
-					foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					{
-						if (f.IsLiteral)
-						{
-							continue;
-						}
-						object value = f.GetValue(null);
-						snapshot.Add((f, value, value is ICollection c && c.Count == 0 && !(value is Array)));
-					}
-				}
-				return;
+				snapshot = Take();
 			}
-			foreach ((FieldInfo f, object value, bool emptyCollection) in snapshot)
+			Put(snapshot);
+			foreach ((FieldInfo f, object value) in snapshot)
 			{
-				object current = f.GetValue(null);
-				if (emptyCollection && current != null)
+				if (f == DataCache)
 				{
-					// A collection that started empty starts empty again.
-					current.GetType().GetMethod("Clear", Type.EmptyTypes)?.Invoke(current, null);
+					DataCache.SetValue((((JSONFileDataManager, object))value).Item1, null);
+					continue;
 				}
-				if (!f.IsInitOnly && !ReferenceEquals(current, value))
+				object records = f.GetValue(null);
+				if (f.IsInitOnly && IsRecords(records))
 				{
-					f.SetValue(null, value);
+					records.GetType().GetMethod("Clear").Invoke(records, null);
 				}
 			}
+			typeof(DontDestroyOnLoad).GetField("isExist", Statics).SetValue(null, false);
+			typeof(SceneChangeManager).GetField("transitionStarted", Statics).SetValue(null, false);
 		}
 	}
 }

@@ -10,11 +10,12 @@ using UnityEngine;
 
 namespace Host
 {
-	public sealed class GameHost
+	public sealed class GameHost : IDisposable
 	{
 		public TextWriter Out = Console.Out;
 		public bool HasQuit { get; private set; }
 
+		List<(System.Reflection.FieldInfo Field, object Value)> before;
 		readonly List<Component> persistent = new List<Component>();
 		readonly List<GameObject> built = new List<GameObject>();
 		HashSet<GameObject> shownPopups = new HashSet<GameObject>();
@@ -28,6 +29,7 @@ namespace Host
 			{
 				host.Out = output;
 			}
+			host.before = FreshProcess.Take();
 			FreshProcess.Restore();
 			StandInEngine.Reset();
 			StandInEngine.SceneNames.Clear();
@@ -75,6 +77,11 @@ namespace Host
 					shared.Add(c);
 					roots.Add(c.gameObject);
 				}
+			}
+			foreach (Component c in shared.Where(c => roots.Contains(c.gameObject) && Scenes.Parents.ContainsKey(c.GetType())).ToList())
+			{
+				c.transform.SetParent(shared.First(p => p.GetType() == Scenes.Parents[c.GetType()]).transform, false);
+				roots.Remove(c.gameObject);
 			}
 			Serialized filler = new Serialized(shared, false);
 			HashSet<GameObject> tableObjects = new HashSet<GameObject>(shared.Select(c => c.gameObject));
@@ -145,6 +152,19 @@ namespace Host
 				StandInEngine.SendApplicationQuit();
 				Out.WriteLine("[host] quit");
 			}
+		}
+
+		/// <summary>Ends the game (quitting first if it has not), takes the host's scenes, prefabs and script order out
+		/// of the engine stand-in and puts the static state back as it was before the boot.</summary>
+		public void Dispose()
+		{
+			Quit();
+			StandInEngine.Reset();
+			FreshProcess.Put(before);
+			StandInEngine.SceneNames.Clear();
+			StandInEngine.SceneBuilder = null;
+			StandInEngine.PrefabFactory = null;
+			StandInEngine.ExecutionOrder.Clear();
 		}
 
 		// The popups on screen: the host's only view of what is shown.

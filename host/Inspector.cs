@@ -77,6 +77,41 @@ namespace Host
 					squad.PitchLanes = new SquadMiniPortraitsLaneController[(int)PitchPosition.Count];
 					break;
 
+				case MapProgressAnimationController progress:
+					// The six pitch positions' circles and the arrows between them (ShowArrows: indices 0 to 16).
+					progress.Circles = new GameObject[6];
+					progress.ProgressArrows = new tk2dSprite[17];
+					break;
+
+				case MapStadiumController stadium:
+					// The stadium's dot on the path is a button too.
+					stadium.DotSprite = Serialized.NewChild(stadium.transform, "DotSprite", typeof(tk2dUIItem)).GetComponent<tk2dBaseSprite>();
+					break;
+
+				case BuildingExlamationMarkController mark:
+					// Its PlayerPrefs key: the object's name (the field that holds it, e.g. pvpExclamationMark).
+					mark.savePrefix = mark.savePrefix ?? mark.gameObject.name;
+					break;
+
+				case StadiumFireworksController fireworks:
+					// Four fireworks started one after another.
+					fireworks.Fireworks = Enumerable.Range(0, 4).Select(i => (tk2dSpriteAnimator)Serialized.Add(Serialized.NewChild(fireworks.transform, "Fireworks" + i, null), typeof(tk2dSpriteAnimator))).ToList();
+					break;
+
+				case tk2dSpriteAnimator animator:
+					// An animation's default clip (art: blank) whose frame raises its event (fireworks, bursts).
+					animator.Library = animator.Library ?? EventClips(animator.transform, "", "default");
+					break;
+
+				case StadiumController stadium:
+					// The pitch picture's width (its art is a blank 1x1 sprite): the screen plus five steps between the six
+					// pitch positions, which BackgroundController scrolls (93% of the width). A step is twice the ball's
+					// slide of 17.75 units (BallController.Slide), so that a ball at the player's feet lies left of the
+					// screen's centre and one at the opponent's right of it (GameManager.IsPlayerInPossessionOfBall).
+					stadium.BaseSprite = Serialized.NewChild(stadium.transform, "BaseSprite", typeof(tk2dSprite)).GetComponent<tk2dSprite>();
+					stadium.BaseSprite.scale = new Vector3((CameraManager.Instance.ScreenSize.width + 5 * 2 * 17.75f) / 0.93f, 1f, 1f);
+					break;
+
 				case tk2dUIScrollableArea area:
 					// A scrollable area scrolls the object holding its content.
 					area.contentContainer = area.contentContainer ?? Serialized.NewChild(area.transform, "Content", null);

@@ -121,6 +121,15 @@ namespace Host
 			},
 		};
 
+		/// <summary>Scene objects that sit under another one's object: the ball and the players are placed in the
+		/// pitch's space (BallController.SetProperPosition and PlayersController put them at half the pitch width),
+		/// so they move with the background.</summary>
+		public static readonly Dictionary<Type, Type> Parents = new Dictionary<Type, Type>
+		{
+			{ typeof(BallController), typeof(BackgroundController) },
+			{ typeof(PlayersController), typeof(BackgroundController) },
+		};
+
 		/// <summary>Resources path -> the components on the prefab's root (what the code loads or looks for on it).</summary>
 		public static readonly Dictionary<string, Type[]> Prefabs = new Dictionary<string, Type[]>
 		{
@@ -192,6 +201,8 @@ namespace Host
 			{ typeof(ShopTabController), new[] { typeof(tk2dSprite) } },
 			{ typeof(AnchorObjectSelf), new[] { typeof(tk2dSlicedSprite) } },
 			{ typeof(tk2dUIToggleButton), new[] { typeof(tk2dUIItem) } },
+			{ typeof(tk2dUIItem), new[] { typeof(BoxCollider) } },   // a touch reaches an item through its collider
+			{ typeof(MapStadiumPrefabController), new[] { typeof(tk2dUIItem) } },
 			{ typeof(tk2dUILocalize), new[] { typeof(tk2dTextMesh) } },
 			{ typeof(ForceBoxColliderZ), new[] { typeof(BoxCollider) } },
 			{ typeof(BoardOverlayController), new[] { typeof(SpriteAlphaAnimator), typeof(BoxCollider) } },

@@ -54,7 +54,7 @@ namespace Host
 				}
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (f.IsInitOnly || f.IsNotSerialized || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || Scenes.Unset.Contains(t.Name + "." + f.Name))
+					if (f.IsInitOnly || (f.Attributes & FieldAttributes.NotSerialized) != 0 || !(f.IsPublic || f.IsDefined(typeof(SerializeField), false)) || Scenes.Unset.Contains(t.Name + "." + f.Name))
 					{
 						continue;
 					}
@@ -194,6 +194,11 @@ namespace Host
 		{
 			GameObject child = new GameObject(name);
 			child.transform.SetParent(parent, false);
+			if (component == typeof(tk2dUIItem))
+			{
+				// A button: its picture and its touch item.
+				Add(child, typeof(tk2dSlicedSprite));
+			}
 			if (component != null)
 			{
 				Add(child, component);
@@ -229,6 +234,10 @@ namespace Host
 					{
 						Add(go, companion);
 					}
+				}
+				if (ClipEvents.Table.ContainsKey(component.Name))
+				{
+					Add(go, typeof(ClipEvents));
 				}
 				Inspector.Set(c);
 			}
