@@ -12,8 +12,8 @@ namespace Host
 	public static class Program
 	{
 		const string Usage =
-			"usage: Host [--save <folder>] [--server <url>] [--app-id <id>] [--fb-friends <id:name[:installed],...>]\n" +
-			"  or the environment: HOST_SAVE, HOST_SERVER, HOST_APP_ID, HOST_FB_FRIENDS";
+			"usage: Host [--save <folder>] [--server <url>] [--app-id <id>] [--fb-friends <id:name[:installed],...>] [--seed <n>]\n" +
+			"  or the environment: HOST_SAVE, HOST_SERVER, HOST_APP_ID, HOST_FB_FRIENDS, HOST_SEED";
 
 		public static int Main(string[] args)
 		{
@@ -21,6 +21,7 @@ namespace Host
 			string server = Environment.GetEnvironmentVariable("HOST_SERVER");
 			string appId = Environment.GetEnvironmentVariable("HOST_APP_ID");
 			string friends = Environment.GetEnvironmentVariable("HOST_FB_FRIENDS");
+			string seed = Environment.GetEnvironmentVariable("HOST_SEED");
 			for (int i = 0; i < args.Length; i++)
 			{
 				string value = i + 1 < args.Length ? args[i + 1] : null;
@@ -30,6 +31,7 @@ namespace Host
 					case "--server": server = value; i++; break;
 					case "--app-id": appId = value; i++; break;
 					case "--fb-friends": friends = value; i++; break;
+					case "--seed": seed = value; i++; break;
 					default: Console.Error.WriteLine(Usage); return 2;
 				}
 			}
@@ -39,6 +41,11 @@ namespace Host
 			}
 
 			GameHost host = GameHost.Boot(save, string.IsNullOrEmpty(server) ? null : server, Friends(friends));
+			if (!string.IsNullOrEmpty(seed))
+			{
+				// The engine's random numbers (boards, draws) start from this seed, so a script meets the same boards each run.
+				UnityEngine.Random.seed = int.Parse(seed);
+			}
 			Console.WriteLine("[host] save folder " + Application.persistentDataPath + (server != null ? ", server " + server : ", no server") + "; 'help' lists the commands");
 			if (Console.IsInputRedirected)
 			{

@@ -184,6 +184,10 @@ namespace Host
 		public static readonly HashSet<string> Unset = new HashSet<string>
 		{
 			"Orb.CurrentLineRenderer",   // the line of a chain being dragged
+			"SquadController.SquadSwapPlayerDetailsSelectedItem",   // the row picked in the swap list
+			"TrainingGroundController.selectedPlayer",   // the training ground's cards: the player being trained
+			"TrainingGroundController.FirstItemOnTrainingList",
+			"TrainingGroundController.FirstItemToSacrifice",
 		};
 
 		/// <summary>What the prefabs held by GameObject fields carry (owner type.field).</summary>
@@ -204,6 +208,7 @@ namespace Host
 			{ typeof(tk2dUIItem), new[] { typeof(BoxCollider) } },   // a touch reaches an item through its collider
 			{ typeof(MapStadiumPrefabController), new[] { typeof(tk2dUIItem) } },
 			{ typeof(tk2dUILocalize), new[] { typeof(tk2dTextMesh) } },
+			{ typeof(tk2dSpriteFromTexture), new[] { typeof(tk2dSprite) } },   // it builds its object's sprite from a texture
 			{ typeof(ForceBoxColliderZ), new[] { typeof(BoxCollider) } },
 			{ typeof(BoardOverlayController), new[] { typeof(SpriteAlphaAnimator), typeof(BoxCollider) } },
 			{ typeof(Orb), new[] { typeof(tk2dSprite), typeof(tk2dUIItem), typeof(tk2dSpriteAnimator), typeof(BoxCollider) } },

@@ -111,6 +111,7 @@ public class EnergyManager : MonoBehaviour
     {
         // With no saved value the player starts at full default stamina.
         _energy = SaveLoadManager.Instance.GetInt("Energy", ParametersManager.Instance.DefaultMaxEnergy);//if we want to save energy when exit
+        _timeToNextEnergy = ParametersManager.Instance.MaxTimeToRefillEnergy;
         LoadLastUpdateTime();
     }
 

@@ -1430,7 +1430,7 @@ public class GameManager : MonoBehaviour {
     // Extra time is offered only when the player has the ball, no failed objective is
     // unrecoverable, and the power-up is usable.
     if(IsPlayerInPossessionOfBall && !specificFailedObjective && i > 0
-        && (extraTimePowerUp.unlockLevel < XpLevelManager.Instance.Level || extraTimePowerUp.quantity > 0)) {
+        && (extraTimePowerUp.unlockLevel <= XpLevelManager.Instance.Level || extraTimePowerUp.quantity > 0)) {
       PopupsManager.Instance.ShowExpandTimePopup(i, delegate {
         if(acceptCallback != null) {
           acceptCallback();

@@ -1124,7 +1124,7 @@ public partial class NetworkManagerUnity : MonoBehaviour
 
     /// <summary>
     /// Writes ladder score and win ratio into cached friend profiles by Facebook ID; failures are
-    /// only logged and the callback is not called.
+    /// logged and the callback is still called.
     /// </summary>
     private void GetFriendsScores(Action Callback)
     {
@@ -1157,6 +1157,7 @@ public partial class NetworkManagerUnity : MonoBehaviour
                             }, delegate (Exception exception)
                             {
                                 Debug.LogError("exception " + exception);
+                                if (Callback != null) Callback();
                             }, 30, 0, new string[] { "FacebookID", "OverallWinRatio" });
     }
 

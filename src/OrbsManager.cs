@@ -1213,6 +1213,7 @@ public class OrbsManager : MonoBehaviour
 		{
             Debug.Log("TurnOnAvailability");
             GameManager.Instance.ConsiderExpandTimePopup(() => {
+                IsControlsAvailable = true;
                 PowerupsManager.Instance.UsePowerup(PowerUpType.ExtraTime);
                 GameManager.Instance.ForcedChangePossessionOfBallAfterAnimation = false;
             }, () => {
@@ -1223,6 +1224,7 @@ public class OrbsManager : MonoBehaviour
         {
             Debug.Log("TurnOnAvailability");
             GameManager.Instance.ConsiderExpandTimePopup(() => {
+                IsControlsAvailable = true;
                 PowerupsManager.Instance.UsePowerup(PowerUpType.ExtraTime);
                 GameManager.Instance.ForcedChangePossessionOfBallAfterAnimation = false;
             }, () => {

@@ -783,7 +783,7 @@ public class ParametersManager : MonoBehaviour
     private void _LoadHardCurrencyFromSave()
     {
         // A new player starts with 10 hard currency. Soft currency starts at 0.
-        _hardCurrency = SaveLoadManager.Instance.GetInt("HardCurrency", 10);
+        HardCurrency = SaveLoadManager.Instance.GetInt("HardCurrency", 10);
     }
 
       public void SaveHardCurrency()

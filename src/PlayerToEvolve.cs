@@ -90,8 +90,7 @@ public class PlayerToEvolve
 						break;
 					}
 					
-					// Compares XP with a coin cost, not with the XP needed.
-					if(xpGranted >= EvolveManager.CostForFullLevelEvolve(i))
+					if(xpGranted >= EvolveManager.XpNeededForReachNextLevel(i))
 					{
 						cost += EvolveManager.CostForFullLevelEvolve(i);
 						

@@ -341,12 +341,10 @@ public class PlayersController : MonoBehaviour
         }
         else
         {
-            // The list is cleared only after the exit animation reports back, so the players stay
-            // referenced while they animate off.
+            // Each player removes itself at the end of its exit animation; the lists are left to the
+            // next spawn, which may already have refilled them while the old players animate off.
             RemovePlayersFromPitch(() =>
             {              
-                Clear();
-                
                 if (callback != null)
                 {
                     callback();    
@@ -822,7 +820,7 @@ public class PlayersController : MonoBehaviour
             {
                 if (CurrentPlayers[i] != null)
                 {
-                    CurrentPlayers[i].PlayerExitAnimation(i == 0 ? callback : null);
+                    CurrentPlayers[i].PlayerExitAnimation(i == 0 ? callback : null, false, true);
                 }
             }
         }
@@ -833,7 +831,7 @@ public class PlayersController : MonoBehaviour
             {
                 if (CurrentOpponents[i] != null)
                 {
-                    CurrentOpponents[i].PlayerExitAnimation(null);
+                    CurrentOpponents[i].PlayerExitAnimation(null, false, true);
                 }
             }
         }

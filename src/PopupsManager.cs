@@ -1087,6 +1087,7 @@ public class PopupsManager : MonoBehaviour {
 
             ParametersManager.Instance.IncreaseTotalItemsHC();
 
+            if (afterBuyingCallback != null) afterBuyingCallback();
             HideExpandYourClubPopup();
         } else {
             PopupsManager.Instance.ShowNoEnoughMoneyPopup(ParametersManager.Instance.SquadExpansionPrice - ParametersManager.Instance.HardCurrency);

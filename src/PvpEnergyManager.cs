@@ -24,8 +24,7 @@ public class PvpEnergyManager : MonoBehaviour {
 	public Action OnPVPEnergyTimerChange;
 	
 	void Awake() {
-		// A second instance keeps running Update but never becomes Instance, so it ticks its own
-		// unloaded values.
+		// A second instance never becomes Instance and is never initialized, so it does not tick.
 		if (_instance != null) return;
 		
 		_instance = this;
@@ -71,7 +70,8 @@ public class PvpEnergyManager : MonoBehaviour {
 	}
 	
 	void Update () {
-		UpdateEnergyTimer();
+		if (initialized)
+			UpdateEnergyTimer();
 	}
 	
 	/// <summary>
@@ -111,6 +111,7 @@ public class PvpEnergyManager : MonoBehaviour {
 	void LoadPVPEnergyFromSave() {
 		// With no save yet, current energy starts at the default maximum, not at zero.
 		_PVPEnergy = SaveLoadManager.Instance.GetInt("PVPEnergy", ParametersManager.Instance.DefaultMaxPVPEnergy);
+		_timeToNextPVPEnergy = ParametersManager.Instance.MaxTimeToRefillPVPEnergy;
 		LoadLastUpdateTime();
 	}
 	

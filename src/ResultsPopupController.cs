@@ -836,9 +836,9 @@ public class ResultsPopupController : MonoBehaviour
 			{
 				// Pools is indexed by the chosen ID. An empty Pools array makes this throw,
 				// because GetRandomPollID returns 0.
-				poolRewards = rewardEntity.Pools[GetRandomPollID(rewardEntity)].Data;
-				// This list is the pool's own Data, so adding the forced entries changes the
-				// shared map data and not a copy.
+				poolRewards = new List<MapRewardPoolDataEntity>(rewardEntity.Pools[GetRandomPollID(rewardEntity)].Data);
+				// A copy of the pool's Data, so the forced entries added below stay out of the
+				// shared map data.
 				if (rewardEntity.ForcedPool != null)
 				{
 					// Forced rewards apply only on maps past the last unlocked stadium, or in any

@@ -4,7 +4,8 @@ using UnityEngine;
 /// <summary>
 /// Fades a tk2d sprite's alpha over time (scaled game time), keeping its RGB, then calls back. The
 /// sprite may sit on another object than this animator. A new fade replaces a running one, whose
-/// callback is then dropped. The fade runs while this object is active.
+/// callback then runs when the new fade ends (callers wait on it: the board overlay's hide after a
+/// move, which a later hide without callback replaces). The fade runs while this object is active.
 /// </summary>
 public class SpriteAlphaAnimator : MonoBehaviour
 {
@@ -22,7 +23,7 @@ public class SpriteAlphaAnimator : MonoBehaviour
 		_toAlpha = toAlpha;
 		_duration = seconds;
 		_elapsed = 0f;
-		_callback = callback;
+		_callback += callback;
 
 		// A zero-length fade is applied at once, in the same call.
 		if (seconds <= 0f)

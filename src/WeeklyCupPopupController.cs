@@ -390,11 +390,12 @@ public class WeeklyCupPopupController : MonoBehaviour {
             return;
         }
 
-        // Swaps the local player into slot 0 and the opponent into slot 1. Doing the player first
-        // matters if the opponent sits in slot 0.
+        // Swaps the local player into slot 0 and the opponent into slot 1. An opponent in slot 0
+        // has just moved to the player's old slot.
         LadderPlayerEntity temp = Opponents[myTournamentID];
         Opponents[myTournamentID] = Opponents[0];
         Opponents[0] = temp;
+        if (myOpponentTournamentID == 0) myOpponentTournamentID = myTournamentID;
 
         temp = Opponents[myOpponentTournamentID];
         Opponents[myOpponentTournamentID] = Opponents[1];

@@ -142,12 +142,12 @@ public class XpLevelManager : MonoBehaviour {
 	}
 
 	public int GetLevelFromXp(int xp) {
-		for(int i = 0; i < Constants.MaxLevel; i++) {
-			// Returns the last level whose threshold is not above xp; if xp reaches every checked
-			// level it returns 0, and the Level setter raises that to 1.
+		for(int i = 0; i <= Constants.MaxLevel; i++) {
+			// Returns the last level whose threshold is not above xp; xp that reaches every level's
+			// threshold is the top level.
 			if(xp < levelsXps[i] && i > 0) { return i - 1; }
 		}
-		return 0;
+		return Constants.MaxLevel;
 	}
 
 	private void SaveToServer() {

@@ -66,18 +66,36 @@ namespace UnityEngine
 
 	public enum EventType { MouseDown = 0, MouseUp = 1, MouseMove = 2, MouseDrag = 3, KeyDown = 4, KeyUp = 5, ScrollWheel = 6, Repaint = 7, Layout = 8, Used = 12 }
 
-	// OnGUI is not called by the stand-in; Event.current is an empty layout event.
+	// OnGUI gets one key-down event for each key pressed in a frame (StandInEngine); otherwise Event.current is
+	// an empty layout event.
 	public class Event
 	{
 		public EventType type { get; set; } = EventType.Layout;
 		public KeyCode keyCode { get; set; }
+		public bool shift { get; set; }
+		public bool control { get; set; }
+		public bool alt { get; set; }
+		public bool command { get; set; }
 		public static Event current { get; set; } = new Event();
+		// The key, after the modifier signs: & alt, ^ control, % command, # shift.
 		public static Event KeyboardEvent(string key)
 		{
 			var e = new Event { type = EventType.KeyDown };
-			e.keyCode = Enum.TryParse(key, true, out KeyCode k) ? k : KeyCode.None;
+			int i = 0;
+			for (; i < key.Length && "&^%#".IndexOf(key[i]) >= 0; i++)
+			{
+				e.alt |= key[i] == '&';
+				e.control |= key[i] == '^';
+				e.command |= key[i] == '%';
+				e.shift |= key[i] == '#';
+			}
+			e.keyCode = Enum.TryParse(key.Substring(i), true, out KeyCode k) ? k : KeyCode.None;
 			return e;
 		}
+		// Key events are equal when their key and modifiers are.
+		public override bool Equals(object obj) => obj is Event e && e.type == type && e.keyCode == keyCode
+			&& e.shift == shift && e.control == control && e.alt == alt && e.command == command;
+		public override int GetHashCode() => (int)type * 397 ^ (int)keyCode;
 	}
 
 	public enum TouchScreenKeyboardType { Default = 0, ASCIICapable = 1, NumbersAndPunctuation = 2, URL = 3, NumberPad = 4, PhonePad = 5, NamePhonePad = 6, EmailAddress = 7 }

@@ -84,6 +84,20 @@ namespace UnityEngine
 			RunCoroutines(false);
 			foreach (var b in Ordered()) if (b._started && b._onEnabled && !b._destroyed) Call(b, "LateUpdate");
 			RunCoroutines(true);
+			// OnGUI: a key-down event for each key pressed in this frame (nothing is drawn, so no layout or repaint).
+			foreach (var key in Input.s_down.Where(k => k < KeyCode.Mouse0).ToList())
+			{
+				Event.current = new Event
+				{
+					type = EventType.KeyDown, keyCode = key,
+					shift = Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift),
+					control = Input.GetKey(KeyCode.LeftControl) || Input.GetKey(KeyCode.RightControl),
+					alt = Input.GetKey(KeyCode.LeftAlt) || Input.GetKey(KeyCode.RightAlt),
+					command = Input.GetKey(KeyCode.LeftCommand) || Input.GetKey(KeyCode.RightCommand),
+				};
+				foreach (var b in Ordered()) if (b._started && b._onEnabled && !b._destroyed) Call(b, "OnGUI");
+				Event.current = new Event();
+			}
 
 			foreach (var d in s_destroyQueue.ToList())
 				if (d.At <= Time.time) { s_destroyQueue.Remove(d); DestroyNow(d.Obj); }

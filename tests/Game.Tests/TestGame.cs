@@ -25,12 +25,16 @@ namespace Game.Tests
 		}
 
 		/// <summary>A player who has played the tutorial up to tutorialStep (the whole of it by default), started
-		/// again and waiting on the map.</summary>
-		public static GameHost BootOnMap(string save, int tutorialStep = -1, string serverUrl = null)
+		/// again and waiting on the map; unlockedMap: the last stadium won (CurrentlyUnlockedMapIndex), if given.</summary>
+		public static GameHost BootOnMap(string save, int tutorialStep = -1, string serverUrl = null, int unlockedMap = -1)
 		{
 			using (GameHost first = BootFresh(save, serverUrl))
 			{
 				SaveLoadManager.Instance.SetInt("TutorialStepPrefix", tutorialStep >= 0 ? tutorialStep : TutorialManager.Instance.TutorialSteps.Count - 1);
+				if (unlockedMap >= 0)
+				{
+					ParametersManager.Instance.CurrentlyUnlockedMapIndex = unlockedMap;
+				}
 			}
 			GameHost host = GameHost.Boot(save, serverUrl, output: TextWriter.Null);
 			Assert.True(host.RunUntil(() => Application.loadedLevelName == "MapScene" && SharedManager.Instance.IsGameReadyToLaunch, 30f), "not on the map: " + string.Join("\n", StandInEngine.LoggedExceptions));

@@ -1,5 +1,5 @@
 // Stand-in for BestHTTP's HTTPManager and HTTPProxy: the one HttpClient all requests share, going
-// through the proxy when one is set.
+// through the proxy when one is set (local addresses, such as the server stand-in, directly).
 using System;
 using System.Net;
 using System.Net.Http;
@@ -28,7 +28,7 @@ namespace BestHTTP
 						var handler = new SocketsHttpHandler { UseCookies = false, ConnectTimeout = TimeSpan.FromSeconds(20), AutomaticDecompression = DecompressionMethods.All, UseProxy = _proxy != null };
 						if (_proxy != null)
 						{
-							handler.Proxy = new WebProxy(_proxy.Address);
+							handler.Proxy = new WebProxy(_proxy.Address, true);
 						}
 						_client = new HttpClient(handler) { Timeout = TimeSpan.FromSeconds(60) };
 					}
