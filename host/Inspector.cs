@@ -209,10 +209,6 @@ namespace Host
 					game.ObjectiveDots = new tk2dSprite[2];
 					game.ObjectiveDescription = new tk2dTextMesh[2];
 					game.ObjectiveStatusIcon = new tk2dSprite[2];
-					// The pause popup's two objective rows (ShowObjectives: a description, a dot and a status icon each).
-					game.ObjectiveDescription = new tk2dTextMesh[2];
-					game.ObjectiveDots = new tk2dSprite[2];
-					game.ObjectiveStatusIcon = new tk2dSprite[2];
 					break;
 
 				case MatchTimerController timer:
