@@ -157,6 +157,26 @@ public class HintManager : MonoBehaviour {
 	}
 
     public void StartCalculation(bool force=false, float _delayToShowHint = 2f) {
+        if (HintsAvailable <= 0 && !force) {
+            return;
+        }
+
+        _isHintForced = force;
+        _waitToShowHint = _delayToShowHint;
+        StopCalculation();
+        ClearAndPrepareData();
+
+        PathCalculation(DEPTH_CALCULATION, () => {
+            // Без найденного хода показывать нечего
+            if (_hintMovesBest.Count == 0) {
+                return;
+            }
+            DoCalculationIteration(SHALLOW_CALCULATION, () => {
+                if (HintsAvailable <= 0 && CallbackOnEndOfAvailableHints != null) {
+                    CallbackOnEndOfAvailableHints();
+                }
+            });
+        });
     }
 
     /// <summary>

@@ -787,6 +787,54 @@ public class OrbsManager : MonoBehaviour
 		 OrbColor _valuableColor = OrbColor.Count,
 		 OrbColor _secondaryValuableColor = OrbColor.Count)
 	{
+		List<List<BoardSlotHelper>> combos = new List<List<BoardSlotHelper>>();
+		for (int d = 0; d < 2; d++)
+		{
+			// d = 0: rows, d = 1: columns; a run of three or more orbs of one colour is a combo
+			for (int a = 0; a < (d == 0 ? 6 : 7); a++)
+			{
+				List<BoardSlotHelper> run = new List<BoardSlotHelper>();
+				for (int b = 0; b <= (d == 0 ? 7 : 6); b++)
+				{
+					Orb orb = b < (d == 0 ? 7 : 6) ? (d == 0 ? Board[a, b] : Board[b, a]) : null;
+					if (orb == null || (run.Count > 0 && run[0].Color != orb.Color))
+					{
+						if (run.Count >= 3)
+						{
+							CopyComboToList(run, combos);
+						}
+						run.Clear();
+					}
+					if (orb != null)
+					{
+						run.Add(new BoardSlotHelper { Row = d == 0 ? a : b, Column = d == 0 ? b : a, Color = orb.Color });
+					}
+				}
+			}
+		}
+		// Crossing combos of one colour share an orb and count as one
+		for (int i = 0; calculateMerged && i < combos.Count; i++)
+		{
+			for (int j = combos.Count - 1; j > i; j--)
+			{
+				if (combos[j].Exists(s => combos[i].Contains(s)))
+				{
+					combos[i] = MergeCombos(combos[i], combos[j]);
+					combos.RemoveAt(j);
+					j = combos.Count;
+				}
+			}
+		}
+		int orbsInCombo = 0;
+		for (int i = 0; i < combos.Count; i++)
+		{
+			OrbColor color = combos[i][0].Color;
+			orbsInCombo += combos[i].Count * (color == _valuableColor ? HintManager.VALUABLE_COLOR_WEIGHT : color == _secondaryValuableColor ? HintManager.SECONDARY_VALUABLE_COLOR_WEIGHT : 1);
+		}
+		if (orbsInComboCallback != null)
+		{
+			orbsInComboCallback(orbsInCombo);
+		}
 	}
 
 	private void CopyComboToList(List<BoardSlotHelper> _combo, List<List<BoardSlotHelper>> _listOfCombos)
