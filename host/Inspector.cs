@@ -244,16 +244,26 @@ namespace Host
 					break;
 
 				case PlayerSkillManager skills:
-					// Skills are on in matches, one entry per skill type (the entries' effect amounts are scene data we do not
-					// have: they stay 0 unless the remote settings give them; the effects chosen by type still work).
+					// Skills are on in matches, one entry per skill type with the amount of its effect. The scene's amounts
+					// are not in the tree: these are the plainest that fit each skill's name and its effect's field (the
+					// remote settings' skill.<name> keys override them); Energetic, PiercingShoot and TheDefender's flag
+					// come with their type.
 					skills.ActiveInGame = true;
-					List<PlayerSkill> list = (List<PlayerSkill>)typeof(PlayerSkillManager).GetField("playerSkills", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(skills);
-					for (int i = 0; i < (int)PlayerSkillType.Count; i++)
+					Private(skills, "playerSkills", new List<PlayerSkill>
 					{
-						PlayerSkill skill = new PlayerSkill();
-						typeof(PlayerSkill).GetField("skillType", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(skill, (PlayerSkillType)i);
-						list.Add(skill);
-					}
+						Skill(PlayerSkillType.DefeatHater, "increasedStatsWhenLoosing", 0.2f),
+						Skill(PlayerSkillType.IronHands, "regenerateStamina", 0.1f),
+						Skill(PlayerSkillType.Regeneration, "regenerateStamina", 0.25f),
+						Skill(PlayerSkillType.MultiTask, "increaseVSTwoPower", 0.5f),
+						Skill(PlayerSkillType.AllOutOffence, "increasePower", 1f, "decreaseStaminaPercent", 0.2f),
+						Skill(PlayerSkillType.FleetOfFeet, "ballDistanceAddOnWin", 1),
+						Skill(PlayerSkillType.Energetic, "doubleEnergyBottles", true),
+						Skill(PlayerSkillType.HardHitter, "increasePower", 0.5f),
+						Skill(PlayerSkillType.PiercingShoot, "pierceShoot", true),
+						Skill(PlayerSkillType.TheDefender, "opponentAttackReduce", 0.3f),
+						Skill(PlayerSkillType.ManagersMove, "increaseXPReward", 10f),   // percent
+						Skill(PlayerSkillType.BlingTing, "increaseCoinReward", 10f),    // percent
+					});
 					break;
 
 				case PassiveSkillAnimationController passive:
@@ -590,6 +600,18 @@ namespace Host
 		static void Private(Component c, string field, object value)
 		{
 			c.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(c, value);
+		}
+
+		// A serialized PlayerSkill: its type and its effect's fields (name, value pairs).
+		static PlayerSkill Skill(PlayerSkillType type, params object[] amounts)
+		{
+			PlayerSkill skill = new PlayerSkill();
+			typeof(PlayerSkill).GetField("skillType", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(skill, type);
+			for (int i = 0; i < amounts.Length; i += 2)
+			{
+				typeof(PlayerSkill).GetField((string)amounts[i], BindingFlags.Instance | BindingFlags.NonPublic).SetValue(skill, amounts[i + 1]);
+			}
+			return skill;
 		}
 
 		static tk2dUIItem Button(Transform parent, string name, GameObject target, string method)

@@ -107,7 +107,7 @@ namespace Game.Tests.MatchRules
 		}
 
 		[Fact]
-		public void OnlyAWinPaysTheVictoryAndAPoolAndOnlyANewStadiumItsForcedRewards()
+		public void OnlyAWinPaysTheVictoryAndAPoolOnlyANewStadiumItsForcedRewardsAndTheSquadsSkillsABonus()
 		{
 			string save = TestGame.NewSaveFolder();
 			using (GameHost host = TestGame.BootOnMap(save, unlockedMap: 3))
@@ -132,6 +132,21 @@ namespace Game.Tests.MatchRules
 				Assert.Contains(rewards.Pools.Where(p => p != null && p.Data != null), pool =>
 					ParametersManager.Instance.SoftCurrency - coins == rewards.CoinsParticipate + rewards.CoinsVictory + Sum(pool, EnumRewards.Coins)
 					&& ParametersManager.Instance.HardCurrency - gems == Sum(pool, EnumRewards.Diamonds));
+				Assert.True(host.RunCommand("click ResultsPopupController/ContinueButton"));
+				host.RunSeconds(1f);
+
+				// The squad's skills: two players with Bling Ting give 10% more coins each, one with Manager's Move 10%
+				// more XP for the goals, rounded up.
+				PlayerEntity[] squad = FormationManager.Instance.GetSelectedFormation.Players.Values.SelectMany(l => l).ToArray();
+				squad[0].Skill = squad[1].Skill = PlayerSkillType.BlingTing;
+				squad[2].Skill = PlayerSkillType.ManagersMove;
+				coins = ParametersManager.Instance.SoftCurrency;
+				xp = XpLevelManager.Instance.Xp;
+				Results(host, level, 1, 2, false);
+				Assert.Equal(coins + Mathf.CeilToInt(rewards.CoinsParticipate * 1.2f), ParametersManager.Instance.SoftCurrency);
+				Assert.True(host.RunCommand("click ResultsPopupController/ContinueButton"));
+				host.RunSeconds(1f);
+				Assert.Equal(xp + rewards.XpParticipate + Mathf.CeilToInt(rewards.XpScoredGoal * 1.1f), XpLevelManager.Instance.Xp);
 				Assert.DoesNotContain(StandInEngine.LoggedExceptions, e => !(e is Belvinia.ServerUnreachableException));
 			}
 			Directory.Delete(save, true);

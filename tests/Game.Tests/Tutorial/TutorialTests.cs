@@ -125,8 +125,7 @@ namespace Game.Tests.Tutorial
 				// The coach's words, his two preset boards (the second scores), then the match to its final whistle.
 				Assert.True(Play(host, () => Application.loadedLevelName == "MapScene", 240f), "the tutorial match stops at step " + TutorialManager.Instance.CurrentStep + ": " + Faults());
 				Assert.True(ParametersManager.Instance.GetMatchScores(0) > 0);
-				// From here on (results, the map, the name) nothing may throw; the match's own flow is the match jobs' tests'.
-				int inMatch = StandInEngine.LoggedExceptions.Count;
+				Assert.True(Faults() == "", Faults());
 				Assert.True(host.RunUntil(() => ResultsPopupController.Instance.IsVisible, 10f), "no results: " + Faults());
 				host.RunSeconds(3f);
 				Assert.True(host.RunCommand("click ContinueButton"));
@@ -142,7 +141,7 @@ namespace Game.Tests.Tutorial
 				Assert.Equal(20, SaveLoadManager.Instance.GetInt("TutorialStepPrefix", -1));
 				Assert.Equal("Tutors", SaveLoadManager.Instance.GetString("Save_TeamName", ""));
 				Assert.Equal("MapScene", Application.loadedLevelName);
-				Assert.DoesNotContain(StandInEngine.LoggedExceptions.Skip(inMatch), e => !(e is Belvinia.ServerUnreachableException));
+				Assert.True(Faults() == "", Faults());
 			}
 
 			// Started again: straight onto the map, the tutorial going on from the saved step.
