@@ -193,6 +193,7 @@ namespace Host
 			"  send <object> <method> [argument]          a message to an object's scripts\n" +
 			"  key <KeyCode>                              a key pressed for one frame (e.g. Escape)\n" +
 			"  type <text>                                the on-screen keyboard's text, finished\n" +
+			"  background | foreground                    the app sent to the background and back (OnApplicationPause)\n" +
 			"  frames <n> | wait <seconds>                run the game\n" +
 			"  tree [object] [depth]                      the objects (roots, or all below one), components, active state\n" +
 			"  scene | help | quit";
@@ -259,6 +260,11 @@ namespace Host
 						break;
 					case "key":
 						StandInEngine.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
+						Step(1);
+						break;
+					case "background":
+					case "foreground":
+						StandInEngine.SendApplicationPause(verb == "background");
 						Step(1);
 						break;
 					case "type":

@@ -28,12 +28,8 @@ namespace UnityEngine
 		public static bool GetKey(string name) => GetKey(Parse(name));
 		public static bool GetKeyDown(string name) => GetKeyDown(Parse(name));
 		public static bool GetKeyUp(string name) => GetKeyUp(Parse(name));
-		public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
 		public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
-		public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
 		public static Vector3 mousePosition => s_mouse;
-		public static int touchCount => s_touches.Count;
-		public static Touch GetTouch(int index) => s_touches[index];
 		public static Touch[] touches => s_touches.ToArray();
 
 		static KeyCode Parse(string name)

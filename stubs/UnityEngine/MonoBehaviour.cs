@@ -13,27 +13,19 @@ namespace UnityEngine
 
 		public bool useGUILayout { get; set; } = true;
 
-		public Coroutine StartCoroutine(IEnumerator routine) => StandInEngine.StartCoroutine(this, routine, null);
+		public Coroutine StartCoroutine(IEnumerator routine) => StandInEngine.StartCoroutine(this, routine);
 		public Coroutine StartCoroutine(string methodName) => StartCoroutine(methodName, null);
 		public Coroutine StartCoroutine(string methodName, object value)
 		{
 			var m = StandInEngine.FindMethod(GetType(), methodName, value);
 			if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
 			var routine = StandInEngine.Invoke(this, m, value) as IEnumerator;
-			return routine == null ? null : StandInEngine.StartCoroutine(this, routine, methodName);
+			return routine == null ? null : StandInEngine.StartCoroutine(this, routine);
 		}
-		public void StopCoroutine(string methodName) { foreach (var c in _coroutines.ToArray()) if (c._methodName == methodName) c.Stop(); }
-		public void StopCoroutine(IEnumerator routine) { foreach (var c in _coroutines.ToArray()) if (c._root == routine) c.Stop(); }
-		public void StopCoroutine(Coroutine routine) => routine?.Stop();
 		public void StopAllCoroutines() { foreach (var c in _coroutines.ToArray()) c.Stop(); }
 
 		// Invoke by method name after time seconds of scaled time.
-		public void Invoke(string methodName, float time) => _invokes.Add(new StandInEngine.InvokeEntry(methodName, Time.time + time, -1f));
-		public void InvokeRepeating(string methodName, float time, float repeatRate) => _invokes.Add(new StandInEngine.InvokeEntry(methodName, Time.time + time, repeatRate));
-		public void CancelInvoke() => _invokes.Clear();
-		public void CancelInvoke(string methodName) => _invokes.RemoveAll(i => i.Method == methodName);
-
-		public static void print(object message) => Debug.Log(message);
+		public void Invoke(string methodName, float time) => _invokes.Add(new StandInEngine.InvokeEntry(methodName, Time.time + time));
 	}
 
 	public class YieldInstruction { }
@@ -50,8 +42,6 @@ namespace UnityEngine
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour _owner;
-		internal IEnumerator _root;
-		internal string _methodName;
 		internal readonly Stack<IEnumerator> _stack = new Stack<IEnumerator>();
 		internal object _wait;          // null = next frame; otherwise a Coroutine, WWW, AsyncOperation, WaitForEndOfFrame
 		internal float _resumeAt = -1f; // WaitForSeconds: scaled time to resume at

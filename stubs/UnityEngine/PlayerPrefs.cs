@@ -8,25 +8,18 @@ namespace UnityEngine
 {
 	public class PlayerPrefs
 	{
-		// value: "i:<int>", "f:<float>" or "s:<string>"
+		// value: "i:<int>" or "s:<string>"
 		static readonly Dictionary<string, string> s_values = new Dictionary<string, string>();
 		static string FilePath => Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
 
 		public static void SetInt(string key, int value) => s_values[key] = "i:" + value.ToString(CultureInfo.InvariantCulture);
-		public static void SetFloat(string key, float value) => s_values[key] = "f:" + value.ToString("R", CultureInfo.InvariantCulture);
 		public static void SetString(string key, string value) => s_values[key] = "s:" + value;
 		public static int GetInt(string key) => GetInt(key, 0);
 		public static int GetInt(string key, int defaultValue) =>
 			s_values.TryGetValue(key, out var v) && v.StartsWith("i:") ? int.Parse(v.Substring(2), CultureInfo.InvariantCulture) : defaultValue;
-		public static float GetFloat(string key) => GetFloat(key, 0f);
-		public static float GetFloat(string key, float defaultValue) =>
-			s_values.TryGetValue(key, out var v) && v.StartsWith("f:") ? float.Parse(v.Substring(2), CultureInfo.InvariantCulture) : defaultValue;
 		public static string GetString(string key) => GetString(key, "");
 		public static string GetString(string key, string defaultValue) =>
 			s_values.TryGetValue(key, out var v) && v.StartsWith("s:") ? v.Substring(2) : defaultValue;
-		public static bool HasKey(string key) => s_values.ContainsKey(key);
-		public static void DeleteKey(string key) => s_values.Remove(key);
-		public static void DeleteAll() => s_values.Clear();
 
 		public static void Save()
 		{

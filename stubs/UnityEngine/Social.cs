@@ -75,8 +75,6 @@ namespace UnityEngine
 			StandInEngine.SocialReports.Add(("score", board, score));
 			callback?.Invoke(s_user.authenticated);
 		}
-		public static void ShowAchievementsUI() { }
-		public static void ShowLeaderboardUI() { }
 		internal static void ResetAll() => s_user = new StandInLocalUser();
 	}
 }

@@ -76,7 +76,7 @@ namespace UnityEngine
 				{
 					if (b._destroyed || b._started || !b._onEnabled) continue;
 					b._started = true;
-					if (Call(b, "Start") is IEnumerator e && !b._destroyed && b._go.activeInHierarchy) StartCoroutine(b, e, "Start");
+					if (Call(b, "Start") is IEnumerator e && !b._destroyed && b._go.activeInHierarchy) StartCoroutine(b, e);
 				}
 			}
 			foreach (var b in Ordered()) if (b._started && b._onEnabled && !b._destroyed) Call(b, "Update");
@@ -181,7 +181,6 @@ namespace UnityEngine
 		public static void PressKey(KeyCode key) { Input.s_down.Add(key); Input.s_up.Add(key); }
 		public static void MouseButtonDown(int button) => KeyDown(KeyCode.Mouse0 + button);
 		public static void MouseButtonUp(int button) => KeyUp(KeyCode.Mouse0 + button);
-		public static Vector3 MousePosition { get => Input.s_mouse; set => Input.s_mouse = value; }
 		public static void AddTouch(Vector2 position, TouchPhase phase = TouchPhase.Began, int fingerId = 0) =>
 			Input.s_touches.Add(new Touch { m_FingerId = fingerId, m_Position = position, m_Phase = phase });
 		// Finishes the open TouchScreenKeyboard with this text (done = true).
@@ -419,7 +418,7 @@ namespace UnityEngine
 		}
 
 		// ---- coroutines and invokes ----
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			if (routine == null) return null;
 			if (owner._go == null || owner._destroyed || !owner._go.activeInHierarchy)
@@ -427,7 +426,7 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
 				return null;
 			}
-			var co = new Coroutine { _owner = owner, _root = routine, _methodName = methodName };
+			var co = new Coroutine { _owner = owner };
 			co._stack.Push(routine);
 			owner._coroutines.Add(co);
 			Advance(co);
@@ -487,9 +486,8 @@ namespace UnityEngine
 		public sealed class InvokeEntry
 		{
 			internal readonly string Method;
-			internal float At;
-			internal readonly float Repeat;
-			internal InvokeEntry(string method, float at, float repeat) { Method = method; At = at; Repeat = repeat; }
+			internal readonly float At;
+			internal InvokeEntry(string method, float at) { Method = method; At = at; }
 		}
 
 		static void RunInvokes()
@@ -498,7 +496,7 @@ namespace UnityEngine
 				foreach (var inv in b._invokes.ToList())
 				{
 					if (b._destroyed || !b._invokes.Contains(inv) || Time.time < inv.At) continue;
-					if (inv.Repeat > 0) inv.At += inv.Repeat; else b._invokes.Remove(inv);
+					b._invokes.Remove(inv);
 					var m = FindMethod(b.GetType(), inv.Method, null, true);
 					if (m == null) Debug.LogError("Trying to Invoke method: " + b.GetType().Name + "." + inv.Method + " couldn't be called.");
 					else CallMethod(b, m, null);

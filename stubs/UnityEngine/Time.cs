@@ -8,7 +8,6 @@ namespace UnityEngine
 		public static float deltaTime { get; internal set; }
 		public static float time { get; internal set; }
 		public static float unscaledTime { get; internal set; }
-		public static float unscaledDeltaTime => StandInEngine.FrameTime;
 		public static float realtimeSinceStartup { get; internal set; }
 		public static int frameCount { get; internal set; }
 				static float _timeScale = 1f;

@@ -50,7 +50,6 @@ namespace UnityEngine
 			var v = Quaternion.Inverse(_localRotation) * (p - _localPosition);
 			return new Vector3(Div(v.x, _localScale.x), Div(v.y, _localScale.y), Div(v.z, _localScale.z));
 		}
-		public Vector3 TransformDirection(Vector3 d) => rotation * d;
 		static float Div(float a, float b) => b == 0 ? 0 : a / b;
 
 		// Unity 4's parent setter keeps the world position, rotation and scale.

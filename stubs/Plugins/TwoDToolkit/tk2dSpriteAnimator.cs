@@ -67,11 +67,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
 		get { return playing; }
 	}
 
-	public bool IsPlaying(string clipName)
-	{
-		return playing && currentClip.name == clipName;
-	}
-
 	public void Play()
 	{
 		if (currentClip == null && Library != null && DefaultClipId >= 0 && DefaultClipId < Library.clips.Length)

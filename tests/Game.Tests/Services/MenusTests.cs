@@ -63,7 +63,7 @@ namespace Game.Tests.Services
 		}
 
 		[Fact]
-		public void BackPausesAndResumesAMatchAndTheMapGetsTheQuitPopupAgain()
+		public void BackOrTheAppInTheBackgroundPausesAMatchBackResumesItAndTheMapGetsTheQuitPopupAgain()
 		{
 			string save = TestGame.NewSaveFolder();
 			using (GameHost host = Map.MapPlayer.OnMap(save, 1, 1))
@@ -74,6 +74,16 @@ namespace Game.Tests.Services
 				Assert.Equal(0f, Time.timeScale);
 				Assert.True(GameManager.Instance.PausePopup.gameObject.activeSelf);
 				Assert.False(PopupsManager.Instance.QuitGamePopup.gameObject.activeSelf);
+				host.RunCommand("key Escape");
+				host.RunSeconds(1f);
+				Assert.Equal(1f, Time.timeScale);
+
+				// The app sent to the background pauses the match too; back resumes it on return.
+				host.RunCommand("background");
+				host.RunCommand("foreground");
+				host.RunSeconds(1f);
+				Assert.Equal(0f, Time.timeScale);
+				Assert.True(GameManager.Instance.PausePopup.gameObject.activeSelf);
 				host.RunCommand("key Escape");
 				host.RunSeconds(1f);
 				Assert.Equal(1f, Time.timeScale);
