@@ -2,15 +2,12 @@ using UnityEngine;
 
 /// <summary>
 /// The list of friends' players to pick a helper from (its rows are HelperSelectionItemController).
-/// A tapped row registers its player here as the selected helper, and the list closes.
+/// Tapping a row picks its player as the helper, which closes the list (no caller reads the pick).
 /// </summary>
 public class HelperSelectionController : MonoBehaviour
 {
 	private static HelperSelectionController _instance = null;
 	public static HelperSelectionController Instance { get { return _instance; } }
-
-	private PlayerEntity _selectedPlayer;
-	public PlayerEntity SelectedPlayer { get { return _selectedPlayer; } }
 
 	void Awake()
 	{
@@ -21,7 +18,6 @@ public class HelperSelectionController : MonoBehaviour
 
 	public void RegisterSelectedPlayer(PlayerEntity entity)
 	{
-		_selectedPlayer = entity;
 		gameObject.SetActive(false);
 	}
 }

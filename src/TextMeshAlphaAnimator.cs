@@ -2,59 +2,14 @@ using System;
 using UnityEngine;
 
 /// <summary>
-/// Fades a tk2d text mesh's alpha over time (scaled game time), keeping its RGB, then calls back.
-/// The text may sit on another object than this animator. A new fade replaces a running one, whose
-/// callback is then dropped. The fade runs while this object is active.
+/// Fades a tk2d text mesh's alpha (see AlphaAnimator). A new fade replaces a running one, whose
+/// callback is then dropped.
 /// </summary>
-public class TextMeshAlphaAnimator : MonoBehaviour
+public class TextMeshAlphaAnimator : AlphaAnimator
 {
-	private tk2dTextMesh _text;
-	private float _fromAlpha;
-	private float _toAlpha;
-	private float _duration;
-	private float _elapsed;
-	private Action _callback;
-
 	public void ChangeAlpha(tk2dTextMesh text, float toAlpha, float seconds, Action callback = null)
 	{
-		_text = text;
-		_fromAlpha = text.color.a;
-		_toAlpha = toAlpha;
-		_duration = seconds;
-		_elapsed = 0f;
-		_callback = callback;
-
-		// A zero-length fade is applied at once, in the same call.
-		if (seconds <= 0f)
-		{
-			Step(0f);
-		}
-	}
-
-	void Update()
-	{
-		if (_text != null)
-		{
-			Step(Time.deltaTime);
-		}
-	}
-
-	private void Step(float deltaTime)
-	{
-		_elapsed += deltaTime;
-		float t = _duration > 0f ? Mathf.Clamp01(_elapsed / _duration) : 1f;
-		Color color = _text.color;
-		_text.color = new Color(color.r, color.g, color.b, Mathf.Lerp(_fromAlpha, _toAlpha, t));
-
-		if (t >= 1f)
-		{
-			Action callback = _callback;
-			_text = null;
-			_callback = null;
-			if (callback != null)
-			{
-				callback();
-			}
-		}
+		Callback = callback;
+		Fade(text, () => text.color, color => text.color = color, toAlpha, seconds);
 	}
 }

@@ -19,22 +19,12 @@ namespace UnityEngine
 		public Collider collider => GetComponent<Collider>();
 
 		public T GetComponent<T>() => _go.GetComponent<T>();
-		public Component GetComponent(Type t) => _go.GetComponent(t);
 		public T[] GetComponents<T>() => _go.GetComponents<T>();
 		public T GetComponentInChildren<T>() => _go.GetComponentInChildren<T>();
 		public T[] GetComponentsInChildren<T>() => _go.GetComponentsInChildren<T>(false);
 		public T[] GetComponentsInChildren<T>(bool includeInactive) => _go.GetComponentsInChildren<T>(includeInactive);
-		public Component[] GetComponentsInChildren(Type t, bool includeInactive = false) => _go.GetComponentsInChildren(t, includeInactive);
-		public T GetComponentInParent<T>() => _go.GetComponentInParent<T>();
 
-		public void SendMessage(string methodName) => _go.SendMessage(methodName);
-		public void SendMessage(string methodName, object value) => _go.SendMessage(methodName, value);
 		public void SendMessage(string methodName, SendMessageOptions options) => _go.SendMessage(methodName, options);
-		public void SendMessage(string methodName, object value, SendMessageOptions options) => _go.SendMessage(methodName, value, options);
-		public void BroadcastMessage(string methodName) => _go.BroadcastMessage(methodName);
-		public void BroadcastMessage(string methodName, object value) => _go.BroadcastMessage(methodName, value);
-		public void BroadcastMessage(string methodName, SendMessageOptions options) => _go.BroadcastMessage(methodName, options);
-		public void BroadcastMessage(string methodName, object value, SendMessageOptions options) => _go.BroadcastMessage(methodName, value, options);
 	}
 
 	public class Behaviour : Component

@@ -36,13 +36,11 @@ namespace UnityEngine
 		public AnimationState CrossFadeQueued(string animation, float fadeLength) { if (playing == null) Play(animation); return this[animation]; }
 		public AnimationState PlayQueued(string animation) => CrossFadeQueued(animation, 0f);
 		public void Stop() => playing = null;
-		public void Stop(string name) { if (playing == name) playing = null; }
 		public void Rewind() { }
 	}
 
 	public class AudioClip : Object
 	{
-		public float length = 1f;
 	}
 
 	public class AudioSource : Behaviour
@@ -72,12 +70,10 @@ namespace UnityEngine
 	}
 	public class BoxCollider : Collider
 	{
-		public Vector3 center;
 		public Vector3 size = Vector3.one;
 	}
 	public class SphereCollider : Collider
 	{
-		public Vector3 center;
 	}
 	public class Collider2D : Behaviour
 	{

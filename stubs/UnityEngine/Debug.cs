@@ -14,7 +14,6 @@ namespace UnityEngine
 		public static void LogError(object message) => Write(message, LogType.Error);
 		public static void LogError(object message, Object context) => Write(message, LogType.Error);
 		public static void LogException(Exception exception) => StandInEngine.Log(exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "", LogType.Exception, exception);
-		public static void LogException(Exception exception, Object context) => LogException(exception);
 
 		static void Write(object message, LogType type) =>
 			StandInEngine.Log(message == null ? "Null" : message.ToString(), type == LogType.Log ? "" : Environment.StackTrace, type, null);

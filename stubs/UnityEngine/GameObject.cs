@@ -42,10 +42,6 @@ namespace UnityEngine
 		}
 		// Legacy shortcuts (Unity 4).
 		public Renderer renderer => GetComponent<Renderer>();
-		public Animation animation => GetComponent<Animation>();
-		public AudioSource audio => GetComponent<AudioSource>();
-		public Camera camera => GetComponent<Camera>();
-		public Collider collider => GetComponent<Collider>();
 
 		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 		public Component AddComponent(string className)
@@ -81,14 +77,6 @@ namespace UnityEngine
 		public T GetComponentInChildren<T>() => GetComponentsInChildren<T>(false).FirstOrDefault();
 		public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 		public T[] GetComponentsInChildren<T>(bool includeInactive) => Below(includeInactive).SelectMany(g => g.Live()).OfType<T>().ToArray();
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) =>
-			Below(includeInactive).SelectMany(g => g.Live()).Where(type.IsInstanceOfType).ToArray();
-		public T GetComponentInParent<T>()
-		{
-			for (var t = _transform; t != null; t = t._parent)
-				if (t._go.activeInHierarchy && t._go.GetComponent<T>() is T c && c != null) return c;
-			return default;
-		}
 
 		// Messages by method name to every script on the object (any access level, 0 or 1 argument).
 		public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
@@ -98,15 +86,6 @@ namespace UnityEngine
 		{
 			if (!StandInEngine.Send(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-		public void BroadcastMessage(string methodName) => BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		public void BroadcastMessage(string methodName, object value) => BroadcastMessage(methodName, value, SendMessageOptions.RequireReceiver);
-		public void BroadcastMessage(string methodName, SendMessageOptions options) => BroadcastMessage(methodName, null, options);
-		public void BroadcastMessage(string methodName, object value, SendMessageOptions options)
-		{
-			bool any = false;
-			foreach (var g in Below(false).ToList()) any |= StandInEngine.Send(g, methodName, value);
-			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
 		}
 
 		// Find by name (or by path "a/b/c" from a root); active objects only.

@@ -4,16 +4,11 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
 
 	public struct Touch
 	{
-		internal int m_FingerId;
 		internal Vector2 m_Position;
-		internal TouchPhase m_Phase;
-		public int fingerId => m_FingerId;
 		public Vector2 position => m_Position;
-		public TouchPhase phase => m_Phase;
 	}
 
 	public static class Input
@@ -24,19 +19,10 @@ namespace UnityEngine
 
 		public static bool GetKey(KeyCode key) => s_held.Contains(key) || s_down.Contains(key);
 		public static bool GetKeyDown(KeyCode key) => s_down.Contains(key);
-		public static bool GetKeyUp(KeyCode key) => s_up.Contains(key);
-		public static bool GetKey(string name) => GetKey(Parse(name));
-		public static bool GetKeyDown(string name) => GetKeyDown(Parse(name));
-		public static bool GetKeyUp(string name) => GetKeyUp(Parse(name));
 		public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
 		public static Vector3 mousePosition => s_mouse;
 		public static Touch[] touches => s_touches.ToArray();
 
-		static KeyCode Parse(string name)
-		{
-			if (name.Length == 1 && char.IsDigit(name[0])) return KeyCode.Alpha0 + (name[0] - '0');
-			return Enum.TryParse(name.Replace(" ", ""), true, out KeyCode k) ? k : KeyCode.None;
-		}
 		internal static void EndFrame() { s_down.Clear(); s_up.Clear(); s_touches.Clear(); }
 		internal static void ResetAll() { EndFrame(); s_held.Clear(); s_mouse = Vector3.zero; }
 	}

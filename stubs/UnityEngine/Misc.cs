@@ -37,10 +37,7 @@ namespace UnityEngine
 		}
 		public string url { get; }
 		public bool isDone => true;
-		public float progress => 1f;
 		public string error { get; }
-		public byte[] bytes => _bytes;
-		public string text => Encoding.UTF8.GetString(_bytes);
 		public Texture2D texture { get { var t = new Texture2D(2, 2); t.LoadImage(_bytes); return t; } }
 		public void LoadImageIntoTexture(Texture2D tex) => tex.LoadImage(_bytes);
 		public static string UnEscapeURL(string s) => Uri.UnescapeDataString((s ?? "").Replace('+', ' '));

@@ -36,7 +36,6 @@ namespace UnityEngine
 		public WaitForSeconds(float seconds) { _seconds = seconds; }
 	}
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
 
 	// A running coroutine: a stack of iterators (nested IEnumerators) and what the top one waits for.
 	public sealed class Coroutine : YieldInstruction

@@ -14,7 +14,6 @@ namespace UnityEngine
 
 		public static void SetInt(string key, int value) => s_values[key] = "i:" + value.ToString(CultureInfo.InvariantCulture);
 		public static void SetString(string key, string value) => s_values[key] = "s:" + value;
-		public static int GetInt(string key) => GetInt(key, 0);
 		public static int GetInt(string key, int defaultValue) =>
 			s_values.TryGetValue(key, out var v) && v.StartsWith("i:") ? int.Parse(v.Substring(2), CultureInfo.InvariantCulture) : defaultValue;
 		public static string GetString(string key) => GetString(key, "");

@@ -12,7 +12,6 @@ namespace UnityEngine
 	{
 		public Shader shader;
 		public Texture mainTexture;
-		public Color color = Color.white;
 		public void SetFloat(string propertyName, float value) { }
 		public void SetTexture(string propertyName, Texture value) { if (propertyName == "_MainTex") mainTexture = value; }
 	}
@@ -31,7 +30,6 @@ namespace UnityEngine
 		public Texture2D() { }
 		public Texture2D(int width, int height) { _width = width; _height = height; }
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap) { _width = width; _height = height; }
-		public void Apply() { }
 		// Reads the size from a PNG header; no pixels are decoded.
 		public bool LoadImage(byte[] data)
 		{
@@ -52,7 +50,6 @@ namespace UnityEngine
 			set => _material = value;
 		}
 		public Material sharedMaterial { get => material; set => material = value; }
-		public Bounds bounds => new Bounds(transform.position, Vector3.zero);
 	}
 	public class MeshRenderer : Renderer { }
 
@@ -70,7 +67,6 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		internal static Camera s_main;
-		public bool orthographic = true;
 		public float orthographicSize = 5f;
 
 		// The first live enabled camera (tagged MainCamera first); one is made when there is none.

@@ -4,56 +4,27 @@ using System;
 
 namespace UnityEngine.SocialPlatforms
 {
-	public enum UserState { Online = 0, OnlineAndAway = 1, OnlineAndBusy = 2, Offline = 3, Playing = 4 }
-
-	public interface IUserProfile
-	{
-		string userName { get; }
-		string id { get; }
-		bool isFriend { get; }
-		UserState state { get; }
-		Texture2D image { get; }
-	}
-	public interface ILocalUser : IUserProfile
+	public interface ILocalUser
 	{
 		void Authenticate(Action<bool> callback);
-		void LoadFriends(Action<bool> callback);
-		IUserProfile[] friends { get; }
 		bool authenticated { get; }
-		bool underage { get; }
 	}
 	public interface IAchievement
 	{
-		void ReportProgress(Action<bool> callback);
-		string id { get; set; }
 		double percentCompleted { get; set; }
 		bool completed { get; }
-		bool hidden { get; }
-		DateTime lastReportedDate { get; }
 	}
 	public interface IAchievementDescription
 	{
-		string id { get; set; }
 		string title { get; }
-		Texture2D image { get; }
 		string achievedDescription { get; }
 		string unachievedDescription { get; }
-		bool hidden { get; }
-		int points { get; }
 	}
 
 	internal sealed class StandInLocalUser : ILocalUser
 	{
-		public string userName => "Player";
-		public string id => "local-user";
-		public bool isFriend => false;
-		public UserState state => authenticated ? UserState.Online : UserState.Offline;
-		public Texture2D image => null;
-		public IUserProfile[] friends => new IUserProfile[0];
 		public bool authenticated { get; internal set; }
-		public bool underage => false;
 		public void Authenticate(Action<bool> callback) { authenticated = true; callback?.Invoke(true); }
-		public void LoadFriends(Action<bool> callback) => callback?.Invoke(authenticated);
 	}
 }
 

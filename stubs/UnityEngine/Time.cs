@@ -40,11 +40,6 @@ namespace UnityEngine
 
 		// At the end of the frame (see StandInEngine.LoadScene).
 		public static void LoadLevel(string name) => StandInEngine.RequestLoad(name);
-		public static void LoadLevel(int index)
-		{
-			if (index < 0 || index >= StandInEngine.SceneNames.Count) Debug.LogError("Level " + index + " couldn't be loaded because it has not been added to the build settings.");
-			else StandInEngine.RequestLoad(StandInEngine.SceneNames[index]);
-		}
 		public static string loadedLevelName => s_loadedLevelName;
 		public static int loadedLevel => s_loadedLevel;
 

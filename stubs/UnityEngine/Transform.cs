@@ -35,10 +35,6 @@ namespace UnityEngine
 		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
 		public Vector3 lossyScale => _parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale);
 
-		public Vector3 right { get => rotation * Vector3.right; }
-		public Vector3 up { get => rotation * Vector3.up; }
-		public Vector3 forward { get => rotation * Vector3.forward; }
-
 		public Vector3 TransformPoint(Vector3 p)
 		{
 			var local = _localPosition + _localRotation * Vector3.Scale(_localScale, p);
@@ -95,8 +91,6 @@ namespace UnityEngine
 			else rotation = q * rotation;
 		}
 		public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z), Space.Self);
-		public void Rotate(float x, float y, float z, Space relativeTo) => Rotate(new Vector3(x, y, z), relativeTo);
-		public void Rotate(Vector3 axis, float angle) => _localRotation = _localRotation * Quaternion.AngleAxis(angle, axis);
 		// Children are enumerated from a snapshot: the loop body may destroy or re-parent them.
 		public IEnumerator GetEnumerator() => _children.ToList().GetEnumerator();
 

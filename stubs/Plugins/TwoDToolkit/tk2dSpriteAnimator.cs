@@ -62,11 +62,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
 	int nextFrame;	// frames shown so far, counting loops
 	int playCount;
 
-	public bool Playing
-	{
-		get { return playing; }
-	}
-
 	public void Play()
 	{
 		if (currentClip == null && Library != null && DefaultClipId >= 0 && DefaultClipId < Library.clips.Length)
