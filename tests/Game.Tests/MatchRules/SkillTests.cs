@@ -15,24 +15,10 @@ namespace Game.Tests.MatchRules
 		public void ALongChainInTheFrontPlayersMajorColourTriggersHisSkill()
 		{
 			string save = TestGame.NewSaveFolder();
-			using (GameHost host = MatchPlay.ToKickOff(save, 2, () =>
+			// Every player of the squad has learned Energetic (stamina orbs count double); a magic skill to draw a long chain.
+			using (GameHost host = KickOffWithSkill(save, PlayerSkillType.Energetic, 1))
 			{
-				// Every player of the squad has learned Energetic (stamina orbs count double); a magic skill to draw a long chain.
-				foreach (PlayerEntity player in FormationManager.Instance.GetSelectedFormation.Players.Values.SelectMany(l => l))
-				{
-					player.Skill = PlayerSkillType.Energetic;
-				}
-				PowerupsManager.Instance.GetPowerUp(PowerUpType.MagicSkill).Add(1);
-			}))
-			{
-				PlayerController front = GameManager.Instance.PlayersController.CurrentPlayers[0];
-				PlayerSkill skill = PlayerSkillManager.Instance.GetPlayerSkill(front.Skill);
-				int required = skill.RequiredMatchCalculated(front.Entity);
-				MatchPlay.UsePowerup(host, PowerUpType.MagicSkill);   // the low-scoring orbs turn to his colour
-				var chain = MatchPlay.FindChain(front.Entity.MajorStat.Orb, required);
-				Assert.NotNull(chain);
-
-				MatchPlay.Drag(host, chain);
+				LongChain(host);   // the low-scoring orbs turn to his colour
 				Assert.True(host.RunUntil(() => GameManager.Instance.PlayerSpecialSkillUsedCounter == 1, 10f), "no skill: " + MatchPlay.Exceptions());
 				Assert.True(host.RunUntil(() => OrbsManager.Instance.Board.Cast<Orb>().Any(o => o != null && o.Color == OrbColor.White && o.StaminaMultiplier == 2), 10f), "no double bottles");
 				Assert.True(host.RunUntil(() => OrbsManager.Instance.IsControlsAvailable, 30f), "no next move: " + MatchPlay.Exceptions());
@@ -45,14 +31,7 @@ namespace Game.Tests.MatchRules
 		public void DefeatHaterFiresOnlyWhileTheTeamIsBehindAndThenRaisesHisStatsByItsAmount()
 		{
 			string save = TestGame.NewSaveFolder();
-			using (GameHost host = MatchPlay.ToKickOff(save, 2, () =>
-			{
-				foreach (PlayerEntity player in FormationManager.Instance.GetSelectedFormation.Players.Values.SelectMany(l => l))
-				{
-					player.Skill = PlayerSkillType.DefeatHater;
-				}
-				PowerupsManager.Instance.GetPowerUp(PowerUpType.MagicSkill).Add(6);
-			}))
+			using (GameHost host = KickOffWithSkill(save, PlayerSkillType.DefeatHater, 6))
 			{
 				// Level at 0:0: a long chain in his colour fires nothing.
 				LongChain(host);
@@ -68,6 +47,20 @@ namespace Game.Tests.MatchRules
 				Assert.DoesNotContain(StandInEngine.LoggedExceptions, e => !(e is Belvinia.ServerUnreachableException));
 			}
 			Directory.Delete(save, true);
+		}
+
+		/// <summary>The match at stadium 2 kicked off, every player of the squad with this skill and magic skills to draw
+		/// long chains.</summary>
+		static GameHost KickOffWithSkill(string save, PlayerSkillType skill, int magicSkills)
+		{
+			return MatchPlay.ToKickOff(save, 2, () =>
+			{
+				foreach (PlayerEntity player in FormationManager.Instance.GetSelectedFormation.Players.Values.SelectMany(l => l))
+				{
+					player.Skill = skill;
+				}
+				PowerupsManager.Instance.GetPowerUp(PowerUpType.MagicSkill).Add(magicSkills);
+			});
 		}
 
 		/// <summary>Magic skills until the board holds a chain as long as the front player's skill needs in his major
