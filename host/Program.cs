@@ -12,14 +12,15 @@ namespace Host
 	public static class Program
 	{
 		const string Usage =
-			"usage: Host [--save <folder>] [--server <url>] [--app-id <id>] [--fb-friends <id:name[:installed],...>] [--seed <n>]\n" +
-			"  or the environment: HOST_SAVE, HOST_SERVER, HOST_APP_ID, HOST_FB_FRIENDS, HOST_SEED";
+			"usage: Host [--save <folder>] [--server <url>] [--app-id <id>] [--fb-user <id>] [--fb-friends <id:name[:installed],...>] [--seed <n>]\n" +
+			"  or the environment: HOST_SAVE, HOST_SERVER, HOST_APP_ID, HOST_FB_USER, HOST_FB_FRIENDS, HOST_SEED";
 
 		public static int Main(string[] args)
 		{
 			string save = Environment.GetEnvironmentVariable("HOST_SAVE") ?? "save";
 			string server = Environment.GetEnvironmentVariable("HOST_SERVER");
 			string appId = Environment.GetEnvironmentVariable("HOST_APP_ID");
+			string fbUser = Environment.GetEnvironmentVariable("HOST_FB_USER");
 			string friends = Environment.GetEnvironmentVariable("HOST_FB_FRIENDS");
 			string seed = Environment.GetEnvironmentVariable("HOST_SEED");
 			for (int i = 0; i < args.Length; i++)
@@ -30,6 +31,7 @@ namespace Host
 					case "--save": save = value; i++; break;
 					case "--server": server = value; i++; break;
 					case "--app-id": appId = value; i++; break;
+					case "--fb-user": fbUser = value; i++; break;
 					case "--fb-friends": friends = value; i++; break;
 					case "--seed": seed = value; i++; break;
 					default: Console.Error.WriteLine(Usage); return 2;
@@ -41,6 +43,11 @@ namespace Host
 			}
 
 			GameHost host = GameHost.Boot(save, string.IsNullOrEmpty(server) ? null : server, Friends(friends));
+			if (!string.IsNullOrEmpty(fbUser))
+			{
+				// The Facebook stand-in's own user, so two runs on one server can be two Facebook friends.
+				FB.StandInUserId = fbUser;
+			}
 			if (!string.IsNullOrEmpty(seed))
 			{
 				// The engine's random numbers (boards, draws) start from this seed, so a script meets the same boards each run.
