@@ -174,6 +174,11 @@ namespace Host
 					Button(package.transform, "BuyButton", package.gameObject, "BuyButtonAction");
 					break;
 
+				case FriendEnergyItemController friendItem:
+					// A friend's row in the send-energy popup sends that friend an energy gift.
+					Button(friendItem.transform, "SendEnergyButton", friendItem.gameObject, "SendEnergyButton");
+					break;
+
 				case EnergyShopItemController energyItem:
 					Button(energyItem.transform, "BuyButton", energyItem.gameObject, "BuyButtonAction");
 					break;

@@ -204,9 +204,13 @@ public class MapMenuManager : MonoBehaviour
 		}
 	}
 	
+	/// <summary>
+	/// Friends' gifts are asked for once per map visit, when the network is up and no other popup
+	/// or transition is open.
+	/// </summary>
 	private void HandleGifts()
 	{
-		if (_giftChecked) return;
+		if (_giftChecked || !NetworkManagerUnity.Instance.IsInitiated || DailyPlayerOrLevelUpActive()) return;
 		
 		_giftChecked = true;
 		GameGlobals.HandleReceiveGifts();
@@ -218,6 +222,7 @@ public class MapMenuManager : MonoBehaviour
 		HandleReceivingPlayerReward();
 		HandleReceivingLevelUp();
 		HandleStadiumUnlock();
+		HandleGifts();
 	}
 	
 	private void HandleStadiumUnlock()

@@ -164,6 +164,14 @@ namespace BelviniaServer
 				_messages.Add(message);
 				return Json(201, message);
 			}
+			if (c.Is("DELETE", 2))
+			{
+				// Only its addressee takes a message away (once received).
+				var message = _messages.FirstOrDefault(m => S(m, "id") == p[1]) ?? throw Err(404, "Message " + p[1] + " not found.");
+				OwnProfile(c, S(message, "destination"));
+				_messages.Remove(message);
+				return Done();
+			}
 			if (c.Method != "GET" || p.Length < 2 || p.Length > 3) throw NoRoute(c);
 			CheckApp(c, p[1]);
 			var mine = _profiles.Where(x => S(x, "account_id") == c.Account).Select(x => S(x, "id")).ToList();

@@ -170,7 +170,7 @@ namespace Belvinia.Services
 		private void _addDefaultValues(Message msg) {
 			// Errors are sent nowhere here. Without a current profile, the message keeps whatever
 			// sender and application_id it already had.
-			var profile = this.ProfilesService.GetCurrentProfileOrNullAndNotifyError<Belvinia.Entities.Profile>(null);
+			var profile = this.ProfilesService.GetCurrentProfileOrNullAndNotifyError<Belvinia.Entities.AbstractProfile>(null);
 			if (!Belvinia.ValidatorTools.ArgumentIsNotNull(profile, "profile", null)) {
 				return;
 			}

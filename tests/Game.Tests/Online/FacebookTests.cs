@@ -9,7 +9,7 @@ using Xunit;
 namespace Game.Tests.Online
 {
 	/// <summary>Facebook: login reward, friends found on the server and placed on the map, invites, friend duel, share,
-	/// send energy.</summary>
+	/// send energy, energy gifts received.</summary>
 	public class FacebookTests
 	{
 		static readonly FB.StandInFriend Bea = new FB.StandInFriend { Id = "fb-bea", Name = "Bea Friend", Installed = true };
@@ -93,6 +93,59 @@ namespace Game.Tests.Online
 			}
 			StandInEngine.LogToConsole = true;
 			Directory.Delete(save, true);
+		}
+
+		[Fact]
+		public void EnergySentToAFriendArrivesOnceAtTheFriendsNextStart()
+		{
+			string save = TestGame.NewSaveFolder();
+			StandInEngine.LogToConsole = false;
+			using (var world = new OnlineWorld())
+			{
+				// Bea plays, logged in to Facebook, and her Facebook ID reaches her profile on the server.
+				int energy;
+				using (GameHost host = TestGame.BootOnMap(save, -1, world.Url))
+				{
+					OnlineWorld.LogInToFacebook(host, Bea.Id);
+					world.WaitForProfileUpdate(host);
+					energy = EnergyManager.Instance.Energy;
+				}
+
+				// A friend sends her energy from the send-energy popup.
+				world.OtherPlayer(host =>
+				{
+					OnlineWorld.LogInToFacebook(host, "fb-me", Bea);
+					host.RunCommand("send FacebookUnityManager ShowSendEnergyPopup");
+					host.RunSeconds(1f);
+					Assert.True(host.RunCommand("click SendEnergyButton"));
+					Assert.True(host.RunUntil(() => world.Count("POST /messages ") == 1, 5f), "no gift sent");
+				});
+
+				// Her next start shows the gift once the academy offer of the start is closed, and adds it to her energy;
+				// the one after shows nothing new.
+				using (GameHost host = StartAndCloseOffer(save, world.Url))
+				{
+					Assert.True(host.RunUntil(() => PopupsManager.Instance.ReceiveEnergyPopup.gameObject.activeSelf, 5f), "no gift received");
+					Assert.Equal(energy + 1, EnergyManager.Instance.Energy);
+				}
+				using (GameHost host = StartAndCloseOffer(save, world.Url))
+				{
+					host.RunSeconds(3f);
+					Assert.False(PopupsManager.Instance.ReceiveEnergyPopup.gameObject.activeSelf);
+					Assert.Equal(energy + 1, EnergyManager.Instance.Energy);
+				}
+				Assert.Empty(StandInEngine.LoggedExceptions);
+			}
+			StandInEngine.LogToConsole = true;
+			Directory.Delete(save, true);
+		}
+
+		static GameHost StartAndCloseOffer(string save, string url)
+		{
+			GameHost host = GameHost.Boot(save, url, output: TextWriter.Null);
+			Assert.True(host.RunUntil(() => PopupsManager.Instance.IsBuyYAPopupActive && NetworkManagerUnity.Instance.IsInitiated, 30f), "not online on the map");
+			Assert.True(host.RunCommand("click BuyYACloseButton"));
+			return host;
 		}
 	}
 }
