@@ -34,7 +34,7 @@ public class LeaderboardRandomScoreRangeGenerator {
 			rankEnd = rankEnd + 1;
 		}
 
-		var limitf = Math.Min(limit, rankEnd - rankStart);
+		var limitf = Math.Min(limit, rankEnd - rankStart + 1);
 
 		// When fewer than rankEnd entries exist, the window is shifted down by rankEnd - count -
 		// 1.

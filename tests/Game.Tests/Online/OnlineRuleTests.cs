@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests.Online
 {
-	/// <summary>The rules the online jobs rest on: a server that refuses, an empty ladder, Facebook friends the server doesn't
+	/// <summary>The rules the online jobs rest on: a server that refuses, an empty ladder, its top, Facebook friends the server doesn't
 	/// know.</summary>
 	public class OnlineRuleTests
 	{
@@ -48,6 +48,41 @@ namespace Game.Tests.Online
 					// (Only the player came back: LaddersPopupController takes the second profile and throws, unmended: the code
 					// has no check for it.)
 					Assert.False(MatchIntroMenuManager.Instance.IsVisible);
+				}
+			}
+			Directory.Delete(save, true);
+		}
+
+		[Fact]
+		public void FirstOnTheLadderAfterALostMatchTheRandomOpponentIsTheNextPlayer()
+		{
+			string save = TestGame.NewSaveFolder();
+			using (var world = new OnlineWorld())
+			{
+				using (GameHost host = TestGame.BootOnMap(save, -1, world.Url))
+				{
+					Assert.True(host.RunUntil(() => NetworkManagerUnity.Instance.IsInitiated, 10f));
+					// Another player under him on the ladder (score 1), with the player's saved formation.
+					world.AddLadderPlayers(1, world.Profile()["properties"]["Formation"], 1);
+					// A match lost to him from the world list (his row's play button: the player's own has none).
+					OnlineWorld.OpenPvp(host);
+					Assert.True(host.RunCommand("click PlayButton"));
+					Assert.True(host.RunUntil(() => MatchIntroMenuManager.Instance.IsVisible, 10f));
+					string other = SharedManager.Instance.CurrentOpponentLadderEntity.belviniaProfileID;
+					Assert.True(host.RunCommand("click MatchIntroMenuManager/kickOffButton"));
+					Assert.True(host.RunUntil(() => Application.loadedLevelName == "GameplayScene", 20f));
+					host.RunSeconds(3f);
+					host.RunCommand("click QAAndDebugManager/ShowButton");
+					Assert.True(host.RunCommand("click MatchLoseButton"));
+					Assert.True(host.RunUntil(() => Application.loadedLevelName == "MapScene" && ResultsPopupController.Instance.IsVisible, 60f));
+					Assert.False(SaveLoadManager.Instance.GetBool("WasLastPVPMatchWon", true));
+
+					host.RunCommand("send ResultsPopupController HidePopup");
+					OnlineWorld.OpenPvp(host);
+					Assert.Equal(1, ParametersManager.Instance.CurrentWRank);
+					host.RunCommand("send LaddersPopupController RandomOpponentButtonClick");
+					Assert.True(host.RunUntil(() => MatchIntroMenuManager.Instance.IsVisible, 10f), string.Join("\n", StandInEngine.LoggedExceptions));
+					Assert.Equal(other, SharedManager.Instance.CurrentOpponentLadderEntity.belviniaProfileID);
 				}
 			}
 			Directory.Delete(save, true);
