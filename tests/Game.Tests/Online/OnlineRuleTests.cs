@@ -31,6 +31,21 @@ namespace Game.Tests.Online
 		}
 
 		[Fact]
+		public void WithoutTheServerThePvpBuildingSaysSoInWordsNotKeys()
+		{
+			string save = TestGame.NewSaveFolder();
+			using (GameHost host = TestGame.BootOnMap(save))
+			{
+				Assert.True(host.RunCommand("click PvpBuilding/BuildingButton"));
+				host.RunSeconds(1f);
+				Assert.True(PopupsManager.Instance.PurchaseStatusPopup.gameObject.activeSelf);
+				Assert.Equal("No connection", PopupsManager.Instance.PurchasedMessageTitle.text);
+				Assert.NotEqual("ID_PVP_NOT_CONNECTED_DESC", PopupsManager.Instance.PurchasedMessageLabel.text);
+			}
+			Directory.Delete(save, true);
+		}
+
+		[Fact]
 		public void OnAnEmptyLadderThePlayerIsFirstAndAloneAndNoRandomOpponentIsFound()
 		{
 			string save = TestGame.NewSaveFolder();
