@@ -132,8 +132,8 @@ public class SceneChangeManager : MonoBehaviour {
 		// Reset back button
 		BackButtonManager.Instance.OnBackButton = null;
 		
-		// Other scenes take the fade-in path; EmptyScene only triggers unloading.
-		if (Application.loadedLevelName == "EmptyScene") {
+		// Other scenes, and EmptyScene as the target, take the fade-in path; EmptyScene on the way only triggers unloading.
+		if (Application.loadedLevelName == "EmptyScene" && _SceneName != "EmptyScene") {
 			HUDReference.gameObject.SetActive(false);
 			EmptySceneLoaded();
 		} else {
@@ -146,6 +146,9 @@ public class SceneChangeManager : MonoBehaviour {
 			StartCoroutine( graphicQualityManager.UnloadGameplaySpriteCollections() );
 		} else if (_SceneName == "GameplayScene") {
 			StartCoroutine( graphicQualityManager.UnloadMapSpriteCollections() );
+		} else {
+			// Other scenes unload nothing, so their load goes on at once.
+			UnloadingFinished();
 		}
 	}
 
