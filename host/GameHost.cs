@@ -190,8 +190,10 @@ namespace Host
 			"  click|press|release|hover|unhover <item>   a finger on a tk2d item (tk2dUIItem)\n" +
 			"  drag <item> <item> ...                     press the first, move over the others, release\n" +
 			"  tap                                        a touch / left mouse button anywhere\n" +
+			"  mouse <object>                             the left mouse button clicked where the main camera shows the object\n" +
+			"  set <object> <field> <value>               a public field of the object's component, as the Inspector sets it\n" +
 			"  send <object> <method> [argument]          a message to an object's scripts\n" +
-			"  key <KeyCode>                              a key pressed for one frame (e.g. Escape)\n" +
+			"  key <KeyCode> ...                          keys pressed together for one frame (e.g. Escape; I S)\n" +
 			"  type <text>                                the on-screen keyboard's text, finished\n" +
 			"  background | foreground                    the app sent to the background and back (OnApplicationPause)\n" +
 			"  frames <n> | wait <seconds>                run the game\n" +
@@ -246,6 +248,23 @@ namespace Host
 						StandInEngine.MouseButtonUp(0);
 						Step(1);
 						break;
+					case "mouse":
+						GameObject clicked = Find(words[1]) ?? throw new ArgumentException("no object " + words[1]);
+						StandInEngine.MoveMouse(Camera.main.WorldToScreenPoint(clicked.transform.position));
+						StandInEngine.MouseButtonDown(0);
+						Step(1);
+						StandInEngine.MouseButtonUp(0);
+						Step(1);
+						break;
+					case "set":
+						// As the Inspector sets it: the first of the object's components with a public field of that name holding
+						// a plain value (a toggle, a number, a text, an enum).
+						GameObject owner = Find(words[1]) ?? throw new ArgumentException("no object " + words[1]);
+						Component holder = owner.GetComponents<Component>().FirstOrDefault(c => typeof(IConvertible).IsAssignableFrom(c.GetType().GetField(words[2], BindingFlags.Public | BindingFlags.Instance)?.FieldType ?? typeof(object)))
+							?? throw new ArgumentException("no plain field " + words[2] + " on " + words[1]);
+						FieldInfo field = holder.GetType().GetField(words[2], BindingFlags.Public | BindingFlags.Instance);
+						field.SetValue(holder, field.FieldType.IsEnum ? Enum.Parse(field.FieldType, words[3], true) : Convert.ChangeType(words[3], field.FieldType, CultureInfo.InvariantCulture));
+						break;
 					case "send":
 						GameObject target = Find(words[1]) ?? throw new ArgumentException("no object " + words[1]);
 						if (words.Length > 3)
@@ -259,7 +278,10 @@ namespace Host
 						ReportPopups();
 						break;
 					case "key":
-						StandInEngine.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1], true));
+						foreach (string key in words.Skip(1))
+						{
+							StandInEngine.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), key, true));
+						}
 						Step(1);
 						break;
 					case "background":

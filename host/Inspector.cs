@@ -80,12 +80,14 @@ namespace Host
 					break;
 
 				case MapMenuManager map:
-					// One stadium on the map for each level after the tutorial's level 0.
+					// One stadium on the map for each level after the tutorial's level 0, in a container with the map's editor tool.
+					Transform stadiums = Serialized.NewChild(map.transform, "Stadiums", null).transform;
 					map.MapStadiums = new List<MapStadiumController>(ParametersManager.Instance.StadiumsCount);
 					for (int i = 0; i < ParametersManager.Instance.StadiumsCount; i++)
 					{
-						map.MapStadiums.Add(Serialized.NewChild(map.transform, "Stadium" + (i + 1), typeof(MapStadiumController)).GetComponent<MapStadiumController>());
+						map.MapStadiums.Add(Serialized.NewChild(stadiums, "Stadium" + (i + 1), typeof(MapStadiumController)).GetComponent<MapStadiumController>());
 					}
+					Serialized.Add(stadiums.gameObject, typeof(StadiumsMapEditTool));
 					break;
 
 				case BuildingController building:
@@ -544,7 +546,70 @@ namespace Host
 					item.SendMessageOnDownMethodName = "OrbDown";
 					item.SendMessageOnReleaseMethodName = "OrbReleased";
 					break;
+
+				// ---- the developers' scenes and tools ----
+
+				case DebugSceneLoad hotkeys:
+					// One hotkey a scene the host builds, in build order, without modifiers: F1 SplashScreenScene, F2 EmptyScene,
+					// F3 MapScene, F4 GameplayScene, F5 FacebookScene, F6 LeaderboardsScene, F7 DeveloperScene.
+					System.Type info = typeof(DebugSceneLoad).Assembly.GetType("SceneLoadInfo");
+					string[] built = Scenes.BuildOrder.Where(Scenes.Roots.ContainsKey).ToArray();
+					System.Array scenes = System.Array.CreateInstance(info, built.Length);
+					for (int i = 0; i < built.Length; i++)
+					{
+						object scene = System.Activator.CreateInstance(info);
+						info.GetField("sceneName").SetValue(scene, built[i]);
+						((KeyEvent)info.GetField("keyEvent").GetValue(scene)).key = KeyCode.F1 + i;
+						scenes.SetValue(scene, i);
+					}
+					Private(hotkeys, "scenes", scenes);
+					break;
+
+				case FacebookSceneManager facebookPage:
+					// The Facebook test page: the login button with its label (log in or out), and a button for each other call.
+					Transform login = Button(facebookPage.transform, "FBLoginButton", facebookPage.gameObject, "FBLogin").transform;
+					facebookPage.FBLoginButtonTextMesh = Serialized.NewChild(login, "FBLoginButtonTextMesh", typeof(tk2dTextMesh)).GetComponent<tk2dTextMesh>();
+					foreach (string m in new[] { "FBPostMessage", "FBInviteFriend", "ShowEnergyPopup", "ShowDuelPopup", "BackToOptions" })
+					{
+						Button(facebookPage.transform, m + "Button", facebookPage.gameObject, m);
+					}
+					break;
+
+				case LeaderboardsMenuManager leaderboardsMenu:
+					Button(leaderboardsMenu.transform, "BackButton", leaderboardsMenu.gameObject, "BackToMenu");
+					break;
+
+				case LeaderboardsController leaderboards:
+					// The local top ten (GameManager.SubmitLocalScore keeps ten): a match label and a score label a row.
+					leaderboards.Matches = new tk2dTextMesh[10];
+					leaderboards.Scores = new tk2dTextMesh[10];
+					break;
+
+				case ClothesSelectionController clothes:
+					// The editor's labels down one column, the class, variation and level, then the sixteen parts, each with a box
+					// that a mouse click finds (Camera.main.ScreenToWorldPoint, Physics2D.OverlapPoint).
+					clothes.TxtTitle = Enumerable.Range(0, 3).Select(i => Label(clothes.transform, "TxtTitle" + i, i)).ToArray();
+					clothes.TxtParts = Enumerable.Range(0, 16).Select(i => Label(clothes.transform, "TxtParts" + i, 3 + i)).ToArray();
+					break;
+
+				case StadiumsMapEditTool mapTool:
+					// The map's editor tool sits on the stadiums' container (see MapMenuManager). Its lists hold the stadiums
+					// (slot i the ID i + 1) as its fill toggles leave them; its two parking containers lie beside it.
+					mapTool.allObjects = mapTool.transform.Cast<Transform>().ToArray();
+					mapTool.AllMapStadiums = mapTool.allObjects.Select(t => t.GetComponent<MapStadiumController>()).ToArray();
+					mapTool.tempContainer_1 = Serialized.NewChild(mapTool.transform.parent, "tempContainer_1", null).transform;
+					mapTool.tempContainer_2 = Serialized.NewChild(mapTool.transform.parent, "tempContainer_2", null).transform;
+					break;
 			}
+		}
+
+		/// <summary>A label of the clothes editor in its row of the column, with its box.</summary>
+		static tk2dTextMesh Label(Transform parent, string name, int row)
+		{
+			GameObject label = Serialized.NewChild(parent, name, typeof(tk2dTextMesh));
+			label.transform.localPosition = new Vector3(-2f, 4.5f - 0.5f * row, 0f);
+			label.AddComponent<BoxCollider2D>().size = new Vector2(2f, 0.4f);
+			return label.GetComponent<tk2dTextMesh>();
 		}
 
 		/// <summary>The map menu's click for each building.</summary>

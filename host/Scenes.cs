@@ -9,10 +9,12 @@ namespace Host
 	public static class Scenes
 	{
 		/// <summary>Build order: Application.loadedLevel is the index (the splash is 0, TutorialManager takes 5 for the map).
-		/// The tree names no scene for 2 to 4.</summary>
+		/// The tree names no scene for 2 to 4. After the game's scenes: its Facebook test page, the legacy local
+		/// leaderboard and the developers' scene (the clothes editor and the backend tests), which no code loads by index.</summary>
 		public static readonly string[] BuildOrder =
 		{
-			"SplashScreenScene", "EmptyScene", "(unnamed 2)", "(unnamed 3)", "(unnamed 4)", "MapScene", "GameplayScene"
+			"SplashScreenScene", "EmptyScene", "(unnamed 2)", "(unnamed 3)", "(unnamed 4)", "MapScene", "GameplayScene",
+			"FacebookScene", "LeaderboardsScene", "DeveloperScene"
 		};
 
 		/// <summary>The persistent manager root of SplashScreenScene, kept by the game's DontDestroyOnLoad component.
@@ -67,6 +69,8 @@ namespace Host
 			new[] { typeof(QAAndDebugManager) },
 			new[] { typeof(AchievementsMenu) },
 			new[] { typeof(AchievementUnlocked) },
+			// The developers' hotkeys: F1, F2, ... load the built scenes in build order (see Inspector).
+			new[] { typeof(DebugSceneLoad) },
 		};
 
 		/// <summary>Scene name -> its root objects (each line one object, named after its first component). The types
@@ -119,6 +123,9 @@ namespace Host
 					new[] { typeof(BoardOverlayController) },
 				}
 			},
+			{ "FacebookScene", new[] { new[] { typeof(FacebookSceneManager) } } },
+			{ "LeaderboardsScene", new[] { new[] { typeof(LeaderboardsMenuManager) }, new[] { typeof(LeaderboardsController) } } },
+			{ "DeveloperScene", new[] { new[] { typeof(ClothesSelectionController) }, new[] { typeof(tests) } } },
 		};
 
 		/// <summary>Scene objects that sit under another one's object: the ball and the players are placed in the

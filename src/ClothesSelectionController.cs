@@ -270,7 +270,7 @@ public class ClothesSelectionController : MonoBehaviour
     {
         // Images, clothes_offset.txt, evolution_clothes.json and the export folder are all read
         // relative to this path.
-        path = Application.dataPath + "../";
+        path = Application.dataPath + "/../";
 
         for (int i = 0; i < NUM_PARTS; i++)
         {
@@ -409,7 +409,7 @@ public class ClothesSelectionController : MonoBehaviour
     // Loads data from file
     private void LoadFromFile()
 	{
-        string basepath = Application.dataPath + "../";
+        string basepath = Application.dataPath + "/../";
         string path = basepath + "/evolution_clothes.json";
 
         // When the file is missing, the state and the current data stay untouched.
@@ -469,7 +469,7 @@ public class ClothesSelectionController : MonoBehaviour
     // Dumps data to file
     private void SaveToFile()
     {
-        string basepath = Application.dataPath + "../";
+        string basepath = Application.dataPath + "/../";
         inputText = string.Empty;
         ClothesSelection_State prevState = this.state;
         this.state = ClothesSelection_State.SAVING;
@@ -531,7 +531,7 @@ public class ClothesSelectionController : MonoBehaviour
             return;
         }
 
-        string export = Application.dataPath + "../ExportedAtlases";
+        string export = Application.dataPath + "/../ExportedAtlases";
         if (Directory.Exists(export))
         {
             // The whole export folder is wiped first, so atlases from earlier runs that are now

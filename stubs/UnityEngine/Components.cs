@@ -1,4 +1,4 @@
-// Part of the Unity engine stand-in: animation, audio, particles, colliders (state only, nothing simulated).
+// Part of the Unity engine stand-in: animation, audio, particles, colliders (state only; a 2D box answers a point test).
 using System.Collections.Generic;
 using System.Linq;
 
@@ -78,8 +78,15 @@ namespace UnityEngine
 	public class Collider2D : Behaviour
 	{
 	}
+	// A box centred on its object, which a point test (a mouse click) finds.
+	public class BoxCollider2D : Collider2D
+	{
+		public Vector2 size = Vector2.one;
+	}
 	public static class Physics2D
 	{
-		public static Collider2D OverlapPoint(Vector2 point) => null;
+		// The first enabled box on an active object holding the world point.
+		public static Collider2D OverlapPoint(Vector2 point) => Object.FindObjectsOfType<BoxCollider2D>().FirstOrDefault(c => c.enabled
+			&& Mathf.Abs(point.x - c.transform.position.x) <= c.size.x / 2f && Mathf.Abs(point.y - c.transform.position.y) <= c.size.y / 2f);
 	}
 }

@@ -181,6 +181,7 @@ namespace UnityEngine
 		public static void PressKey(KeyCode key) { Input.s_down.Add(key); Input.s_up.Add(key); }
 		public static void MouseButtonDown(int button) => KeyDown(KeyCode.Mouse0 + button);
 		public static void MouseButtonUp(int button) => KeyUp(KeyCode.Mouse0 + button);
+		public static void MoveMouse(Vector3 position) => Input.s_mouse = position;
 		public static void AddTouch(Vector2 position) => Input.s_touches.Add(new Touch { m_Position = position });
 		// Finishes the open TouchScreenKeyboard with this text (done = true).
 		public static void FinishKeyboard(string text) => TouchScreenKeyboard.Finish(text);

@@ -45,7 +45,8 @@ namespace UnityEngine
 
 		// Set through StandInEngine.SetPersistentDataPath.
 		public static string persistentDataPath => s_persistentDataPath;
-		public static string dataPath => AppContext.BaseDirectory.TrimEnd('/', '\\');
+		// The player's data folder (Unity's <name>_Data) inside the program's folder.
+		public static string dataPath => System.IO.Path.Combine(AppContext.BaseDirectory, "Data");
 		public static RuntimePlatform platform => StandInEngine.Platform;
 		public static int targetFrameRate { get; set; } = -1;
 

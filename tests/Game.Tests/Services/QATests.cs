@@ -1,6 +1,4 @@
-using System;
 using System.IO;
-using System.Reflection;
 using System.Linq;
 using Host;
 using UnityEngine;
@@ -88,35 +86,21 @@ namespace Game.Tests.Services
 		}
 
 		[Fact]
-		public void DebugSceneLoadLoadsItsSceneOnItsHotkeyWithItsModifiers()
+		public void DebugSceneLoadLoadsEachSceneOnItsHotkeyWithoutModifiers()
 		{
 			string save = TestGame.NewSaveFolder();
-			using (GameHost host = Map.MapPlayer.OnMap(save, 1, 1))
+			using (GameHost host = TestGame.BootFresh(save))
 			{
-				Match.MatchPlay.KickOff(host);
-				// The tool as a developer sets it up in the editor: shift+F2 loads the map.
-				DebugSceneLoad tool = new GameObject("DebugSceneLoad").AddComponent<DebugSceneLoad>();
-				Type infoType = typeof(DebugSceneLoad).Assembly.GetType("SceneLoadInfo");
-				object info = Activator.CreateInstance(infoType, true);
-				infoType.GetField("sceneName").SetValue(info, "MapScene");
-				KeyEvent key = (KeyEvent)infoType.GetField("keyEvent").GetValue(info);
-				key.key = KeyCode.F2;
-				key.shift = true;
-				Array scenes = Array.CreateInstance(infoType, 1);
-				scenes.SetValue(info, 0);
-				typeof(DebugSceneLoad).GetField("scenes", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(tool, scenes);
-				host.Step(2);
-
-				host.RunCommand("key F2");
-				host.RunSeconds(1f);
+				// The host's tool (in the persistent root), once the tutorial's match is up: F7 the developers' scene, F2 the
+				// transit scene itself, F3 the map; shift+F7 is no hotkey.
+				Assert.True(host.RunUntil(() => Application.loadedLevelName == "GameplayScene" && !SceneChangeManager.IsWhileTransition, 20f));
+				host.RunCommand("key LeftShift F7");
 				Assert.False(SceneChangeManager.IsWhileTransition);
-				Assert.Equal("GameplayScene", Application.loadedLevelName);
-				StandInEngine.KeyDown(KeyCode.LeftShift);
-				host.RunCommand("key F2");
-				StandInEngine.KeyUp(KeyCode.LeftShift);
-				Assert.True(SceneChangeManager.IsWhileTransition);
-				Assert.True(host.RunUntil(() => Application.loadedLevelName == "EmptyScene", 5f));
-				Assert.True(host.RunUntil(() => Application.loadedLevelName == "MapScene" && !SceneChangeManager.IsWhileTransition, 20f));
+				foreach (string[] hotkey in new[] { new[] { "F7", "DeveloperScene" }, new[] { "F2", "EmptyScene" }, new[] { "F3", "MapScene" } })
+				{
+					host.RunCommand("key " + hotkey[0]);
+					Assert.True(host.RunUntil(() => Application.loadedLevelName == hotkey[1] && !SceneChangeManager.IsWhileTransition, 20f), hotkey[1]);
+				}
 				Assert.Empty(StandInEngine.LoggedExceptions.Where(e => !(e is Belvinia.ServerUnreachableException)));
 			}
 			Directory.Delete(save, true);
