@@ -1,5 +1,7 @@
 // Stand-in of the game's backend server (the maker's server the Belvinia SDK talks to).
-// This file: accounts, sessions (login and logout) and OAuth accounts.
+// This file: accounts, sessions (login and logout) and OAuth accounts, with the browser sign-in: its
+// 303 points at a page of this server standing in for the provider's, and a GET of that page is the
+// provider's user signing in; the result is then read at queued/<id>.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,13 +15,32 @@ namespace BelviniaServer
 		private readonly Dictionary<string, string> _passwords = new Dictionary<string, string>();
 		private readonly List<JsonObject> _sessions = new List<JsonObject>();
 		private readonly List<JsonObject> _oauth = new List<JsonObject>();
+		private readonly Dictionary<string, SignIn> _signIns = new Dictionary<string, SignIn>();
+
+		/// <summary>The one user of each provider who signs in on this server's sign-in page.</summary>
+		private const string BrowserUser = "browser-user";
+
+		/// <summary>A browser sign-in: done by a GET of its page, read at queued/&lt;id&gt;.</summary>
+		private sealed class SignIn
+		{
+			/// <summary>Signs the user in and gives the made resource's path.</summary>
+			public Func<string> Complete;
+			public string Location;
+			public ApiError Error;
+		}
 
 		private Reply Sessions(Call c)
 		{
 			var p = c.Path;
 			if (c.Is("POST", 1)) return Login(c);
 			if (c.Is("POST", 3) && p[1] == "oauth" && p[2] == "mobile") return OAuthLogin(c);
-			if (c.Is("POST", 2) && p[1] == "oauth") throw WebOAuth();
+			if (c.Is("POST", 2) && p[1] == "oauth") return BrowserLogin(c);
+			// With no Authorization a session is read by its id, which is its token: so a client reads the
+			// session its browser sign-in made.
+			if (c.Is("GET", 3) && string.IsNullOrEmpty(c.Headers["Authorization"]))
+			{
+				return Json(200, Arr(_sessions.Where(s => S(s, "id") == p[2] && S(s, "application_id") == p[1])));
+			}
 			Auth(c);
 			if (c.Method == "GET" && (p.Length == 2 || p.Length == 3))
 			{
@@ -134,13 +155,6 @@ namespace BelviniaServer
 
 		#region OAuth
 
-		/// <summary>The browser sign-in needs the provider's own pages, which can't be had here.</summary>
-		private static ApiError WebOAuth()
-		{
-			return new ApiError(501, "/invalid-operation", "Invalid operation",
-				"Browser sign-in needs the provider's pages; use the mobile flow (user_id and access_token).");
-		}
-
 		/// <summary>Signs in the account linked to the provider's user, making account and link on first sign-in.</summary>
 		private Reply OAuthLogin(Call c)
 		{
@@ -150,6 +164,23 @@ namespace BelviniaServer
 			string user = S(b, "user_id") ?? throw Missing("user_id");
 			if (S(b, "access_token") == null) throw Missing("access_token");
 			CheckKnownApp(app);
+			return NewSession(LinkedAccount(app, provider, user), app);
+		}
+
+		/// <summary>The browser sign-in: the session is made when the provider's user signs in on the page.</summary>
+		private Reply BrowserLogin(Call c)
+		{
+			var b = c.Json();
+			string app = S(b, "application_id") ?? throw Missing("application_id");
+			string provider = S(b, "provider_name") ?? throw Missing("provider_name");
+			CheckKnownApp(app);
+			return NewSignIn(c, "session-token", () =>
+				"sessions/" + app + "/" + NewSession(LinkedAccount(app, provider, BrowserUser), app).Headers["session-token"]);
+		}
+
+		/// <summary>The account linked to the provider's user, made with its link on first sign-in.</summary>
+		private string LinkedAccount(string app, string provider, string user)
+		{
 			var link = FindLink(app, provider, user);
 			if (link == null)
 			{
@@ -158,7 +189,50 @@ namespace BelviniaServer
 				_passwords[S(account, "id")] = null;
 				link = NewLink(app, provider, user, S(account, "id"));
 			}
-			return NewSession(S(link, "account_id"), app);
+			return S(link, "account_id");
+		}
+
+		/// <summary>303 to this server's sign-in page, with the id to read the result by in <paramref name="idHeader"/>.</summary>
+		private Reply NewSignIn(Call c, string idHeader, Func<string> complete)
+		{
+			string id = NewId();
+			_signIns[id] = new SignIn { Complete = complete };
+			var reply = new Reply { Status = 303 };
+			reply.Headers["location"] = c.Root + "signin/" + id;
+			reply.Headers[idHeader] = id;
+			return reply;
+		}
+
+		/// <summary>GET signin/&lt;id&gt;: the provider's user signs in, which completes the sign-in.</summary>
+		private Reply SignInPage(Call c)
+		{
+			SignIn signIn;
+			if (!c.Is("GET", 2) || !_signIns.TryGetValue(c.Path[1], out signIn)) throw Err(404, "No sign-in " + string.Join("/", c.Path.Skip(1)) + ".");
+			if (signIn.Location == null && signIn.Error == null)
+			{
+				try
+				{
+					signIn.Location = signIn.Complete();
+				}
+				catch (ApiError e)
+				{
+					signIn.Error = e;
+					throw;
+				}
+			}
+			return Text("Signed in.");
+		}
+
+		/// <summary>GET queued/&lt;id&gt;: a sign-in pending until its page is visited, then ready with the made resource.</summary>
+		private Reply Queued(Call c)
+		{
+			SignIn signIn;
+			if (!c.Is("GET", 2) || !_signIns.TryGetValue(c.Path[1], out signIn)) throw Err(404, "No queued operation " + string.Join("/", c.Path.Skip(1)) + ".");
+			if (signIn.Error != null) return Json(200, new JsonObject { ["status"] = "error", ["error"] = JsonNode.Parse(signIn.Error.ToReply().Text) });
+			if (signIn.Location == null) return Json(200, new JsonObject { ["status"] = "pending" });
+			var reply = Json(200, new JsonObject { ["status"] = "ready", ["location"] = c.Root + signIn.Location });
+			reply.Headers["location"] = c.Root + signIn.Location;
+			return reply;
 		}
 
 		private JsonObject FindLink(string app, string provider, string user)
@@ -182,11 +256,28 @@ namespace BelviniaServer
 			return link;
 		}
 
+		/// <summary>Links the provider's user to the account; refused when either has another link.</summary>
+		private JsonObject Link(string app, string provider, string user, string account)
+		{
+			var link = FindLink(app, provider, user);
+			if (link != null && S(link, "account_id") != account) throw Err(400, "This " + provider + " user is linked to another account.");
+			if (_oauth.Any(o => o != link && S(o, "account_id") == account && S(o, "application_id") == app && S(o, "provider_name") == provider))
+			{
+				throw Err(400, "This account already has a " + provider + " user.");
+			}
+			return link ?? NewLink(app, provider, user, account);
+		}
+
 		private Reply OAuth(Call c)
 		{
 			var p = c.Path;
 			Auth(c);
-			if (c.Is("POST", 2)) throw WebOAuth();
+			if (c.Is("POST", 2))
+			{
+				string provider = S(c.Json(), "provider_name") ?? throw Missing("provider_name");
+				string app = c.App, account = c.Account;
+				return NewSignIn(c, "oauth-account-id", () => "accounts/oauth?filter.id=" + S(Link(app, provider, BrowserUser, account), "id"));
+			}
 			if (c.Is("POST", 3) && p[2] == "mobile")
 			{
 				var b = c.Json();
@@ -195,13 +286,7 @@ namespace BelviniaServer
 				string provider = S(b, "provider_name") ?? throw Missing("provider_name");
 				string user = S(b, "user_id") ?? throw Missing("user_id");
 				if (S(b, "access_token") == null) throw Missing("access_token");
-				var link = FindLink(app, provider, user);
-				if (link != null && S(link, "account_id") != c.Account) throw Err(400, "This " + provider + " user is linked to another account.");
-				if (_oauth.Any(o => o != link && S(o, "account_id") == c.Account && S(o, "application_id") == app && S(o, "provider_name") == provider))
-				{
-					throw Err(400, "This account already has a " + provider + " user.");
-				}
-				return Json(201, link ?? NewLink(app, provider, user, c.Account));
+				return Json(201, Link(app, provider, user, c.Account));
 			}
 			if (c.Is("GET", 2))
 			{

@@ -191,7 +191,8 @@ namespace BelviniaServer
 				case "iap": return Iap(c);
 				case "version": return Version(c);
 				case "utils": return Utils(c);
-				case "queued": throw Err(404, "No queued operation " + string.Join("/", c.Path.Skip(1)) + ".");
+				case "queued": return Queued(c);
+				case "signin": return SignInPage(c);
 			}
 			throw NoRoute(c);
 		}

@@ -1,5 +1,6 @@
 // Stand-in for BestHTTP's HTTPManager and HTTPProxy: the one HttpClient all requests share, going
-// through the proxy when one is set (local addresses, such as the server stand-in, directly).
+// through the proxy when one is set (local addresses, such as the server stand-in, directly). Redirects
+// are handed to the caller, not followed: the SDK's browser sign-in reads the 303 itself.
 using System;
 using System.Net;
 using System.Net.Http;
@@ -25,7 +26,7 @@ namespace BestHTTP
 				{
 					if (_client == null)
 					{
-						var handler = new SocketsHttpHandler { UseCookies = false, ConnectTimeout = TimeSpan.FromSeconds(20), AutomaticDecompression = DecompressionMethods.All, UseProxy = _proxy != null };
+						var handler = new SocketsHttpHandler { UseCookies = false, ConnectTimeout = TimeSpan.FromSeconds(20), AutomaticDecompression = DecompressionMethods.All, AllowAutoRedirect = false, UseProxy = _proxy != null };
 						if (_proxy != null)
 						{
 							handler.Proxy = new WebProxy(_proxy.Address, true);

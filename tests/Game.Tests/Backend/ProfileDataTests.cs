@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Net.Http;
 using Belvinia;
 using Belvinia.Entities;
 using Belvinia.Services;
@@ -113,6 +114,29 @@ namespace Game.Tests.Backend
 			// An unknown provider user gets an account of its own.
 			var stranger = Call<Session>((ok, err) => Sdk.OAuth.LogIn("Facebook", "fb-7", "token", ok, err));
 			Assert.NotEqual(account, stranger.account_id);
+		}
+
+		[Fact]
+		public void The_browser_sign_in_gives_a_session_and_links_a_second_provider_to_its_account()
+		{
+			// The 303's location is the server's stand-in of the provider's page: a GET of it is the user signing in.
+			var browser = new HttpClient();
+			var signIn = Call<string[]>((ok, err) => Sdk.OAuth.LogIn("Facebook", (url, token) => ok(new[] { url, token }), err));
+			browser.GetStringAsync(signIn[0]).Wait();
+			var session = Call<Session>((ok, err) => Sdk.Sessions.GetSessionCreatedWithOauth(signIn[1], ok, err));
+			Assert.Equal("test-app", session.application_id);
+
+			Sdk.Sessions.CurrentSession = session;
+			var linking = Call<string[]>((ok, err) => Sdk.OAuth.EnableAuthorization("Google OAuth 2", (url, id) => ok(new[] { url, id }), err));
+			// Polled before the user signs in, the link is pending; once signed in, it is ready.
+			var link = Call<OAuthAccount>((ok, err) =>
+			{
+				Sdk.OAuth.GetOAuthAccountById(linking[1], ok, err);
+				Pump(() => Requests.Any(r => r.Contains("/queued/" + linking[1] + " -> 200")));
+				browser.GetStringAsync(linking[0]).Wait();
+			});
+			Assert.Equal("google_oauth2", link.provider_name);
+			Assert.Equal(session.account_id, link.account_id);
 		}
 	}
 }
