@@ -612,6 +612,16 @@ namespace Host
 			return label.GetComponent<tk2dTextMesh>();
 		}
 
+		/// <summary>Serialized arrays (owner type.field) left null by the code that the scenes hold at the size the code
+		/// indexes: Serialized makes them this size and fills their slots. Others are sized in their case above.</summary>
+		public static readonly Dictionary<string, int> ArraySizes = new Dictionary<string, int>
+		{
+			// The requirements popup's two labels: Init clears [0] and [1] and fills one per unmet requirement.
+			{ "RequirementsNotMetPopupController.RequirementLabels", 2 },
+			// The disclaimers' paragraphs, one text each: the terms of use have seven (TOUBtnClicked), the most shown.
+			{ "PopupsManager.SpecificDisclaimerText", 7 },
+		};
+
 		/// <summary>The map menu's click for each building.</summary>
 		static readonly Dictionary<string, string> BuildingClicks = new Dictionary<string, string>
 		{

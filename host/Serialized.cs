@@ -13,7 +13,8 @@ namespace Host
 	/// type, gets: the scene's own component of that type (the table's objects, the persistent root),
 	/// else the live singleton of that type, else the component on an enclosing object, else a new child
 	/// object named after the field with that component, filled the same way to a small depth.
-	/// Null arrays and lists become empty ones; arrays and lists with null slots get them filled.
+	/// Null arrays become empty ones, or take the size the scene holds them at (Inspector.ArraySizes); null lists
+	/// become empty ones; arrays and lists with null slots get them filled.
 	/// </summary>
 	public sealed class Serialized
 	{
@@ -83,9 +84,10 @@ namespace Host
 				Type elem = ft.GetElementType();
 				if (value == null)
 				{
-					f.SetValue(owner, Array.CreateInstance(elem, 0));
+					value = Array.CreateInstance(elem, Inspector.ArraySizes.TryGetValue(f.DeclaringType.Name + "." + f.Name, out int size) ? size : 0);
+					f.SetValue(owner, value);
 				}
-				else if (IsReference(elem))
+				if (IsReference(elem))
 				{
 					Array array = (Array)value;
 					for (int i = 0; i < array.Length; i++)

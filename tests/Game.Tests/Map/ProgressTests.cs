@@ -103,6 +103,29 @@ namespace Game.Tests.Map
 	
 
 		[Fact]
+		public void AKickOffWithUnmetRequirementsShowsThemAndKeepsTheStadiumAsARoadblock()
+		{
+			string save = TestGame.NewSaveFolder();
+			using (GameHost host = MapPlayer.OnMap(save, 1, 24))
+			{
+				// Stadium 24 asks for level 10 and a squad stamina above 500: the starter squad at level 1 meets neither.
+				Assert.True(host.RunCommand("click Stadium24/DotSprite"));
+				Assert.True(host.RunUntil(() => MatchIntroMenuManager.Instance.IsVisible, 5f), "no match intro");
+				string[] unmet = SharedManager.Instance.CurrentMapData.Requirements.Where(r => !GameGlobals.MapRequirementReached(r)).Select(GameGlobals.MapRequirementToString).ToArray();
+				Assert.Equal(2, unmet.Length);
+				Assert.True(host.RunCommand("click MatchIntroMenuManager/kickOffButton"));
+				host.RunSeconds(1f);
+				Assert.Equal("MapScene", Application.loadedLevelName);
+				Assert.True(PopupsManager.Instance.MatchRequirementsPopup.gameObject.activeSelf);
+				Assert.Equal(unmet, PopupsManager.Instance.MatchRequirementsPopupController.RequirementLabels.Select(l => l.text));
+				// The stadium kept as a requirements roadblock.
+				Assert.Equal((int)RoadblockType.Requirements, SaveLoadManager.Instance.GetInt("Save_RoadblockType", 0));
+				Assert.Equal(24, SaveLoadManager.Instance.GetInt("Save_RoadblockStadiumID", -1));
+			}
+			Directory.Delete(save, true);
+		}
+
+		[Fact]
 		public void APvpMatchSpendsATicketWhichRefillsWhileClosedAndABackwardClockEmptiesThem()
 		{
 			string rival = TestGame.NewSaveFolder(), save = TestGame.NewSaveFolder();
