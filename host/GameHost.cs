@@ -195,6 +195,8 @@ namespace Host
 			"  send <object> <method> [argument]          a message to an object's scripts\n" +
 			"  key <KeyCode> ...                          keys pressed together for one frame (e.g. Escape; I S)\n" +
 			"  type <text>                                the on-screen keyboard's text, finished\n" +
+			"  push <json>                                a Swrve push the player opens, e.g. {\"action\":\"goto=ShopBuilding\"}\n" +
+			"  message <custom action>                    a Swrve campaign message with one button of that action (tap presses it)\n" +
 			"  background | foreground                    the app sent to the background and back (OnApplicationPause)\n" +
 			"  frames <n> | wait <seconds>                run the game\n" +
 			"  tree [object] [depth]                      the objects (roots, or all below one), components, active state\n" +
@@ -291,6 +293,18 @@ namespace Host
 						break;
 					case "type":
 						StandInEngine.FinishKeyboard(line.Substring(line.IndexOf(' ') + 1));
+						Step(1);
+						break;
+					// Swrve's platform part: a push the player opens (held until the SDK runs), a campaign message.
+					case "push":
+						SwrveSDK.StandInOpenPush(line.Substring(line.IndexOf(' ') + 1));
+						Step(1);
+						break;
+					case "message":
+						if (!SwrveSDK.StandInShowMessage(line.Substring(line.IndexOf(' ') + 1)))
+						{
+							throw new ArgumentException("no Swrve SDK running to show a message");
+						}
 						Step(1);
 						break;
 					case "tree":

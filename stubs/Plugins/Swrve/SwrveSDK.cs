@@ -1,8 +1,9 @@
 // Stand-in for the Swrve Unity SDK (SwrveSDK, SwrveConfig, SwrveLog, Swrve.IapRewards,
 // Swrve.ResourceManager.SwrveResourceManager, and the types the in-tree Swrve interfaces name):
 // the events the game reports are recorded in SwrveSDK.StandInEvents, nothing is sent; there are no
-// remote resources (every attribute answers its default) and no in-app messages; push
-// notifications handed to it go to the game's listener.
+// remote resources (every attribute answers its default). The platform's part, for the host's commands: a push
+// the player opens is held until the SDK runs, then handed to its OpenedFromPushNotification; a campaign
+// message with one button's custom action goes to the game's message listener, and a tap presses the button.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -46,6 +47,12 @@ public class SwrveSDK
 
 	public static readonly List<StandInEvent> StandInEvents = new List<StandInEvent>();
 	public static string StandInRegistrationId;
+	// Opened pushes not yet handed on, and the SDK that runs (the last one started).
+	static readonly List<string> StandInOpenedPushes = new List<string>();
+	static SwrveSDK running;
+	// The campaign message on screen and its button's custom action.
+	Swrve.Messaging.SwrveMessageFormat shownFormat;
+	string shownAction;
 
 	public Swrve.Messaging.ISwrveCustomButtonListener GlobalCustomButtonListener;
 	public Swrve.Messaging.ISwrveMessageListener GlobalMessageListener;
@@ -59,7 +66,10 @@ public class SwrveSDK
 	public void Init(MonoBehaviour container, int appId, string apiKey, SwrveConfig config)
 	{
 		Initialised = true;
+		running = this;
 		Record("session_start", null, null);
+		// Pushes opened before the SDK ran reach the game before its init finishes.
+		HandOnOpenedPushes();
 		if (OnInitializeFinished != null)
 			OnInitializeFinished();
 	}
@@ -112,6 +122,34 @@ public class SwrveSDK
 			PushNotificationListener.OnOpenedFromPushNotification(notification);
 	}
 
+	// A push the player opens (the host's push command).
+	public static void StandInOpenPush(string notificationJson)
+	{
+		StandInOpenedPushes.Add(notificationJson);
+		if (running != null && running.Initialised)
+			running.HandOnOpenedPushes();
+	}
+
+	void HandOnOpenedPushes()
+	{
+		List<string> pushes = new List<string>(StandInOpenedPushes);
+		StandInOpenedPushes.Clear();
+		foreach (string push in pushes)
+			OpenedFromPushNotification(push);
+	}
+
+	// A campaign message with one button whose custom action is given (the host's message command); false with
+	// no SDK running.
+	public static bool StandInShowMessage(string customAction)
+	{
+		if (running == null || !running.Initialised)
+			return false;
+		running.shownFormat = new Swrve.Messaging.SwrveMessageFormat();
+		running.shownAction = customAction;
+		running.GlobalMessageListener.OnShow(running.shownFormat);
+		return true;
+	}
+
 	public void RegistrationIdReceived(string registrationId)
 	{
 		StandInRegistrationId = registrationId;
@@ -133,7 +171,14 @@ public class SwrveSDK
 
 	public void Update()
 	{
-		// No in-app message is ever on screen.
+		// A tap on the message on screen presses its button, which closes it.
+		if (shownFormat != null && Input.GetMouseButtonDown(0))
+		{
+			Swrve.Messaging.SwrveMessageFormat format = shownFormat;
+			shownFormat = null;
+			GlobalCustomButtonListener.OnAction(shownAction);
+			GlobalMessageListener.OnDismiss(format);
+		}
 	}
 
 	public void OnGUI()
