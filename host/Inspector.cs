@@ -620,6 +620,9 @@ namespace Host
 			{ "RequirementsNotMetPopupController.RequirementLabels", 2 },
 			// The disclaimers' paragraphs, one text each: the terms of use have seven (TOUBtnClicked), the most shown.
 			{ "PopupsManager.SpecificDisclaimerText", 7 },
+			// The level-up popup's reward rows, a label and an icon each: a level gives at most the five reward kinds.
+			{ "LevelUpPopupController.RewardLabels", 5 },
+			{ "LevelUpPopupController.RewardIcons", 5 },
 		};
 
 		/// <summary>The map menu's click for each building.</summary>

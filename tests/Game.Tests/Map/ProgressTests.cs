@@ -44,6 +44,7 @@ namespace Game.Tests.Map
 				Assert.Equal(2, XpLevelManager.Instance.Level);
 				Assert.Equal(EnergyManager.Instance.MaximumEnergy, EnergyManager.Instance.Energy);
 				Assert.Equal(coins, ParametersManager.Instance.SoftCurrency);   // paid on collect
+				Assert.Equal(new[] { "x250", "x1" }, PopupsManager.Instance.levelUpPopupController.RewardLabels.Where(l => l.gameObject.activeSelf).Select(l => l.text));
 
 				Assert.True(host.RunCommand("click levelUpPopupController/CollectButton"));
 				host.RunSeconds(1f);
