@@ -123,6 +123,8 @@ public class AdsManager : MonoBehaviour
 			if(reward)
 			{
 				ChartboostUnityManager.Instance.ShowRewardedVideo(AwardGems);
+				if(callback != null)
+					callback.Invoke(string.Empty);
 			}
 			else
 			{
