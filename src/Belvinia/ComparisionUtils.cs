@@ -78,12 +78,12 @@ namespace Belvinia {
                 if (fKVP.Key != sKVP.Key) {
                     return false;
                 }
-                if (!fKVP.Value.Equals(sKVP.Value)) {
+                if (!object.Equals(fKVP.Value, sKVP.Value)) {
                     return false;
                 }
                 return true;
             } catch (System.InvalidCastException) {
-                return true;
+                return first.Equals(second);
             }
 
         }
