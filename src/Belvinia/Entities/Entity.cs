@@ -80,7 +80,9 @@ namespace Belvinia.Entities {
                     upValue = prop.GetValue(updated, null);
                 bool isDifferent = false;
                 if (typeof(Entity) == prop.PropertyType.BaseType) {
-                    object nestedEntityDiff = (orgValue as Entity).GetDifferences(upValue as Entity);
+                    object nestedEntityDiff = (orgValue == null || upValue == null)
+                        ? (orgValue == upValue ? null : (object)true)
+                        : (orgValue as Entity).GetDifferences(upValue as Entity);
                     if (nestedEntityDiff != null) {
                         isDifferent = true;
                     }
@@ -127,7 +129,7 @@ namespace Belvinia.Entities {
             } else if(value is IList) {
                 List<object> cache = new List<object>();
                 foreach(object item in value as IList) {
-                    cache.Add(_toDictionaryValue(item));
+                    cache.Add(_toDictionaryValue(item, skipNulls));
                 }
                 return cache;
             } else {
