@@ -27,7 +27,10 @@ namespace Belvinia.Entities {
 		}
 
 		public override void SetKeyValueProperty<T>(string propertyName, T value) {
-			// Throws when properties is null; it is never created here.
+			// Creates properties on first use when it has not been assigned.
+			if (this.properties == null) {
+				this.properties = new PropertyCollection();
+			}
 			this.properties[propertyName] = value;
 		}
 
