@@ -15,8 +15,8 @@ namespace Belvinia.Entities {
 
 		public override string ToString() {
 			// Values are quoted as text whatever their type, so a number 5 prints as "5"; a null
-			// value throws here.
-			return "{" + string.Join(",", this.Select(kv => string.Format("\"{0}\": \"{1}\"", kv.Key, kv.Value.ToString())).ToArray()) + "}";
+			// value prints as empty text.
+			return "{" + string.Join(",", this.Select(kv => string.Format("\"{0}\": \"{1}\"", kv.Key, kv.Value)).ToArray()) + "}";
 		}
 
 		/// <summary>
@@ -43,15 +43,19 @@ namespace Belvinia.Entities {
 
 				object xValue = null;
 				// ContainsKey passed, so a null here means the other side stores null for this
-				// key; that counts as unequal even if this side is also null.
+				// key; that counts as equal only if this side is also null.
 				other.TryGetValue(key, out xValue);
 
 				//the key is present, but is the value really null at the other collection?
 				if (xValue == null) {
-					return false;
+					if (this[key] != null)
+						return false;
+					continue;
 				}
 
 				object yValue = this[key];
+				if (yValue == null)
+					return false;
 
 				// 2. Are the types the same?
 				if (yValue.GetType() != xValue.GetType()) {
@@ -67,8 +71,8 @@ namespace Belvinia.Entities {
 				// 3. If collections, are they the same (order-independent)?
 				if (xCollection != null) {
 
-					// Collections are compared order-independently, so lists [1,2] and [2,1] count
-					// as the same.
+					// Collections are compared item by item in order, so lists [1,2] and [2,1]
+					// differ.
 					if (!ComparisionUtils.AreCollectionsSame(xCollection, yCollection)) {
 						return false;
 					}
