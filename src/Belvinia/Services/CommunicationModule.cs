@@ -166,10 +166,11 @@ namespace Belvinia.Services
                 headers.MergeWithOther(customHeaders);
             }
 
-            var request = RequestFactory.CreateRequestObjectWithBinaryContent(url, HTTPMethods.Post, headers, fields, contentFieldName, fileContent);
+            Func<IRequest> rebuild = () => RequestFactory.CreateRequestObjectWithBinaryContent(url, HTTPMethods.Post, headers, fields, contentFieldName, fileContent);
+            var request = rebuild();
             request.Send((innerRequest, innerResponse) =>
             {
-                this._retrieveResponseAndCheckErrorCodes(innerRequest, innerResponse, callback, errorCallback);
+                this._retrieveResponseAndCheckErrorCodes(innerRequest, innerResponse, callback, errorCallback, rebuild);
             });
         }
 
@@ -413,6 +414,12 @@ namespace Belvinia.Services
         protected void _retrieveResponseAndCheckErrorCodes(IRequest request, IResponse response, Action<IRequest, IResponse> callback,
                                                   Action<Exception> errorCallback)
         {
+            _retrieveResponseAndCheckErrorCodes(request, response, callback, errorCallback, null);
+        }
+
+        private void _retrieveResponseAndCheckErrorCodes(IRequest request, IResponse response, Action<IRequest, IResponse> callback,
+                                                  Action<Exception> errorCallback, Func<IRequest> rebuild)
+        {
             // No response counts as no connection. Retries allow RetryCount up to 3 (a fourth
             // retry), then the error is reported.
             if (response == null || !response.IsReceived)
@@ -424,7 +431,7 @@ namespace Belvinia.Services
                 }
                 else
                 {
-                    _retryRequest(request, callback, errorCallback);
+                    _retryRequest(request, callback, errorCallback, rebuild);
                 }
             }
             else if (response.StatusCode >= 400)
@@ -434,7 +441,7 @@ namespace Belvinia.Services
                 var error = BaseException.FromResponse(response.BodyAsText, response.StatusCode);
                 if (error is ServerIsBusyException && !this._isBusyRetryCountExceeded(request))
                 {
-                    this._retryRequest(request, callback, errorCallback);
+                    this._retryRequest(request, callback, errorCallback, rebuild);
                 }
                 else
                 {
@@ -456,19 +463,24 @@ namespace Belvinia.Services
         /// <param name="errorCallback">Error callback.</param> 
         protected void _retryRequest(IRequest request, Action<IRequest, IResponse> callback, Action<Exception> errorCallback)
         {
+            _retryRequest(request, callback, errorCallback, null);
+        }
+
+        private void _retryRequest(IRequest request, Action<IRequest, IResponse> callback, Action<Exception> errorCallback, Func<IRequest> rebuild)
+        {
             // The wait is random, between 1 and 2.5 seconds, so that clients do not retry in step.
             CallbackTools.CallLater(this.MainController, _getRepeatableErrorRandomWaitInterval(), () =>
                 {
-                    // The retry is rebuilt from the URL, method, headers and text body, so
-                    // multipart bodies are not resent.
-                    var newRequest = RequestFactory.CreateRequestObject(request.URL, request.Method, request.Headers,
+                    // Unless a rebuild is given, the retry is rebuilt from the URL, method,
+                    // headers and text body.
+                    var newRequest = rebuild != null ? rebuild() : RequestFactory.CreateRequestObject(request.URL, request.Method, request.Headers,
                         request.BodyAsText);
                     // The count carries over through the chain of requests, so the limits apply to
                     // the whole sequence.
                     newRequest.RetryCount = request.RetryCount + 1;
                     newRequest.Send((innerRequest, innerResponse) =>
                         {
-                            this._retrieveResponseAndCheckErrorCodes(innerRequest, innerResponse, callback, errorCallback);
+                            this._retrieveResponseAndCheckErrorCodes(innerRequest, innerResponse, callback, errorCallback, rebuild);
                         });
                 });
         }
