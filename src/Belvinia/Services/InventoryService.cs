@@ -133,7 +133,10 @@ namespace Belvinia.Services
 		/// <param name="callback">Callback with information about request success</param>
 		/// <param name="errorCallback">Error callback</param>
 		public void AddItemToMyInventory(string itemLabel, uint quantity = 1, Action<bool> callback = null, Action<Exception> errorCallback = null, string inventoryName = null) {
-			// CurrentProfile.id is read directly here, with no current-profile check before it.
+			// The current profile is validated before its id is dereferenced.
+			if (!ValidatorTools.ArgumentIsNotNull(this.ProfilesService.CurrentProfile, "current profile", errorCallback)) {
+				return;
+			}
 			this.AddItemToInventory(this.ProfilesService.CurrentProfile.id, itemLabel, quantity, callback, errorCallback, null, inventoryName);
 		}
 		
