@@ -296,11 +296,19 @@ namespace Belvinia.Services
 			uri = attachUrlParameter(MapLabelToBelviniaProviderName(providerName), uri);
 
 			this.PerformRequest(uri, BestHTTP.HTTPMethods.Delete, (request, response) => {
-				// Only status 200 reaches the callback. Any other status completes without calling
-				// either callback.
-				if (response.StatusCode == 200) {
+				// Any 2xx status reaches the callback. Any other status goes to errorCallback with
+				// the response body.
+				if (response.StatusCode >= 200 && response.StatusCode < 300) {
 					if (callback != null) {
 						callback();
+					}
+				}
+				else 
+				{
+					if (errorCallback != null)
+					{
+						InvalidArgumentException exc = new InvalidArgumentException("Server returned invalid response: " + response.BodyAsText);
+						errorCallback(exc);
 					}
 				}
 			}
