@@ -177,10 +177,9 @@ namespace Belvinia.Services
             // update object, which is changed as a side effect.
             update.relation_id = relation_id;
 
-            // The callback fires only on status 200. Any other success code, such as 204,
-            // completes without calling it.
+            // The callback fires on any 2xx status.
             PerformRequest(resource_uri, BestHTTP.HTTPMethods.Put, (IRequest request, IResponse response) =>
-                                                                { if (response != null && response.StatusCode == 200 && callback!=null) { callback(); } },
+                                                                { if (response != null && response.StatusCode >= 200 && response.StatusCode < 300 && callback!=null) { callback(); } },
                                                            errorCallback, null, JSONConverter.ToJSON(update), false, true);
         }
 
@@ -254,10 +253,12 @@ namespace Belvinia.Services
                 // Each element's JSON is reparsed as a GenericRelationElement. This lets ids and
                 // properties be read without knowing the subtype's fields.
                 elementIDs.AddLast(genericElement.element_id);
-                // Elements without properties add no entry. properties can therefore be shorter
-                // than element_ids, and indices need not line up.
+                // Elements without properties add a null entry. properties therefore stays as long
+                // as element_ids, and indices line up; when no element has any, none is sent.
                 if (genericElement.properties != null)
                     properties.AddLast(genericElement.properties);
+                else
+                    properties.AddLast((PropertyCollection)null);
                 if (firstElementWasFound)
                 {
                     // Only the first element's type and relation_id are used. Later elements with
@@ -267,7 +268,7 @@ namespace Belvinia.Services
                 }
             }
             import.element_ids = elementIDs.ToArray();
-            import.properties = properties.ToArray();
+            import.properties = properties.Any(p => p != null) ? properties.ToArray() : new PropertyCollection[0];
             import.relation_type = firstElement.TypeInFilter;
             import.relation_id = firstElement.relation_id;
             // Ordering follows the enumeration order of the input. LinkedList.AddLast keeps
