@@ -179,7 +179,7 @@ namespace Belvinia.Services
             {
                 // GameVersion is parsed as a double. A value like "1.2.3" is not a valid double
                 // and throws here.
-                minVersion = Convert.ToDouble(Settings.GameVersion);
+                minVersion = Convert.ToDouble(Settings.GameVersion, System.Globalization.CultureInfo.InvariantCulture);
             }
 
             // sort by resourceLabels
