@@ -277,10 +277,12 @@ namespace Belvinia.Services
                 return;
             if (!ValidatorTools.ArgumentIsNotNull(callback, "callback", errorCallback))
                 return;
+            if (!checkSession(errorCallback))
+                return;
 
             Criteria criteria = new Criteria();
             criteria.Filters.AddSimpleValueFilter("leaderboard_id", leaderboardID);
-            // Reads CurrentSession.application_id directly, with no checkSession call before it.
+            // Reads CurrentSession.application_id, after the checkSession call above.
             criteria.Filters.AddSimpleValueFilter("application_id", this.SessionsService.CurrentSession.application_id);
             Count(criteria, callback, errorCallback);
         }
