@@ -196,7 +196,10 @@ namespace Belvinia.Services
                 {
                     InvalidArgumentException invalidArgumentException = new InvalidArgumentException("Session token expired", null);
                     if (errorCallback != null)
+                    {
                         errorCallback(invalidArgumentException);
+                        return;
+                    }
                 }
                 if (callback != null)
                     callback(session);
