@@ -276,10 +276,9 @@ public class Constants
     public const string SaveFriendsInvitedCounter = "SaveFriendInvitedCounter";
     public const string SaveFriendsInvitedAndRewarded = "SaveFriendInvitedAndRewarded_";
     /// <summary>
-    /// Holds the same string as SaveFriendsInvitedCounter, so both constants point at one stored
-    /// value.
+    /// Kept distinct from SaveFriendsInvitedCounter, so each counter has its own stored value.
     /// </summary>
-    public const string SaveFriendsInvitedAndRewardedCounter = "SaveFriendInvitedCounter";
+    public const string SaveFriendsInvitedAndRewardedCounter = "SaveFriendInvitedAndRewardedCounter";
     public const string SaveStarterPackBought = "SaveStarterPackBought";
     public const string SaveiOSLocalNotificationsEnabled = "SaveiOSLocalNotificationsEnabled";
     //Json path locations
