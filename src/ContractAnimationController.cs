@@ -467,6 +467,10 @@ public class ContractAnimationController : MonoBehaviour
 		});
 		iTween.ValueTo(base.gameObject, args);
 		UnityEngine.Debug.Log("HandAnimFinished");
+		if (this.OnFirstSequenceFinishedCallback != null)
+		{
+			this.OnFirstSequenceFinishedCallback();
+		}
 	}
 
 	private void HideExplosion(tk2dSpriteAnimator animator, tk2dSpriteAnimationClip animationClip)
