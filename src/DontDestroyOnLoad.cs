@@ -10,9 +10,9 @@ public class DontDestroyOnLoad : MonoBehaviour {
 	void Start () {
 		if(isExist)
 		{
-			// Only the component is removed here, so the duplicate GameObject itself stays in the
+			// The whole duplicate GameObject is removed here, so it does not stay in the
 			// new scene.
-			Destroy(this);
+			Destroy(gameObject);
 			return;
 		}
 		isExist = true;
