@@ -189,6 +189,12 @@ public class EnergyManager : MonoBehaviour
     /// </summary>
     public void DecreaseEnergy(int value)
     {
+        if (_energy >= MaximumEnergy && value > 0)
+        {
+            // Refilling starts now, so time spent at full stamina is not credited later.
+            _timeToNextEnergy = ParametersManager.Instance.MaxTimeToRefillEnergy;
+            SaveLastUpdateTime();
+        }
         _energy -= value;
         SaveEnergy();
 
@@ -221,15 +227,22 @@ public class EnergyManager : MonoBehaviour
     private void SaveLastUpdateTime(DateTime time)
     {
         if (string.IsNullOrEmpty(SaveLoadManager.Instance.GetString("EnergyDate", string.Empty)) ||
-                time > DateTime.Parse(SaveLoadManager.Instance.GetString("EnergyDate", string.Empty)))
+                time > ParseSavedTime(SaveLoadManager.Instance.GetString("EnergyDate", string.Empty)))
             SaveLoadManager.Instance.SetString("EnergyDate", time.ToString());
+    }
+
+    // Text a culture change made unreadable counts as now.
+    private static DateTime ParseSavedTime(string text)
+    {
+        DateTime result;
+        return DateTime.TryParse(text, out result) ? result : DateTime.Now;
     }
 
     private void LoadLastUpdateTime()
     {
         if (!string.IsNullOrEmpty(SaveLoadManager.Instance.GetString("EnergyDate", string.Empty)))
         {
-            DateTime lastUpdate = DateTime.Parse(SaveLoadManager.Instance.GetString("EnergyDate", string.Empty));
+            DateTime lastUpdate = ParseSavedTime(SaveLoadManager.Instance.GetString("EnergyDate", string.Empty));
             TimeSpan time = DateTime.Now - lastUpdate;
             // Whole refills earned since the last save. With an interval of 300 s and 1000 s
             // elapsed, offset is 3.

@@ -78,6 +78,28 @@ namespace Game.Tests.Map
 		}
 
 		[Fact]
+		public void EnergySpentAfterLongAtFullIsNotRefilledOnTheNextStart()
+		{
+			string save = TestGame.NewSaveFolder();
+			int price;
+			using (GameHost host = MapPlayer.OnMap(save, 1, 1))
+			{
+				// Full for a hundred refill intervals since the last refill, then a match is paid for.
+				SaveLoadManager.Instance.SetString("EnergyDate", DateTime.Now.AddSeconds(-100 * ParametersManager.Instance.MaxTimeToRefillEnergy).ToString());
+				Assert.True(host.RunCommand("click Stadium1/DotSprite"));
+				Assert.True(host.RunUntil(() => MatchIntroMenuManager.Instance.IsVisible, 5f));
+				price = SharedManager.Instance.CurrentMapData.EnergyCost;
+				Assert.True(host.RunCommand("click MatchIntroMenuManager/kickOffButton"));
+				Assert.True(host.RunUntil(() => Application.loadedLevelName == "GameplayScene", 10f));
+			}
+			using (MapPlayer.Restart(save))
+			{
+				Assert.Equal(20 - price, EnergyManager.Instance.Energy);
+			}
+			Directory.Delete(save, true);
+		}
+
+		[Fact]
 		public void TicketsAreKeptAsSavedAcrossAStart()
 		{
 			string save = TestGame.NewSaveFolder();
