@@ -101,7 +101,7 @@ public class EvolutionManager : MonoBehaviour
     /// </summary>
     void Awake()
     {
-        if (_instance != null)
+        if (_instance != null && _instance != this)
             return;
         else
             _instance = this;
