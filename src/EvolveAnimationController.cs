@@ -615,11 +615,15 @@ public class EvolveAnimationController : MonoBehaviour
 			MajorStatController.SetValue(entity.MajorStat.Value);
 			MinorStatController.SetValue(entity.MinorStat.Value);
 			StaminaStatController.SetValue(entity.Stats[PlayerStats.Stamina]);
-			// The container is only hidden here, never shown again, so a reused screen keeps it
-			// hidden.
+			// The container is hidden for players with no minor stat and shown again otherwise, so
+			// a reused screen matches the current player.
 			if (entity.MinorStat.Value <= 0)
 			{
 				MinorStatContainer.SetActive(false);
+			}
+			else
+			{
+				MinorStatContainer.SetActive(true);
 			}
 		}
 
