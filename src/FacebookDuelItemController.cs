@@ -23,7 +23,7 @@ public class FacebookDuelItemController : MonoBehaviour
 		}
 		else
 		{
-			// Nothing unsubscribes this handler, so the friend keeps a reference to this item.
+			// OnDestroy unsubscribes this handler, so the friend does not keep a reference to this item.
 			friend.AvatarDownloadedEvent += OnAvatarDownloadFinished;
 		}
 	}
@@ -31,6 +31,14 @@ public class FacebookDuelItemController : MonoBehaviour
 	private void OnAvatarDownloadFinished()
 	{
 		SetAvatar(friendEntity.AvatarTexture);
+	}
+
+	private void OnDestroy()
+	{
+		if (friendEntity != null)
+		{
+			friendEntity.AvatarDownloadedEvent -= OnAvatarDownloadFinished;
+		}
 	}
 
 	public void SetAvatar(Texture playerAvatar)
