@@ -90,8 +90,9 @@ public class FacebookUnityManager : MonoBehaviour
 		if (!IsLoggedIn)
 		{ 
 			Debug.Log("!IsLoggedIn, _PreparingDataInProgress = true");
-			// Set before the login dialog and cleared only on login failure, on logout, or when
-			// friend synchronization finishes or fails; an error in a middle step leaves it true.
+			// Set before the login dialog and cleared only on login failure, on logout, on a failed
+			// friend list request, or when friend synchronization finishes or fails; an error in
+			// another middle step leaves it true.
 			_PreparingDataInProgress = true;
 
 			FB.Login("email,user_friends,publish_actions", (FBResult result) =>
@@ -254,6 +255,11 @@ public class FacebookUnityManager : MonoBehaviour
 				// synchronization never runs.
 				StartCoroutine(GetFriendsUserInfo(dict["data"] as List<object>, callback));
 			}
+			else
+			{
+				Debug.Log("Error on GetFriendsList, _PreparingDataInProgress = false");
+				_PreparingDataInProgress = false;
+			}
 		});
 	}
 	
@@ -298,8 +304,8 @@ public class FacebookUnityManager : MonoBehaviour
 				var resultDict = Json.Deserialize(result.Text) as Dictionary<string, object>;
 				id = resultDict["id"].ToString();
 				name = resultDict["name"].ToString();
-				firstName = resultDict["first_name"].ToString();
-				lastName = resultDict["last_name"].ToString();
+				firstName = resultDict.ContainsKey("first_name") ? resultDict["first_name"].ToString() : "";
+				lastName = resultDict.ContainsKey("last_name") ? resultDict["last_name"].ToString() : "";
 
 
 				// Only friend lookups read "installed"; when the field is absent haveApp stays
@@ -661,7 +667,7 @@ public class FacebookUnityManager : MonoBehaviour
 				{
 					for (int j = 0; j < NetworkManagerUnity.FriendsProfilesListCached.Count; j++)
 					{
-						if (NetworkManagerUnity.FriendsProfilesListCached[j].FBFriendEntity.ID == friendInviteGetID)
+						if (NetworkManagerUnity.FriendsProfilesListCached[j].FBFriendEntity != null && NetworkManagerUnity.FriendsProfilesListCached[j].FBFriendEntity.ID == friendInviteGetID)
 						{
 							// Nothing here checks rewarded status again, so an id already rewarded
 							// by an earlier response or page would be rewarded again.
