@@ -436,9 +436,10 @@ public class FormationManager : MonoBehaviour
     SaveLoadManager.Instance.SetInt( "PlayerNumberOfFormations" , NumberOfFormations );
     
 
-    // The new slot has no saved key yet; the next Init fills it with an automatic best team. No
-    // bench list is added for it here.
+    // The new slot has no saved key yet; the next Init fills it with an automatic best team. Until
+    // then its bench list holds the whole inventory.
     PlayerFormation.Add( Formation.CreateFromJSON( string.Empty ) );
+    PlayerInventory.Add( new List<PlayerEntity>( GlobalInventory.Values ) );
   }
   
   
@@ -474,11 +475,22 @@ public class FormationManager : MonoBehaviour
     
   }
   
+  private void SaveFormationToSlot( int formationID, string JSON )
+  {
+    if ( IsCorrectFormation( JSON ) )
+    {
+        SaveLoadManager.Instance.SetString( "PlayerFormation" + formationID, JSON );
+        SaveLoadManager.Instance.SetString( "PlayerFormation_backup" + formationID, JSON );
+    }
+
+    
+  }
+  
   
   
   /// <summary>
-  /// Copies the saved slot, puts playerID into one pitch slot and saves the result. Because
-  /// SaveFormation writes to the selected slot, formationID should be the selected one.
+  /// Copies the saved slot, puts playerID into one pitch slot and saves the result back to slot
+  /// formationID.
   /// </summary>
   public void ChangePlayerInFormation ( int formationID , int pitchPosition , int playerID )
   {
@@ -505,7 +517,7 @@ public class FormationManager : MonoBehaviour
     Hashtable format = new Hashtable();
     format.Add( "Formation" , formationData );
     
-    Instance.SaveFormation( MiniJSON.JsonEncode( format ) );
+    Instance.SaveFormationToSlot( formationID, MiniJSON.JsonEncode( format ) );
     
   }
   
@@ -539,7 +551,7 @@ public class FormationManager : MonoBehaviour
     Hashtable format = new Hashtable();
     format.Add( "Formation" , formationData );
     
-    Instance.SaveFormation( MiniJSON.JsonEncode( format ) );
+    Instance.SaveFormationToSlot( formationID, MiniJSON.JsonEncode( format ) );
   }
   
 

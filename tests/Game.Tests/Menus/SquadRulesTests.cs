@@ -95,5 +95,34 @@ namespace Game.Tests.Menus
 				Directory.Delete(save, true);
 			}
 		}
+
+		[Fact]
+		public void AChangeInAnotherLineUpIsSavedToThatLineUpAndANewOneCanBePickedAtOnce()
+		{
+			string save = TestGame.NewSaveFolder();
+			GameHost host = TestGame.BootOnMap(save);
+			try
+			{
+				FormationManager fm = FormationManager.Instance;
+				fm.UnlockNewEmptyConfigFormationSlot();
+				fm.SelectFormation(1);
+				Assert.Equal(fm.GlobalInventory.Count, fm.GetSelectedInventory.Count);   // the new line-up's bench: every player
+				fm.SelectFormation(0);
+				fm.ReinitializeFormationManager();
+
+				// A player swapped into the second line-up (as evolving a player in it does) leaves the selected one as it was.
+				string selected = SaveLoadManager.Instance.GetString("PlayerFormation0", "");
+				int bench = fm.PlayerInventory[1][0].ID;
+				fm.ChangePlayerInFormation(1, (int)PitchPosition.Goalkeeping, bench);
+				Assert.Equal(selected, SaveLoadManager.Instance.GetString("PlayerFormation0", ""));
+				fm.ReinitializeFormationManager();
+				Assert.Equal(bench, fm.PlayerFormation[1].Players[PitchPosition.Goalkeeping][0].ID);
+			}
+			finally
+			{
+				host.Dispose();
+				Directory.Delete(save, true);
+			}
+		}
 	}
 }
