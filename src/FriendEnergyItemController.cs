@@ -29,9 +29,10 @@ public class FriendEnergyItemController : MonoBehaviour
 	// Use this for initialization
 	void Start () 
 	{
-		// The avatar stays hidden until a texture is set, including when Init has already run
-		// before Start.
-		AvatarRenderer.gameObject.SetActive(false);
+		// The avatar stays hidden until a texture is set; a texture already set by Init
+		// before Start stays visible.
+		if (Avatar == null)
+			AvatarRenderer.gameObject.SetActive(false);
 	}
 
 	#endregion
@@ -51,7 +52,7 @@ public class FriendEnergyItemController : MonoBehaviour
 		{
 			Debug.LogError("avatar == null " + friend.Name);
 			// If the avatar has not downloaded yet, the row subscribes and shows it when the event
-			// fires; it never unsubscribes.
+			// fires; OnDestroy unsubscribes it.
 			friend.AvatarDownloadedEvent += OnAvatarDownloadFinished;
 		}
 	}
@@ -59,6 +60,12 @@ public class FriendEnergyItemController : MonoBehaviour
 	void OnAvatarDownloadFinished()
 	{
 		SetAvatar(friendEntity.AvatarTexture);
+	}
+
+	void OnDestroy()
+	{
+		if (friendEntity != null)
+			friendEntity.AvatarDownloadedEvent -= OnAvatarDownloadFinished;
 	}
 
 	public void SetAvatar(Texture playerAvatar)
