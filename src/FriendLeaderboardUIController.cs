@@ -14,6 +14,7 @@ public class FriendLeaderboardUIController : MonoBehaviour
 
 	//data
 	private FBFriend FBFriendEntity;
+	private FBUser subscribedUser;
 
 	#endregion
 
@@ -22,6 +23,14 @@ public class FriendLeaderboardUIController : MonoBehaviour
 	void Start () 
 	{
 	
+	}
+
+	void OnDestroy()
+	{
+		if (FBFriendEntity != null)
+			FBFriendEntity.AvatarDownloadedEvent -= OnAvatarDownloadFinished;
+		if (subscribedUser != null)
+			subscribedUser.AvatarDownloadedEvent -= OnUserAvatarDownloadFinished;
 	}
 	#endregion
 
@@ -68,7 +77,8 @@ public class FriendLeaderboardUIController : MonoBehaviour
 		}
 		else if (FacebookUnityManager.Instance.User != null)
 		{
-			FacebookUnityManager.Instance.User.AvatarDownloadedEvent += OnUserAvatarDownloadFinished;
+			subscribedUser = FacebookUnityManager.Instance.User;
+			subscribedUser.AvatarDownloadedEvent += OnUserAvatarDownloadFinished;
 		}
 	}
 	
