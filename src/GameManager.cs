@@ -1022,6 +1022,8 @@ public class GameManager : MonoBehaviour {
     // Quitting is recorded as a 0-3 loss before the finish flow runs.
     Instance.CurrentOpponentScore = 3;
     Instance.CurrentPlayerScore = 0;
+    Instance.GlobalOpponentScore = 3;
+    Instance.GlobalPlayerScore = 0;
     MatchFinished(true);
     SubmitLocalScore();
   }
@@ -1138,7 +1140,7 @@ public class GameManager : MonoBehaviour {
 
     SurrenderButton.gameObject.SetActive(!TutorialManager.Instance.SurrenderIsLocked);
     _isGamePaused = true;
-    CheckObjectives();
+    CheckObjectivesPauseMenu();
     ShowObjectives();
     PopupsManager.Instance.HidePassiveSkillDetailsPopup();
     PopupsManager.Instance.HidePowerUpLockedPopup();

@@ -42,6 +42,21 @@ namespace Game.Tests.MatchRules
 		}
 	
 		[Fact]
+		public void TheAppSentToTheBackgroundWhileLeadingUnlocksNoStadium()
+		{
+			string save = TestGame.NewSaveFolder();
+			using (GameHost host = MatchPlay.ToKickOff(save, 2))
+			{
+				GameManager.Instance.SetScore(1, 0);   // the stadium's objective (a win) counts as reached for now
+				Assert.True(host.RunCommand("background"));
+				Assert.True(GameManager.Instance.IsGamePaused);
+				Assert.Equal(1, ParametersManager.Instance.CurrentlyUnlockedMapIndex);
+				Assert.False(SharedManager.Instance.IsNewStadiumUnlocked);
+			}
+			Directory.Delete(save, true);
+		}
+
+		[Fact]
 		public void AWonMatchPassesItsObjectivesPaysItsRewardsAndUnlocksTheNextStadiumAfterTheResults()
 		{
 			string save = TestGame.NewSaveFolder();

@@ -60,12 +60,12 @@ namespace Game.Tests.Services
 			string save = TestGame.NewSaveFolder();
 			using (GameHost host = MatchRules.MatchPlay.ToKickOff(save, 1))
 			{
-				string score = GameManager.Instance.GlobalPlayerScore + " - " + GameManager.Instance.GlobalOpponentScore;
+				GameManager.Instance.SetScore(2, 0);   // leading when he gives up: still a 0-3 loss
 				MatchRules.MatchPlay.Surrender(host);
 				Hotkey(host, "F6", "LeaderboardsScene");
 				LeaderboardsController board = UnityEngine.Object.FindObjectOfType<LeaderboardsController>();
 				Assert.Equal("1", board.Matches[0].text);
-				Assert.Equal(score, board.Scores[0].text);
+				Assert.Equal("0 - 3", board.Scores[0].text);
 				Assert.True(host.RunCommand("click BackButton"));
 				Assert.True(host.RunUntil(() => Application.loadedLevelName == "MapScene", 20f));
 				NoErrors();
