@@ -80,6 +80,9 @@ public class GoalAnimationPart1Controller : MonoBehaviour {
             LeftLegClothWoman0.gameObject.SetActive(false);
             LeftLegClothWoman1.gameObject.SetActive(false);
             LeftLegClothWoman2.gameObject.SetActive(false);
+            LeftLeg0.gameObject.SetActive(true);
+            LeftLeg1.gameObject.SetActive(true);
+            LeftLeg2.gameObject.SetActive(true);
             LeftLeg0.SetSprite(skeleton.SpriteLeftLeg0.spriteId);
             LeftLeg1.SetSprite(skeleton.SpriteLeftLeg1.spriteId);
             LeftLeg2.SetSprite(skeleton.SpriteLeftLeg2.spriteId);
@@ -108,6 +111,9 @@ public class GoalAnimationPart1Controller : MonoBehaviour {
             LeftLegCloth0.gameObject.SetActive(false);
             LeftLegCloth1.gameObject.SetActive(false);
             LeftLegCloth2.gameObject.SetActive(false);
+            LeftLegWoman0.gameObject.SetActive(true);
+            LeftLegWoman1.gameObject.SetActive(true);
+            LeftLegWoman2.gameObject.SetActive(true);
 
             LeftLegWoman0.SetSprite(skeleton.SpriteLeftLeg0.spriteId);
             LeftLegWoman1.SetSprite(skeleton.SpriteLeftLeg1.spriteId);
