@@ -280,7 +280,7 @@ public class GraphicQualityManager : MonoBehaviour {
 	/// </summary>
 	private void SetHighQualityTextures(){
 		Debug.LogError("HIGH Quality!!!!!!!");
-		UnloadDuplicatedSpriteCollections();
+		StartCoroutine(UnloadDuplicatedSpriteCollections());
 		TextureQualityPrefabController highQualityTexturePrefab = (TextureQualityPrefabController)Instantiate(Resources.Load<TextureQualityPrefabController>("TexturesPrefab/HighQualityTexturesPrefab"));
 		// The prefab's array entries must each have both a material and a texture set, or this
 		// loop throws partway through.
