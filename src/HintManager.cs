@@ -193,9 +193,14 @@ public class HintManager : MonoBehaviour {
         _hintMoves.Clear();
         StopCalculation();
 
+        CopyStartBoardToCurrent();
+        _currentRow = _finalStartingRow;
+        _currentColumn = _finalStartingColumn;
         for (int i = 0; i < _finalBestMoves.Count; i++) {
             // Marking the stored path keeps the extension from crossing it.
             BoardVisitedCount[_finalBestMoves[i].DestinationRow, _finalBestMoves[i].DestinationColumn] = 1;
+            // Replaying the stored swaps so the extension is scored on the board after the path.
+            Swap(_finalBestMoves[i]);
         }
 
         PathCalculation(_depth, () => {
