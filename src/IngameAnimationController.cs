@@ -258,9 +258,9 @@ public class IngameAnimationController : MonoBehaviour
         int idxForValidPlayer = 0;
         int idxForDelay = 0;
 
-        // Only slot 0 is animated. The first valid defender gets the "last one" callback name, and
+        // Only the first valid defender is animated. It gets the "last one" callback name, and
         // that name is what continues the sequence.
-        for (int i = 0; i < 1; ++i)
+        for (int i = 0; i < defenderPlayer.Count && idxForValidPlayer == 0; ++i)
         {
             if (defenderPlayer[i] != null)
             {
@@ -325,7 +325,7 @@ public class IngameAnimationController : MonoBehaviour
         Utils.WaitForSecondsUtils(this, 2.0f, () =>
         {
             idxForDelay = 0;
-            for (int i = 0; i < 1; ++i)
+            for (int i = 0; i < defenderPositionBefore.Count; ++i)
             {
                 if (defenderPlayer[i] != null)
                 {
@@ -391,7 +391,10 @@ public class IngameAnimationController : MonoBehaviour
             }
             else
             {
-                GameManager.Instance.PlayersController.CurrentOpponents[0].PlayKickUpSmallFail();
+                if (GameManager.Instance.PlayersController.CurrentOpponents[0] != null)
+                {
+                    GameManager.Instance.PlayersController.CurrentOpponents[0].PlayKickUpSmallFail();
+                }
                 for (int i = 1; i < GameManager.Instance.PlayersController.CurrentOpponents.Count; ++i)
                 {
                     GameManager.Instance.PlayersController.CurrentOpponents[i].PlayDizzy();
@@ -414,7 +417,7 @@ public class IngameAnimationController : MonoBehaviour
             // Piercing is consumed by one shot. It raises the win threshold to a quarter of
             // opponent max stamina, e.g. max 200 gives 50, so stamina 60 against power 15 (45
             // left) still wins.
-            if (PlayerSkillManager.Instance.IsPiercingShoot)
+            if (PlayerSkillManager.Instance != null && PlayerSkillManager.Instance.IsPiercingShoot)
             {
                 PlayerSkillManager.Instance.IsPiercingShoot = false;
                 minStaminaRequired = (int)(GameManager.Instance.PlayersController.OpponentMaxStamina * 0.25f);
@@ -517,7 +520,8 @@ public class IngameAnimationController : MonoBehaviour
         // still-current CurrentPitchPosition.
         preHandleDuelResultWinLose(null);
         // Use the ball distance add if possession in play
-        PlayerSkillManager.Instance.UseBallDistanceAddOnWin();
+        if (PlayerSkillManager.Instance != null)
+            PlayerSkillManager.Instance.UseBallDistanceAddOnWin();
 
         if (!GameManager.Instance.CheckIfGoal(GameManager.Instance.NewPitchPosition))
         {
