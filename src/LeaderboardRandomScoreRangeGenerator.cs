@@ -43,7 +43,7 @@ public class LeaderboardRandomScoreRangeGenerator {
 			extraRank--;
 
 		var max = rankEnd - extraRank - 1 - limitf;
-		var min = (rankStart) - extraRank - 1;
+		var min = Math.Max(0L, (rankStart) - extraRank - 1);
 
 
 		var offsetf = RNGGet(min, max);

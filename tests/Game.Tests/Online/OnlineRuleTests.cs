@@ -104,6 +104,26 @@ namespace Game.Tests.Online
 		}
 
 		[Fact]
+		public void AfterAWonMatchTheRandomOpponentIsFoundOnASmallLadder()
+		{
+			string save = TestGame.NewSaveFolder();
+			using (var world = new OnlineWorld())
+			{
+				world.OtherPlayer(OnlineWorld.OpenPvp);
+				using (GameHost host = TestGame.BootOnMap(save, -1, world.Url))
+				{
+					// After a won match the window reaches ten ranks above the player, past the two on the ladder.
+					SaveLoadManager.Instance.SetBool("WasLastPVPMatchWon", true);
+					OnlineWorld.OpenPvp(host);
+					host.RunCommand("send LaddersPopupController RandomOpponentButtonClick");
+					Assert.True(host.RunUntil(() => MatchIntroMenuManager.Instance.IsVisible, 10f), string.Join("\n", StandInEngine.LoggedExceptions));
+					Assert.NotEqual(NetworkManagerUnity.Instance.MyProfile.id, SharedManager.Instance.CurrentOpponentLadderEntity.belviniaProfileID);
+				}
+			}
+			Directory.Delete(save, true);
+		}
+
+		[Fact]
 		public void FacebookFriendsTheServerDoesNotKnowLeaveOnlyThePlayerInTheFriendsList()
 		{
 			string save = TestGame.NewSaveFolder();
