@@ -534,6 +534,7 @@ public class MapMenuManager : MonoBehaviour
 	{
 		if (!FacebookUnityManager.Instance.IsLoggedIn) return;
 		
+		friendsAvatarsDictionary = new Dictionary<int, List<FBFriend>>(friendsAvatarsDictionary);
 		RemoveAvatars();
 		
 		foreach (KeyValuePair<int, List<FBFriend>> data in friendsAvatarsDictionary)
@@ -1075,11 +1076,11 @@ public class MapMenuManager : MonoBehaviour
 				treshordIndex++;
 		}
 		
-		// The barrier stadium is capped at MapStadiums.Capacity - 1. Reaching that cap means no
+		// The barrier stadium is capped at MapStadiums.Count - 1. Reaching that cap means no
 		// further stage exists, so the "coming soon" label is shown.
-		currentLastStadium = System.Math.Min(MapStadiums.Capacity - 1, stageTresholds[treshordIndex]);
+		currentLastStadium = System.Math.Min(MapStadiums.Count - 1, stageTresholds[treshordIndex]);
 		
-		if (currentLastStadium == MapStadiums.Capacity - 1)
+		if (currentLastStadium == MapStadiums.Count - 1)
 			ComingSoonLabel.gameObject.SetActive(true);
 		else
 			ComingSoonLabel.gameObject.SetActive(false);
@@ -1109,9 +1110,9 @@ public class MapMenuManager : MonoBehaviour
 				treshordIndex++;
 		}
 		
-		currentLastStadium = System.Math.Min(MapStadiums.Capacity - 1, stageTresholds[treshordIndex]);
+		currentLastStadium = System.Math.Min(MapStadiums.Count - 1, stageTresholds[treshordIndex]);
 		
-		if (currentLastStadium == MapStadiums.Capacity - 1)
+		if (currentLastStadium == MapStadiums.Count - 1)
 			ComingSoonLabel.gameObject.SetActive(true);
 		else
 			ComingSoonLabel.gameObject.SetActive(false);
