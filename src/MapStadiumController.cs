@@ -221,7 +221,7 @@ public class MapStadiumController : MonoBehaviour
                         }
                         if (StadiumType == 2)
                         {
-                            result = new Vector3(2.5f, 6.2f, 0);
+                            result = new Vector3(2.5f, -6.2f, 0);
                         }
                         break;
 
