@@ -147,7 +147,7 @@ public class MatchResultRewardController : MonoBehaviour {
 	/// from here.
 	/// </summary>
 	private void CloneObjectDoAnimation(int stepsLeft, float timeStep){
-		if(!ResultsPopupController.Instance.AnimationsEnabled){
+		if(!ResultsPopupController.Instance.AnimationsEnabled || topBarIcon == null){
 			return;
 		}
 
