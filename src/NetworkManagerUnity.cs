@@ -329,7 +329,7 @@ public partial class NetworkManagerUnity : MonoBehaviour
         Debug.LogWarning("Network init failure: network functions not available.");
         Debug.LogException(exc);
 
-        if (this._isFirstInit)
+        if (this._isFirstInit && !this._hasFirstInitFailed)
         {
             this._hasFirstInitFailed = true;
             StartCoroutine(SharedManager.Instance.LoadLocally());
@@ -673,6 +673,7 @@ public partial class NetworkManagerUnity : MonoBehaviour
 
         var changes = new BelviniaGameProfile();
         bool needsUpdate = false;
+        var pendingFieldData = new Dictionary<string, object>();
 
         while (this._profileUpdateQueue.Count > 0)
         {
@@ -682,16 +683,18 @@ public partial class NetworkManagerUnity : MonoBehaviour
 
             if (fieldName == "Name")
             {
-                if (this.MyProfile.name != fieldData as string)
+                var currentName = pendingFieldData.ContainsKey(fieldName) ? pendingFieldData[fieldName] as string : this.MyProfile.name;
+                if (currentName != fieldData as string)
                 {
                     this._profileOnServerUpdatedQueue.Enqueue(updateRequest);
+                    pendingFieldData[fieldName] = fieldData;
                     changes.name = fieldData as string;
                     needsUpdate = true;
                 }
             }
             else
             {
-                var existingFieldData = this.MyProfile.GetKeyValueProperty<object>(fieldName);
+                var existingFieldData = pendingFieldData.ContainsKey(fieldName) ? pendingFieldData[fieldName] : this.MyProfile.GetKeyValueProperty<object>(fieldName);
                 // Sends when forced, when the stored value differs, or when a value appears where
                 // there was none; null replacing a stored value is never sent.
                 if (updateRequest.AlwaysUpdate || existingFieldData != null && !existingFieldData.Equals(fieldData) || existingFieldData == null && fieldData != null)
@@ -701,6 +704,7 @@ public partial class NetworkManagerUnity : MonoBehaviour
                         changes.properties = new BelviniaGameProfile.PropertyCollection();
                     }
                     changes.SetKeyValueProperty(fieldName, fieldData);
+                    pendingFieldData[fieldName] = fieldData;
                     this._profileOnServerUpdatedQueue.Enqueue(updateRequest);
                     needsUpdate = true;
                 }
@@ -1142,8 +1146,8 @@ public partial class NetworkManagerUnity : MonoBehaviour
                                     foreach (FriendGameProfile player in FriendsProfilesListCached)
                                     {
                                         // FBFriendEntity can be null when no friend matched the
-                                        // ID, which makes this comparison throw.
-                                        if (player.FBFriendEntity.ID == fbid)
+                                        // ID; such profiles are skipped.
+                                        if (player.FBFriendEntity != null && player.FBFriendEntity.ID == fbid)
                                         {
                                             player.score = resultScore;
                                             player.winRatio = (float)score.profile.properties.OverallWinRatio.GetValueOrDefault(0.0);
