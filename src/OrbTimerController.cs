@@ -8,6 +8,7 @@ public class OrbTimerController : MonoBehaviour
 
     float _currentTime;
     float _maxTime;
+    int _setTimeId;
 
     Action callback;
 
@@ -51,11 +52,16 @@ public class OrbTimerController : MonoBehaviour
 
         _currentTime = 0.0f;
         _maxTime = _time;
+        int setTimeId = ++_setTimeId;
       
         callback = _callback;
 
         Utils.WaitForSecondsUtils(this, _delay, () =>
         {
+            if (setTimeId != _setTimeId)
+            {
+                return;
+            }
             Clock.SetActive(true);
             // Setting the time after the delay starts the countdown in Update.
             _currentTime = _time;
