@@ -1201,9 +1201,10 @@ public class OrbsManager : MonoBehaviour
 			}
 		}
 		// The refill is retried until the board holds at least one run of three in a straight
-		// line. Only then are spawn animations started.
+		// line, or until no refill of these slots could make one. Only then are spawn animations
+		// started.
 		bool isAnyComboOnBoard = CheckIfAnyComboOnBoard();
-		if (isAnyComboOnBoard)
+		if (isAnyComboOnBoard || !CanRefillFormLine(orbsList))
 		{
 			for (int i = 0; i < orbsList.Count; i++)
 			{
@@ -1227,10 +1228,50 @@ public class OrbsManager : MonoBehaviour
 				Board[orbsList[i].CurrentRow, orbsList[i].CurrentColumn] = null;
 				Destroy(orbsList[i].gameObject);
 			}
-			// This recursion has no depth limit. It ends only when a random refill produces a line
-			// of three.
+			// This recursion has no depth limit. It runs only while a line of three can still be
+			// made, and ends when a random refill produces one.
 			CreateOrbsAndCheckForCombos(_callback);
 		}
+	}
+
+	private bool CanRefillFormLine(List<Orb> newOrbs)
+	{
+		for (int i = 0; i < 6; i++)
+		{
+			for (int j = 0; j < 7; j++)
+			{
+				if ((j + 2 < 7 && CanTripleMatch(newOrbs, Board[i, j], Board[i, j + 1], Board[i, j + 2]))
+					|| (i + 2 < 6 && CanTripleMatch(newOrbs, Board[i, j], Board[i + 1, j], Board[i + 2, j])))
+				{
+					return true;
+				}
+			}
+		}
+		return false;
+	}
+
+	private bool CanTripleMatch(List<Orb> newOrbs, params Orb[] triple)
+	{
+		bool hasNew = false;
+		OrbColor fixedColor = OrbColor.Count;
+		foreach (Orb orb in triple)
+		{
+			if (orb == null)
+			{
+				return false;
+			}
+			if (newOrbs.Contains(orb))
+			{
+				hasNew = true;
+				continue;
+			}
+			if (fixedColor != OrbColor.Count && orb.Color != fixedColor)
+			{
+				return false;
+			}
+			fixedColor = orb.Color;
+		}
+		return hasNew;
 	}
 
 	private void OrbsMovementFinished()
@@ -1849,7 +1890,10 @@ public class OrbsManager : MonoBehaviour
 		}
 		// The defender flag is cleared on every move before the effects run. It is set again only
 		// when TheDefender fires this move.
-		pSkillManager.IsTheDefender = false;
+		if (pSkillManager != null)
+		{
+			pSkillManager.IsTheDefender = false;
+		}
 		Action actionAfterPassiveSkill = () =>
 		{
 			Debug.LogWarning("actionAfterPassiveSkill");
