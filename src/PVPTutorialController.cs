@@ -213,7 +213,8 @@ public class PVPTutorialController : MonoBehaviour
     public void StopTutorialGlowAnimation()
     {
         DoTutorailAnimation = false;
-        RandomOpponentPlayButtonSprite.gameObject.SetActive(false);
+        if (RandomOpponentPlayButtonSprite != null)
+            RandomOpponentPlayButtonSprite.gameObject.SetActive(false);
     }
     
     void TutorialGlowDoAnimation(float valueFrom, float valueTo)
