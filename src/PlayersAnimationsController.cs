@@ -696,13 +696,16 @@ public class PlayersAnimationsController : MonoBehaviour
 
     private void animationFinished()
     {
-        // The callback is cleared after its first call, so later calls do nothing. It runs before
-        // IsWhileAnimation is cleared, so the callback still sees it as true.
+        // The callback is cleared before its first call, so later calls do nothing and a scene it
+        // chains keeps its own callback. It runs before IsWhileAnimation is cleared, so the
+        // callback still sees it as true.
         if (animationCallback != null)
         {
-            animationCallback();
+            var callback = animationCallback;
             animationCallback = null;
-            IsWhileAnimation = false;
+            callback();
+            if (animationCallback == null)
+                IsWhileAnimation = false;
         }
     }
 
