@@ -153,9 +153,9 @@ public static class PlayersData
 
 		//In case that all the characters of this potential were acquired
 		tempPotential = potential + 1;
-		// Then searches upward from potential + 1; if no player with these stars exists at any
-		// higher potential, this loop never ends.
-		while (retList.Count == 0) {
+		// Then searches upward from potential + 1; it stops once no player with these stars
+		// exists at any higher potential.
+		while (retList.Count == 0 && playersBasingOnStars.Exists (x => x.EvolutionRange >= tempPotential)) {
 			for(int i = 0 ; i < playersBasingOnStars.Count ; i++) {
 				PlayerDataEntity p = playersBasingOnStars[i];
 
@@ -165,6 +165,11 @@ public static class PlayersData
 			}
 			
 			tempPotential ++;
+		}
+
+		// None higher either: every player with these stars, the squad rule aside.
+		if (retList.Count == 0) {
+			retList.AddRange (playersBasingOnStars);
 		}
 
 		return retList;
