@@ -57,8 +57,8 @@ public class PopupController : MonoBehaviour {
 			var parameters0 = iTween.Hash("ignoretimescale", true, "islocal", true, "scale", new Vector3(0,0,1), "easetype", iTween.EaseType.easeInBack, "time", .3f, "oncompletetarget", this.gameObject, "oncomplete", "HideCompleted");
 			iTween.ScaleTo(this.gameObject, parameters0);
 
-			// Stored only for the animated path; an immediate hide never calls HideCompleted, so
-			// its callback is dropped and the popup stays active at zero scale.
+			// Stored only for the animated path; an immediate hide deactivates the popup and runs
+			// its callback directly.
 			this._hideCallback = callback;
 		}else{
 			// Scale (0,0,1) keeps z at one, matching what the animated hide ends on.
@@ -71,6 +71,12 @@ public class PopupController : MonoBehaviour {
 				if(this.Overlay.GetComponent<BoxCollider>() != null){
 					this.Overlay.GetComponent<BoxCollider>().enabled = false;
 				}
+			}
+
+			this.gameObject.SetActive (false);
+
+			if (callback != null) {
+				callback ();
 			}
 		}
 	}
