@@ -175,7 +175,7 @@ public class PowerupsManager : MonoBehaviour
 
     /// <summary>
     /// Six slots but only five are filled in Initialize; the sixth stays null, and
-    /// SetAllPowerupsAsAvailable walks every slot.
+    /// SetAllPowerupsAsAvailable skips it.
     /// </summary>
     private PowerUp[] powerUpsArray = new PowerUp[6];
 
@@ -310,6 +310,11 @@ public class PowerupsManager : MonoBehaviour
     {
         for (int i = 0; i < powerUpsArray.Length; i++)
         {
+            if (powerUpsArray[i] == null)
+            {
+                continue;
+            }
+
             powerUpsArray[i].isAvailableInCurrentMatch = true;
             powerUpsArray[i].usesCurrentMatch = 0;
             powerUpsArray[i].buysCurrentMatch = 0;
