@@ -207,6 +207,10 @@ public class PvpEnergyManager : MonoBehaviour {
 	
 	public void DecreasePVPEnergy(int value) {
 		// No lower bound is applied; callers must check the balance first or energy goes negative.
+		if (_PVPEnergy >= MaxPVPEnergy) {
+			_timeToNextPVPEnergy = ParametersManager.Instance.MaxTimeToRefillPVPEnergy;
+			SaveLastUpdateTime();
+		}
 		_PVPEnergy -= value;
 		
 		SavePVPEnergy();
@@ -239,8 +243,8 @@ public class PvpEnergyManager : MonoBehaviour {
 	/// Saves the last update time.
 	/// </summary>
 	void SaveLastUpdateTime() {
-		// Stored with the current culture's format and parsed back with DateTime.Parse, so a
-		// culture change between save and load can make parsing fail.
+		// Stored with the current culture's format; text a culture change made unreadable counts
+		// as now when read back.
 		SaveLoadManager.Instance.SetString("PVPEnergyDate", DateTime.Now.ToString());
 	}
 	
@@ -250,11 +254,16 @@ public class PvpEnergyManager : MonoBehaviour {
 	void SaveLastUpdateTime(DateTime time) {
 		// Refuses to move the stored refill time backwards, so an older time never overwrites a
 		// newer one.
-		if (!string.IsNullOrEmpty(SaveLoadManager.Instance.GetString("PVPEnergyDate", string.Empty)) && time <= DateTime.Parse(SaveLoadManager.Instance.GetString("PVPEnergyDate", string.Empty)))
+		if (!string.IsNullOrEmpty(SaveLoadManager.Instance.GetString("PVPEnergyDate", string.Empty)) && time <= ParseSavedTime(SaveLoadManager.Instance.GetString("PVPEnergyDate", string.Empty)))
 		{
 			return;
 		}
 		SaveLoadManager.Instance.SetString("PVPEnergyDate", time.ToString());
+	}
+	
+	private static DateTime ParseSavedTime(string text) {
+		DateTime result;
+		return DateTime.TryParse(text, out result) ? result : DateTime.Now;
 	}
 	
 	/// <summary>
@@ -263,7 +272,7 @@ public class PvpEnergyManager : MonoBehaviour {
 	void LoadLastUpdateTime() {
 		if (!string.IsNullOrEmpty(SaveLoadManager.Instance.GetString("PVPEnergyDate", string.Empty)))
 		{
-			DateTime lastLogoutTime = DateTime.Parse(SaveLoadManager.Instance.GetString("PVPEnergyDate", string.Empty));
+			DateTime lastLogoutTime = ParseSavedTime(SaveLoadManager.Instance.GetString("PVPEnergyDate", string.Empty));
 			
 			TimeSpan timePassedSinceLastLogin = DateTime.Now - lastLogoutTime;
 	        // Whole intervals elapsed. Example: 700 s elapsed with a 300 s interval gives 2

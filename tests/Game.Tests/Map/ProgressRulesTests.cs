@@ -117,5 +117,22 @@ namespace Game.Tests.Map
 			}
 			Directory.Delete(save, true);
 		}
+
+		[Fact]
+		public void TicketsSpentFromAFullStockAreNotGivenBackAtOnce()
+		{
+			string save = TestGame.NewSaveFolder();
+			using (TestGame.BootOnMap(save))
+			{
+				// Full since three refill intervals ago, then a ticket is spent.
+				SaveLoadManager.Instance.SetString("PVPEnergyDate", DateTime.Now.AddSeconds(-3 * ParametersManager.Instance.MaxTimeToRefillPVPEnergy).ToString());
+				PvpEnergyManager.Instance.PVPEnergyUseConfirmationPopup(1, null);
+			}
+			using (MapPlayer.Restart(save))
+			{
+				Assert.Equal(PvpEnergyManager.Instance.MaxPVPEnergy - 1, PvpEnergyManager.Instance.PVPEnergy);
+			}
+			Directory.Delete(save, true);
+		}
 	}
 }
