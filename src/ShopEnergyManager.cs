@@ -242,9 +242,14 @@ public class ShopEnergyManager : MonoBehaviour {
 
 	public void BuyEnergyWithoutConfirmation(int packageID, Action<bool> callback)
 	{
-		// Despite its name, packageID indexes the slot array here, unlike GetPackagePrice, which
-		// matches on ID.
-		var energyPackage = energyItems [packageID];
+		// Like GetPackagePrice, rows are rebuilt and the active row is matched on ID.
+		SetItems ();
+		var energyPackage = energyItems.FirstOrDefault (item => item.gameObject.activeSelf && item.ID == packageID);
+		if (energyPackage == null) {
+			if (callback != null)
+				callback(false);
+			return;
+		}
 		_Buy (energyPackage, callback);
 	}
 
@@ -256,9 +261,9 @@ public class ShopEnergyManager : MonoBehaviour {
 	{
 		SetItems ();
 
-		// Hidden rows keep the ID from an earlier SetItems, so a stale row can also match here.
+		// Hidden rows keep the ID from an earlier SetItems, so only active rows are matched here.
 		for (int i = 0; i < energyItems.Length; i++) {
-			if (energyItems [i].ID == packageID) {
+			if (energyItems [i].gameObject.activeSelf && energyItems [i].ID == packageID) {
 				return (int)energyItems [i].Price;
 			}
 		}
