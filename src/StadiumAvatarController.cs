@@ -12,6 +12,19 @@ public class StadiumAvatarController : MonoBehaviour
     private FBFriend FriendEntity;
     private bool isUser;
 
+    void OnDestroy()
+    {
+        UnsubscribeAvatarEvents();
+    }
+
+    private void UnsubscribeAvatarEvents()
+    {
+        if (FriendEntity != null)
+            FriendEntity.AvatarDownloadedEvent -= OnAvatarDownloadFinished;
+        if (FacebookUnityManager.Instance.User != null)
+            FacebookUnityManager.Instance.User.AvatarDownloadedEvent -= OnAvatarDownloadFinished;
+    }
+
     void Start()
     {
        
@@ -19,6 +32,7 @@ public class StadiumAvatarController : MonoBehaviour
 
     public void Init(FBFriend entitiy = null, bool _isUser = false)
     {        
+        UnsubscribeAvatarEvents();
         FriendEntity = entitiy;
         isUser = _isUser;
 
@@ -41,8 +55,7 @@ public class StadiumAvatarController : MonoBehaviour
         }
         else
         {
-            // The handler is added but never removed, so each Init without a texture adds another
-            // subscription.
+            // The handler is removed on download, on the next Init and on destroy.
             FacebookUnityManager.Instance.User.AvatarDownloadedEvent += OnAvatarDownloadFinished;
         }
     }
@@ -71,6 +84,7 @@ public class StadiumAvatarController : MonoBehaviour
 
     private void OnAvatarDownloadFinished()
     {
+        UnsubscribeAvatarEvents();
         if (isUser)
             SetAvatar(FacebookUnityManager.Instance.User.AvatarTexture);
         else
