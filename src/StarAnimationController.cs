@@ -205,11 +205,11 @@ public class StarAnimationController : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// ShowGlow leads to HideGlow, which also reveals one more part while StarProgress is below 5.
+	/// ShowGlowNewPlayer pulses the glow without revealing a part, so progress stays as shown.
 	/// </summary>
 	void BackToPreviousPositionFinished()
 	{
-		ShowGlow();
+		ShowGlowNewPlayer();
 
 		StarsParticleEffect.gameObject.SetActive(true);
 		StarsParticleEffect.Play();
