@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using Swrve;
 using Swrve.Messaging;
 
@@ -664,7 +665,7 @@ public class SwrveManager : MonoBehaviour, ISwrvePushNotificationListener, ISwrv
         {
             float val = -1.0f;
             string str = sdk.ResourceManager.GetResourceAttribute<string>(uid, attribKey, (-1f).ToString());
-            if (!string.IsNullOrEmpty(str) && float.TryParse(str, out val) && val >= 0.0f && val != assign)
+            if (!string.IsNullOrEmpty(str) && float.TryParse(str, NumberStyles.Float, CultureInfo.InvariantCulture, out val) && val >= 0.0f && val != assign)
             {
                 assign = val;
                 return true;
@@ -723,59 +724,73 @@ public class SwrveManager : MonoBehaviour, ISwrvePushNotificationListener, ISwrv
             {
                 string uidKey = "skill." + enumId.ToString().ToLower();
 
+                val = -1;
                 if (LoadInt(uidKey, "requiredmatch", ref val))
                 {
                     playerSkill.RequiredMatch = val;
                     GameGlobals.SetBaseSkillMatchRequirements(enumId, val);
                 }
+                val = -1;
                 if (LoadInt(uidKey, "doubleattack", ref val))
                 {
                     playerSkill.DoubleAttack = val > 0;
                 }
+                valF = -1.0f;
                 if (LoadFloat(uidKey, "decreasestaminapercent", ref valF))
                 {
                     playerSkill.DecreaseStaminaPercent = valF;
                 }
+                val = -1;
                 if (LoadInt(uidKey, "balldistanceaddonwin", ref val))
                 {
                     playerSkill.BallDistanceAddOnWin = val;
                 }
+                val = -1;
                 if (LoadInt(uidKey, "donotadvancetimer", ref val))
                 {
                     playerSkill.DoNotAdvanceTimer = val > 0;
                 }
+                valF = -1.0f;
                 if (LoadFloat(uidKey, "regeneratestamina", ref valF))
                 {
                     playerSkill.RegenerateStaminaPercent = valF;
                 }
+                valF = -1.0f;
                 if (LoadFloat(uidKey, "increasepower", ref valF))
                 {
                     playerSkill.IncreasePowerPercent = valF;
                 }
+                val = -1;
                 if (LoadInt(uidKey, "doubleenergybottles", ref val))
                 {
                     playerSkill.DoubleEnergyBottles = val > 0;
                 }
+                val = -1;
                 if (LoadInt(uidKey, "pierceshoot", ref val))
                 {
                     playerSkill.PierceShoot = val > 0;
                 }
+                valF = -1.0f;
                 if (LoadFloat(uidKey, "increasedstatswhenloosing", ref valF))
                 {
                     playerSkill.IncreasedStatsWhenLoosing = valF;
                 }
+                valF = -1.0f;
                 if (LoadFloat(uidKey, "increasevstwopower", ref valF))
                 {
                     playerSkill.IncreaseVSTwoPower = valF;
                 }
+                valF = -1.0f;
                 if (LoadFloat(uidKey, "increasecoinreward", ref valF))
                 {
                     playerSkill.IncreaseCoinReward = valF;
                 }
+                valF = -1.0f;
                 if (LoadFloat(uidKey, "increasexpreward", ref valF))
                 {
                     playerSkill.IncreaseXPReward = valF;
                 }
+                valF = -1.0f;
                 if (LoadFloat(uidKey, "opponentattackreduce", ref valF))
                 {
                     playerSkill.OpponentAttackReduce = valF;
@@ -783,6 +798,7 @@ public class SwrveManager : MonoBehaviour, ISwrvePushNotificationListener, ISwrv
 
                 for (int j = 1; j <= 6; ++j)
                 {
+                    val = -1;
                     if (LoadInt(uidKey, ("decreasecostperrarity" + j), ref val))
                     {
                         GameGlobals.SetDecreaseSkillMatchRequirementPerType(enumId, j - 1, val);
