@@ -785,8 +785,12 @@ public class TutorialManager : MonoBehaviour
     {
         if (this.TutorialSteps[this.CurrentStep].TimeToHide != -1)
         {
+            int r_waitStep = this.CurrentStep;
             Utils.WaitForSecondsUtils(this, this.TutorialSteps[this.CurrentStep].TimeToHide, () => {
-                this.NotifyTutorialStep(TutorialStepCondition.Wait);
+                if (this.CurrentStep == r_waitStep)
+                {
+                    this.NotifyTutorialStep(TutorialStepCondition.Wait);
+                }
             });
         }
     }
@@ -2069,8 +2073,12 @@ public class TutorialManager : MonoBehaviour
 
         if (this.TutorialSteps[this.CurrentStep].TimeToHide != -1)
         {
+            GameObject r_guide = instance.gameObject;
             Utils.WaitForSecondsUtils(this, this.TutorialSteps[this.CurrentStep].TimeToHide, () => {
-                this.hideguide();
+                if (this.currentGuide == r_guide)
+                {
+                    this.hideguide();
+                }
             });
         }
         // Board steps supply their own overlay through orb highlighting, so the darkening overlay
