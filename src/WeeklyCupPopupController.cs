@@ -231,7 +231,7 @@ public class WeeklyCupPopupController : MonoBehaviour {
 
     /// <summary>
     /// Fires the callback only on exactly the 32nd call. If the ladder returns fewer than 32
-    /// scores, the callback never runs and downloadInProgress stays true.
+    /// scores, the callback never runs.
     /// </summary>
     public void WaitForOpponentData (Action callback) {
         opponentDataDownloaded += 1;
@@ -275,9 +275,18 @@ public class WeeklyCupPopupController : MonoBehaviour {
                         Opponents.Add(opp);
                         WaitForOpponentData(callback);
                     }
-                }, LaddersController.ShowErrorPopup, count, offset, null);
+                    if (scores.Length < count) {
+                        downloadInProgress = false;
+                    }
+                }, (error) => {
+                    downloadInProgress = false;
+                    LaddersController.ShowErrorPopup(error);
+                }, count, offset, null);
             
-        }, LaddersController.ShowErrorPopup);
+        }, (error) => {
+            downloadInProgress = false;
+            LaddersController.ShowErrorPopup(error);
+        });
     }
 
     private void SaveOpponents() {
@@ -300,6 +309,7 @@ public class WeeklyCupPopupController : MonoBehaviour {
             saveInProgress = false;
         }, (error) => {
             Debug.LogError("Failed to save tournament participants");
+            SetCurrentStage(0);
             saveInProgress = false;
         });
     }
@@ -333,11 +343,11 @@ public class WeeklyCupPopupController : MonoBehaviour {
                 Opponents.Add(LaddersController.CreateLadderPlayerEntityFromBelviniaEntitiesScore(score));
 
                 if (NetworkManagerUnity.Instance.IsMyProfile(score.profile_id)) {
-                    myTournamentID = i;
-                    if(myTournamentID % 2 == 0) {
-                        myOpponentTournamentID = i + 1;
+                    myTournamentID = Opponents.Count - 1;
+                    if(i % 2 == 0) {
+                        myOpponentTournamentID = myTournamentID + 1;
                     } else {
-                        myOpponentTournamentID = i - 1;
+                        myOpponentTournamentID = myTournamentID - 1;
                     }
                 }
                 if(lastLoadedOpponentNumber < (currentStage - 1)) {
@@ -351,6 +361,7 @@ public class WeeklyCupPopupController : MonoBehaviour {
         (System.Exception error) => {
             Debug.LogError("Failed to load participants");
             downloadInProgress = false;
+            pairsAmount = 0;
             callback();
         },
         (uint)100, 
@@ -604,7 +615,7 @@ public class WeeklyCupPopupController : MonoBehaviour {
             return;
         }
 
-        if (downloadInProgress) {
+        if (downloadInProgress || currentStage == 0) {
             return;
         }
         // Slot 1 is always the local player's opponent, because of SwitchPlayerPairToTop.

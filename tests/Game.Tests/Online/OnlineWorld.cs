@@ -92,9 +92,9 @@ namespace Game.Tests.Online
 
 		/// <summary>Players who are on the server's ladder without playing now: each an account, a profile with the given saved
 		/// formation and a ladder score, made through the server's routes.</summary>
-		public void AddLadderPlayers(int count, JsonNode formation, int firstScore)
+		public void AddLadderPlayers(int count, JsonNode formation, int firstScore, int first = 0)
 		{
-			for (int i = 0; i < count; i++)
+			for (int i = first; i < first + count; i++)
 			{
 				string email = "ladder" + i + "@example.test";
 				Send(HttpMethod.Post, "accounts", null, new JsonObject { ["email_address"] = email, ["password"] = "pw", ["fullname"] = "Ladder " + i });

@@ -108,5 +108,35 @@ namespace Game.Tests.Online
 			}
 			Directory.Delete(save, true);
 		}
+
+		[Fact]
+		public void ALadderTooShortForTheBracketDrawsNothingAndTheDrawIsTriedAgainOnTheNextVisit()
+		{
+			string save = TestGame.NewSaveFolder();
+			using (var world = new OnlineWorld())
+			{
+				JsonNode formation = null;
+				world.OtherPlayer(host =>
+				{
+					OnlineWorld.OpenPvp(host);
+					formation = world.Profile()["properties"]["Formation"];
+				});
+				world.AddLadderPlayers(10, formation, 1);
+				using (GameHost host = TestGame.BootOnMap(save, -1, world.Url))
+				{
+					OnlineWorld.OpenPvp(host);
+					host.RunCommand("send PvpPopupController TabClick 0");
+					host.RunSeconds(3f);
+					Assert.Equal(0, SaveLoadManager.Instance.GetInt("CurrentTournamentStage", 0));
+
+					// Enough players for the bracket: the next visit draws it.
+					world.AddLadderPlayers(20, formation, 11, 10);
+					host.RunCommand("send PvpPopupController TabClick 1");
+					host.RunCommand("send PvpPopupController TabClick 0");
+					Assert.True(host.RunUntil(() => SaveLoadManager.Instance.GetInt("CurrentTournamentStage", 0) == 32, 10f), "no draw on the next visit");
+				}
+			}
+			Directory.Delete(save, true);
+		}
 	}
 }
