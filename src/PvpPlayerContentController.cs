@@ -153,6 +153,14 @@ public class PvpPlayerContentController : MonoBehaviour
         SetAvatar(FacebookUnityManager.Instance.User.AvatarTexture);
     }
 
+    void OnDestroy()
+    {
+        if (FBFriendEntity != null)
+            FBFriendEntity.AvatarDownloadedEvent -= OnAvatarDownloadFinished;
+        if (FacebookUnityManager.Instance.User != null)
+            FacebookUnityManager.Instance.User.AvatarDownloadedEvent -= OnUserAvatarDownloadFinished;
+    }
+
     void SetAvatar(Texture playerAvatar)
     {
         // A null texture leaves the default avatar in place.
