@@ -109,7 +109,7 @@ public class FriendsLeaderboardLevelController : MonoBehaviour
 					// Stored scores are strings; a non-numeric value makes int.Parse throw.
 					matchScore = int.Parse(list[i].matchScores[mapId.ToString()]);
 				}
-				if (matchScore > 0)
+				if (matchScore > 0 && list[i].FBFriendEntity != null)
 				{
 					NumOfPlayersWithScore++;
 					CreateFreindItem(list[i].FBFriendEntity , list[i].belviniaGameProfile.properties.Level.Value,(i+1), matchScore );

@@ -147,6 +147,8 @@ public class LaddersPopupController : MonoBehaviour
 		
 		foreach(FriendGameProfile friend in NetworkManagerUnity.FriendsProfilesListCached)
 		{
+			if (friend.FBFriendEntity == null)
+				continue;
 			LadderPlayerEntity le = new LadderPlayerEntity(
 						friend.FBFriendEntity.Name,
 						0,
