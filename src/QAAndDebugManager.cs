@@ -304,13 +304,13 @@ public class QAAndDebugManager : MonoBehaviour
 
 	
 	/// <summary>
-	/// Sets the unlocked indexes from the list Capacity, which can exceed its Count.
+	/// Sets the unlocked indexes to the last stadium in the list.
 	/// </summary>
 	public void UnlockMap()
 	{
 		MapMenuManager.Instance.MapScrollableArea.ContentLength = MapMenuManager.Instance.MaxContentLength;
-        ParametersManager.Instance.CurrentlyUnlockedMapIndex = MapMenuManager.Instance.MapStadiums.Capacity - 1;
-        ParametersManager.Instance.LastUnlockedStadiumIndex = MapMenuManager.Instance.MapStadiums.Capacity - 1;
+        ParametersManager.Instance.CurrentlyUnlockedMapIndex = MapMenuManager.Instance.MapStadiums.Count - 1;
+        ParametersManager.Instance.LastUnlockedStadiumIndex = MapMenuManager.Instance.MapStadiums.Count - 1;
 		MapMenuManager.Instance.Start();
 	}
 	
