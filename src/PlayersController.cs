@@ -645,7 +645,7 @@ public class PlayersController : MonoBehaviour
     {
         GameManager.Instance.CurrentOpponentPower = randomizeOpponentPower(out GameManager.Instance.IsCurrentStaminaRegeneration, forceDamage);
         
-        if (PlayerSkillManager.Instance.IsTheDefender)
+        if (PlayerSkillManager.Instance != null && PlayerSkillManager.Instance.IsTheDefender)
         {
             Debug.Log("The Defender decreases opponent attack!");
             // For example, a roll of 500 with a reduce of 0.3 gives (int)(500 * 0.7) = 350.
