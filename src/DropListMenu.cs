@@ -36,9 +36,9 @@ public class DropListMenu : MonoBehaviour {
 	}
 
 	public void SetPowerupsButtons() {
-		// Assumes PowerUpButtons holds at least six entries and that PowerUpType values 0 to 5
+		// Assumes PowerUpButtons holds an entry for each power-up and that PowerUpType values
 		// line up with button slots.
-		for (int i = 0; i < 6; i++) {
+		for (int i = 0; i < (int)PowerUpType.Count; i++) {
 			PowerUpButtons[i].SetPowerUp(PowerupsManager.Instance.GetPowerUp((PowerUpType)i));
 		}
 	}
