@@ -9,7 +9,7 @@ using Xunit;
 namespace Game.Tests.Achievements
 {
 	/// <summary>
-	/// The few managers the achievements job needs, on game objects with their fields wired as the
+	/// The few managers the achievement tests need, on game objects with their fields wired as the
 	/// scene held them, over a fresh save folder. Restart() copies the save folder and builds them
 	/// anew over the copy, so nothing but the files carries over.
 	/// </summary>

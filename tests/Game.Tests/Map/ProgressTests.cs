@@ -38,7 +38,7 @@ namespace Game.Tests.Map
 				// The academy offer shown on the map at each start, closed.
 				Assert.True(host.RunCommand("click BuyYACloseButton"));
 				host.RunSeconds(1f);
-				// The results popup's XP, as its closing pays it (the match itself is the match jobs' part).
+				// The results popup's XP, as its closing pays it (the match itself is the match tests' part).
 				XpLevelManager.Instance.AddXpWithSave(XpLevelManager.Instance.GetNextLevelXp());
 				Assert.True(host.RunUntil(() => PopupsManager.Instance.IsLevelUpPopupActive, 5f), "no level-up popup");
 				Assert.Equal(2, XpLevelManager.Instance.Level);

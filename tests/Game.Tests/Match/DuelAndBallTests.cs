@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests.Match
 {
-	/// <summary>Issue 11, job 2: the duel and the ball.</summary>
+	/// <summary>The duel and the ball.</summary>
 	public class DuelAndBallTests
 	{
 		[Fact]

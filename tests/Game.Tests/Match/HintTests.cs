@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests.Match
 {
-	/// <summary>Issue 11, job 8: after a duel a hint is shown, three per match.</summary>
+	/// <summary>After a duel a hint is shown, three per match.</summary>
 	public class HintTests
 	{
 		[Fact]

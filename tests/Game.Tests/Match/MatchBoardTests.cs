@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests.Match
 {
-	/// <summary>Issue 11, job 1: the match board (a drag over orbs of one colour).</summary>
+	/// <summary>The match board (a drag over orbs of one colour).</summary>
 	public class MatchBoardTests
 	{
 		[Fact]

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests.Match
 {
-	/// <summary>Issue 11, job 3: the coin toss, the timer and the halves.</summary>
+	/// <summary>The coin toss, the timer and the halves.</summary>
 	public class TimerAndHalvesTests
 	{
 		[Fact]

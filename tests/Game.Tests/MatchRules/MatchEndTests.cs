@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests.MatchRules
 {
-	/// <summary>Jobs 4 and 9: the match's end, its objectives, and the results on the map.</summary>
+	/// <summary>The match's end, its objectives, and the results on the map.</summary>
 	public class MatchEndTests
 	{
 		[Fact]

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests.MatchRules
 {
-	/// <summary>Job 7: the opponent's turn, by its matching data and its power per level.</summary>
+	/// <summary>The opponent's turn, by its matching data and its power per level.</summary>
 	public class OpponentTests
 	{
 		[Fact]

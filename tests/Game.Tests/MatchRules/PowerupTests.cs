@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests.MatchRules
 {
-	/// <summary>Job 5: the five power-ups in a match, their lock and the shop with none left.</summary>
+	/// <summary>The five power-ups in a match, their lock and the shop with none left.</summary>
 	public class PowerupTests
 	{
 		[Fact]

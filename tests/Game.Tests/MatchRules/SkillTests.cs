@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests.MatchRules
 {
-	/// <summary>Job 6: a player's special skill triggered by a long chain of his major colour.</summary>
+	/// <summary>A player's special skill triggered by a long chain of his major colour.</summary>
 	public class SkillTests
 	{
 		[Fact]

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests.Online
 {
-	/// <summary>The rules the online jobs rest on: a server that refuses, an empty ladder, its top, Facebook friends the server doesn't
+	/// <summary>The rules the online features rest on: a server that refuses, an empty ladder, its top, Facebook friends the server doesn't
 	/// know.</summary>
 	public class OnlineRuleTests
 	{

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests.Online
 {
-	/// <summary>Issue 10's game side and the profile sync job: the account, the session, the data files and the profile a
+	/// <summary>The profile sync: the account, the session, the data files and the profile a
 	/// fresh start makes on the server, kept on a restart, and the batched profile update.</summary>
 	public class ProfileSyncTests
 	{

@@ -50,7 +50,7 @@ namespace Game.Tests.Online
 					Assert.True(host.RunUntil(() => MatchIntroMenuManager.Instance.IsVisible, 10f));
 					Assert.Equal(opponent, SharedManager.Instance.CurrentOpponentLadderEntity.belviniaProfileID);
 					AssertSavedFormation(world, opponent);
-					// (The results popup's objectives still throw on the map: ResultsPopupController, the match job's.)
+					// (The results popup's objectives still throw on the map: ResultsPopupController.)
 					Assert.Empty(StandInEngine.LoggedExceptions.Where(e => !e.StackTrace.Contains("ResultsPopupController")));
 				}
 			}

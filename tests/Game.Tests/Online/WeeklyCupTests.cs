@@ -102,7 +102,7 @@ namespace Game.Tests.Online
 					PlayRound(host, "MatchWinButton");
 					Assert.Equal(1, SaveLoadManager.Instance.GetInt("CurrentTournamentStage", 0));
 					Assert.Equal(1, ParametersManager.Instance.ToursWon);
-					// (The results popup's objectives still throw on the map: ResultsPopupController, the match job's.)
+					// (The results popup's objectives still throw on the map: ResultsPopupController.)
 					Assert.Empty(StandInEngine.LoggedExceptions.Where(e => !e.StackTrace.Contains("ResultsPopupController")));
 				}
 			}

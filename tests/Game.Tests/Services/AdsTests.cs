@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests.Services
 {
-	/// <summary>Issue 12, job 12: the rewarded video pays its gems within its limits; interstitials by the match-count rules.</summary>
+	/// <summary>The rewarded video pays its gems within its limits; interstitials by the match-count rules.</summary>
 	public class AdsTests
 	{
 		[Fact]

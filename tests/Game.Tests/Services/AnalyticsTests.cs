@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Game.Tests.Services
 {
-	/// <summary>Issue 12, job 13: analytics events built and, with the sink unreachable, kept and counted.</summary>
+	/// <summary>Analytics events built and, with the sink unreachable, kept and counted.</summary>
 	public class AnalyticsTests
 	{
 		static JsonElement Cached(int slot)

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Game.Tests.Services
 {
-	/// <summary>Issue 20: the developers' scenes and tools reached with the host's hotkeys (F5 the Facebook page, F6 the
+	/// <summary>The developers' scenes and tools reached with the host's hotkeys (F5 the Facebook page, F6 the
 	/// local leaderboard, F7 the developers' scene) and the map's editor tool.</summary>
 	public class DeveloperScenesTests
 	{

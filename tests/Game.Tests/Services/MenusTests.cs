@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests.Services
 {
-	/// <summary>Issue 12, job 15: the back button and the quit popup; news, help and credits; the team name.</summary>
+	/// <summary>The back button and the quit popup; news, help and credits; the team name.</summary>
 	public class MenusTests
 	{
 		[Fact]

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Game.Tests.Services
 {
-	/// <summary>Issue 12, job 11: the local notifications rebuilt when energy, the academy or a tournament change.</summary>
+	/// <summary>The local notifications rebuilt when energy, the academy or a tournament change.</summary>
 	public class NotificationsTests
 	{
 		static EtceteraAndroid.StandInNotification Scheduled(NotificationsType type)

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests.Services
 {
-	/// <summary>Issue 12, job 16: the QA panel, the debug keys and the developer tools as the stand-ins let them run.</summary>
+	/// <summary>The QA panel, the debug keys and the developer tools as the stand-ins let them run.</summary>
 	public class QATests
 	{
 		[Fact]

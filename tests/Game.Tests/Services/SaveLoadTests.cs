@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Game.Tests.Services
 {
-	/// <summary>Issue 12, job 14: coins, gems, squad, progress and settings survive a restart.</summary>
+	/// <summary>Coins, gems, squad, progress and settings survive a restart.</summary>
 	public class SaveLoadTests
 	{
 		static string State()

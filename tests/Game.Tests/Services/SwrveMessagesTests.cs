@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Game.Tests.Services
 {
-	/// <summary>Issue 23: Swrve's pushes and campaign buttons reach the game's handling of their actions.</summary>
+	/// <summary>Swrve's pushes and campaign buttons reach the game's handling of their actions.</summary>
 	public class SwrveMessagesTests
 	{
 		[Fact]
