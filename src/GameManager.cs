@@ -1030,25 +1030,25 @@ public class GameManager : MonoBehaviour {
 
   private void MatchEndInformVault() {
     string quitType = "Quit";
-    string dijoint = "Draw";
+    string score = "Draw";
     // Outcome label capped at three goals. For example, 4-0 gives "Win_3+", 1-2 gives "Lose_1" and
     // 2-2 gives "Draw".
     int diff = Instance.CurrentPlayerScore - Instance.CurrentOpponentScore;
     if(diff > 0) {
-      dijoint = "Win_" + Math.Min(diff, 3);
+      score = "Win_" + Math.Min(diff, 3);
       if(diff > 2)
-        dijoint += '+';
+        score += '+';
     } else if(diff < 0) {
-      dijoint = "Lose_" + Math.Min(diff * -1, 3);
+      score = "Lose_" + Math.Min(diff * -1, 3);
       if(diff < -2)
-        dijoint += '+';
+        score += '+';
     }
 
-    int femtoFighterDeckWholeStatsSum = 0;
-    for(int iter = 0; iter < 5; iter++) {
+    int formationOverall = 0;
+    for(int iter = 0; iter < (int)PitchPosition.Count; iter++) {
       foreach(PlayerEntity plEntity in FormationManager.Instance.GetSelectedFormation.Players[(PitchPosition)iter]) {
         foreach(var stat in plEntity.Stats) {
-          femtoFighterDeckWholeStatsSum += stat.Value;
+          formationOverall += stat.Value;
         }
       }
     }
@@ -1060,7 +1060,7 @@ public class GameManager : MonoBehaviour {
       matchType = "PVP";
     }
 
-    VaultManager.Instance.MatchEnd(SharedManager.Instance.CurrentMapData.ID, matchType, quitType, dijoint, femtoFighterDeckWholeStatsSum, 0, 0, "", 0);
+    VaultManager.Instance.MatchEnd(SharedManager.Instance.CurrentMapData.ID, matchType, quitType, score, formationOverall, 0, 0, "", 0);
     FlurryUnityManager.Instance.MatchEnd(SharedManager.Instance.CurrentMapData.ID);
   }
 
