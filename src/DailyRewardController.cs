@@ -112,22 +112,22 @@ public class DailyRewardController : MonoBehaviour
 
 	private void StartTopBarXPValueUpdate(int experience, float animationTime)
 	{
-		float num = 0f;
-		int num2 = 0;
+		float timeStep = 0f;
+		int experienceByStep = 0;
 		// Above 20 XP, the amount is split into chunks of experience / 20 at animationTime / 20
 		// intervals. For example, 45 XP gives chunks of 2, which is 22 ticks plus one tick of 1,
 		// so it runs longer than animationTime.
 		if (experience > 20)
 		{
-			num = animationTime / 20f;
-			num2 = experience / 20;
+			timeStep = animationTime / 20f;
+			experienceByStep = experience / 20;
 		}
 		else
 		{
-			num = animationTime / (float)experience;
-			num2 = 1;
+			timeStep = animationTime / (float)experience;
+			experienceByStep = 1;
 		}
-		this.DoTopBarXPValueUpdate(experience, num2, num);
+		this.DoTopBarXPValueUpdate(experience, experienceByStep, timeStep);
 		this.rewardAmount = experience;
 	}
 
