@@ -34,11 +34,11 @@ public class MapStadiumController : MonoBehaviour
 
 	private void PrepareButton()
     {
-        UIItem = (tk2dUIItem)GraphicController.GetComponent<tk2dUIItem>();
+        UIItem = GraphicController.GetComponent<tk2dUIItem>();
         UIItem.sendMessageTarget = gameObject;
         UIItem.SendMessageOnClickMethodName = "ButtonAction";
 
-        DotUIItem = (tk2dUIItem)DotSprite.GetComponent<tk2dUIItem>();
+        DotUIItem = DotSprite.GetComponent<tk2dUIItem>();
         DotUIItem.sendMessageTarget = gameObject;
         DotUIItem.SendMessageOnClickMethodName = "ButtonAction";
     }

@@ -201,8 +201,8 @@ public class PowerupHUDController : MonoBehaviour
 		var fromPosition = new Vector3(0.334023f, -0.7923832f, -0.3f);
 		var toPosition = new Vector3(-0.3931f, 0.75621f, -0.35f);
 		
-		(fromOrb as tk2dBaseSprite).transform.localPosition = fromPosition;
-		(toOrb as tk2dBaseSprite).transform.localPosition = toPosition;
+		fromOrb.transform.localPosition = fromPosition;
+		toOrb.transform.localPosition = toPosition;
 	}
 	
 	public void SetMagicSkillIconsColor(Color color)

@@ -47,7 +47,7 @@ public class PvpPlayerContentController : MonoBehaviour
 		if(!entity.isPlayer)
 		{
 			// winRatio is a 0 to 1 fraction shown as a rounded percent, e.g. 0.456 gives 46.
-			WinRatioLabel.text = string.Format(Localization.instance.Get("ID_PVP_WIN_RATIO_LABEL"), (int)(Mathf.RoundToInt(entity.winRatio * 100)));
+			WinRatioLabel.text = string.Format(Localization.instance.Get("ID_PVP_WIN_RATIO_LABEL"), Mathf.RoundToInt(entity.winRatio * 100));
 		}
         else
         {
@@ -61,7 +61,7 @@ public class PvpPlayerContentController : MonoBehaviour
 
             int totalMatchesPlayed = (ParametersManager.Instance.PVPWins + ParametersManager.Instance.PVPDraws + ParametersManager.Instance.PVPLoss);
             float WinRatio2 = (float)(ParametersManager.Instance.PVPWins) / (float)(totalMatchesPlayed);
-            WinRatioLabel.text = string.Format(Localization.instance.Get("ID_PVP_WIN_RATIO_LABEL"), (int)(Mathf.RoundToInt(WinRatio)));
+            WinRatioLabel.text = string.Format(Localization.instance.Get("ID_PVP_WIN_RATIO_LABEL"), Mathf.RoundToInt(WinRatio));
 
             if (worldContent == false)
             {

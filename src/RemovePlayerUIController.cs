@@ -31,12 +31,12 @@ public class RemovePlayerUIController : MonoBehaviour
 			// This ID is read but never used.
 			int goalkeeperTransferID = FormationManager.Instance.GetSelectedFormation.Players[(PitchPosition)pitchPosition][0].ID;
 			int reservedPlayerTransferID = FormationManager.Instance.GetSelectedFormation.Players[(PitchPosition)pitchPosition][1].ID;
-			FormationManager.Instance.ChangePlayerInFormation(FormationManager.Instance.SelectedFormation, (int)pitchPosition, reservedPlayerTransferID);
-			squadSwapPlayersController.SwapPlayer(1, (int)pitchPosition, -1, false);
+			FormationManager.Instance.ChangePlayerInFormation(FormationManager.Instance.SelectedFormation, pitchPosition, reservedPlayerTransferID);
+			squadSwapPlayersController.SwapPlayer(1, pitchPosition, -1, false);
 		}
 		else {
 			// Other depths are swapped out with -1 directly.
-			squadSwapPlayersController.SwapPlayer((int)pitchDepth, (int)pitchPosition, -1, false);
+			squadSwapPlayersController.SwapPlayer(pitchDepth, pitchPosition, -1, false);
 		}
 	}
 }

@@ -170,7 +170,7 @@ public class SquadSwapPlayersController : MonoBehaviour
 	public void SortClick()
 	{
 		// This cycles through six sort types, wrapping to 0 after 5.
-		CurrentSortType = (SquadSortType)(CurrentSortType + 1);
+		CurrentSortType = CurrentSortType + 1;
 		CurrentSortType = (SquadSortType)((int)CurrentSortType % 6);
 		
 		// Rebuilds the list instantly so the sort takes effect without replaying the slide.

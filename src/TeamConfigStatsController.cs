@@ -46,7 +46,7 @@ public class TeamConfigStatsController : MonoBehaviour
 			}
 		}
 		
-		for (int i = 0; i < (int)TeamConfigStatsTexts.Length; ++i)
+		for (int i = 0; i < TeamConfigStatsTexts.Length; ++i)
 		{
 			// Text i shows the stat from ItemIndexToPlayerStats. Any text past the sixth falls
 			// back to Stamina.

@@ -925,14 +925,14 @@ public class TrainingGroundController : MonoBehaviour {
 		// Steps to the next sort type and wraps after four values, so only the first four
 		// TrainingSortType members are ever reached by clicking; a value set through
 		// ForcedSortType can lie outside that range until the next click.
-		CurrentSortType = (TrainingSortType)(CurrentSortType + 1);
+		CurrentSortType = CurrentSortType + 1;
 		CurrentSortType = (TrainingSortType)((int)CurrentSortType % 4);
 		RefreshCurrentItems ();
 	}
 
 	public void FilterClick()
 	{
-		CurrentFilterType = (FilterType)(CurrentFilterType + 1);
+		CurrentFilterType = CurrentFilterType + 1;
 		// Wraps after eight values, so FilterType.Count is never selected; adding a filter means
 		// raising this modulus as well as adding a case to the filter switch and to
 		// filterTypeToName.

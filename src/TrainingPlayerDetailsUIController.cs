@@ -180,7 +180,7 @@ public class TrainingPlayerDetailsUIController : MonoBehaviour
             SkillContainer.SetActive(true);
             SkillOrbsRequiredText.text = string.Format("x{0}", PlayerSkillManager.Instance.GetPlayerSkill(entity.Skill).RequiredMatchCalculated(entity).ToString());
             SkillOrbRequired.SetSprite(String.Format("{0}_orb", MajorStat.Orb.ToString().ToLower()));
-            SkillDescriptionText.text = GameGlobals.TypeToSkillDescription((PlayerSkillType)entity.Skill);
+            SkillDescriptionText.text = GameGlobals.TypeToSkillDescription(entity.Skill);
 
             // With a skill shown, the minor stat slides into the major stat's column; without one
             // it takes the stamina column.

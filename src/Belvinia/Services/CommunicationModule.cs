@@ -246,13 +246,13 @@ namespace Belvinia.Services
                 }
                 // The field is marked as used so that the query string does not repeat it.
                 ignoredFields.Add(fieldName);
-                return this.attachUrlParameter((string)value.ToString(), fieldName, uri);
+                return this.attachUrlParameter(value.ToString(), fieldName, uri);
             }
             // Only application_id falls back to the session; every other missing field leaves the
             // URI unchanged.
             if ("application_id" == fieldName && this.SessionsService.CurrentSession != null && this.SessionsService.CurrentSession.application_id != null)
             {
-                return this.attachUrlParameter((string)this.SessionsService.CurrentSession.application_id, fieldName, uri);
+                return this.attachUrlParameter(this.SessionsService.CurrentSession.application_id, fieldName, uri);
             }
             return uri;
         }
