@@ -202,7 +202,7 @@ namespace Game.Tests
 			GameGlobals.AddReward(EnumRewards.ScoutingGold, 3);
 			for (EnumRewards boost = EnumRewards.Boost1; boost <= EnumRewards.Boost5; boost++)
 			{
-				GameGlobals.AddReward(boost, 1 + (int)(boost - EnumRewards.Boost1));
+				GameGlobals.AddReward(boost, 1 + (boost - EnumRewards.Boost1));
 			}
 			GameGlobals.AddReward(EnumRewards.Player, 1);
 

@@ -20,7 +20,7 @@ namespace Game.Tests.Match
 				GameManager game = GameManager.Instance;
 				MatchTimerController timer = game.MatchTimer;
 				// Two halves of half the map's match time; the toss's winner kicks off at the centre, the loser at 2.
-				Assert.Equal(MapsData.GetLevel(1).MatchTime / 2, (int)Constants.MatchHalfTime);
+				Assert.Equal(MapsData.GetLevel(1).MatchTime / 2, Constants.MatchHalfTime);
 				Assert.Equal(Constants.MatchHalfTime, timer.timeLeft);
 				bool started = game.CoinsController.IsPlayerStarted;
 				Assert.Equal(started ? 3 : 2, game.CurrentPitchPosition);
@@ -80,7 +80,7 @@ namespace Game.Tests.Match
 				MatchPlay.KickOff(host, 7);
 				GameManager game = GameManager.Instance;
 				Assert.True(game.IsQuickMatch);
-				Assert.Equal(MapsData.GetLevel(7).MatchTime, (int)Constants.MatchHalfTime);
+				Assert.Equal(MapsData.GetLevel(7).MatchTime, Constants.MatchHalfTime);
 				while (Application.loadedLevelName == "GameplayScene")
 				{
 					MatchPlay.Drag(host, MatchPlay.Chain(6, c => c != OrbColor.White));
