@@ -374,8 +374,8 @@ namespace Host
 					break;
 
 				case MapProgressAnimationController progress:
-					// The six pitch positions' circles and the arrows between them (ShowArrows: indices 0 to 16).
-					progress.Circles = new GameObject[6];
+					// The ball track's six circles (one a mark, 0 to 5) and the arrows between them (ShowArrows: indices 0 to 16).
+					progress.Circles = new GameObject[Constants.MatchProgressElements];
 					progress.ProgressArrows = new tk2dSprite[17];
 					break;
 
