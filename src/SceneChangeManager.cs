@@ -75,15 +75,15 @@ public class SceneChangeManager : MonoBehaviour {
     /// <param name="instant">Instant change or with transitions.</param>
     /// <param name="force">Force.</param>
 	public static void LoadLevel(string sceneName, bool instant = false, bool force = false, Action middleCallback = null, Action onFinishCallback = null) {
-		_SceneName = sceneName;
-		
 		// Restores normal time first, because the fade waits use scaled WaitForSeconds and would
 		// stall at a time scale of 0.
 		Time.timeScale = 1;
 		
 		// Ignored while a transition is running or when the target is already loaded, unless
-		// forced. The target name is still recorded above, even when the request is rejected.
+		// forced. A rejected request leaves the running transition's target as it is.
 		if ((transitionStarted || Application.loadedLevelName == sceneName) && !force) return;
+		
+		_SceneName = sceneName;
 		
 		Instance.OnFinishCallback = onFinishCallback;
 		Instance.MiddleCallback = middleCallback;

@@ -110,6 +110,8 @@ namespace Game.Tests.OwnTypes
 
 			StandInEngine.RunSeconds(0.5f);
 			Assert.Equal(1f, overlay.color.a, 3);
+			// A second request during the transition is rejected and does not change its target.
+			SceneChangeManager.LoadLevel("GameplayScene");
 			Assert.Equal("SplashScreenScene", Application.loadedLevelName);
 			StandInEngine.RunSeconds(0.2f);
 			Assert.Equal("EmptyScene", Application.loadedLevelName);
