@@ -57,11 +57,19 @@ namespace Belvinia.Entities {
 		/// <param name="errorCallback">Error callback.</param>
 		public void DownloadContent(Action callback = null, Action<Exception> errorCallback = null) {
 			try {
-				// A missing or malformed path throws here and goes to errorCallback; the success
-				// callback runs with whatever response arrives.
+				// A missing or malformed path throws here and goes to errorCallback, as does a
+				// download with no response or an error status.
 				IRequest request = RequestFactory.CreateRequestObject(new Uri(path), BestHTTP.HTTPMethods.Get, null);
 				request.Send(
 					(innerRequest, innerResponse) => {
+						if (innerResponse == null || !innerResponse.IsReceived) {
+							CallbackTools.NotifyError(new ServerUnreachableException("No internet connection."), errorCallback);
+							return;
+						}
+						if (innerResponse.StatusCode >= 400) {
+							CallbackTools.NotifyError(BaseException.FromResponse(innerResponse.BodyAsText, innerResponse.StatusCode), errorCallback);
+							return;
+						}
 						_contentResponse = innerResponse;
 						CallbackTools.Call(callback);
 					});

@@ -23,6 +23,9 @@ namespace Game.Tests.Backend
 			var settings = files.Single(f => f.label == "settings_data");
 			Call((ok, err) => settings.DownloadContent(ok, err));
 			Assert.Equal("{\"MaxEnergy\":30,\"Name\":\"Café\"}", settings.ContentAsText);
+			// A file no longer on the server: the download reports the server's error.
+			settings.path = settings.path.Replace("settings_data", "gone_data");
+			Fails<UndefinedObjectException>((ok, err) => settings.DownloadContent(ok, err));
 
 			var levels = Call<FileHandler>((ok, err) => Sdk.Resources.GetSingleByLabel("xp_level_data", ok, err));
 			Call((ok, err) => levels.DownloadContent(ok, err));
