@@ -70,6 +70,11 @@ public class DailyRewardController : MonoBehaviour
 			this.valueBeforeChange = EnergyManager.Instance.Energy;
 			this.UpdateValueAction = new Action<int>(HUDManager.Instance.SetEnergy);
 			break;
+		case EnumRewards.Experience:
+			// The XP itself is granted by the claim; the bar shows it then.
+			this.topBarIcon = HUDManager.Instance.XPBarGlow;
+			this.UpdateValueAction = null;
+			break;
 		}
 		// objectToAnimate is only a template for the clones and stays hidden.
 		this.objectToAnimate.gameObject.SetActive(false);
@@ -146,7 +151,10 @@ public class DailyRewardController : MonoBehaviour
 				}
 				// This path passes the per-tick increment, while TopBarValueUpdate passes the
 				// absolute running total.
-				this.UpdateValueAction(value);
+				if (this.UpdateValueAction != null)
+				{
+					this.UpdateValueAction(value);
+				}
 				experienceLeft -= value;
 				this.DoTopBarXPValueUpdate(experienceLeft, experienceByStep, timeStep);
 				this.rewardAmount = experienceLeft;

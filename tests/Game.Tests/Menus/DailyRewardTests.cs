@@ -53,6 +53,13 @@ namespace Game.Tests.Menus
 				host = Map.MapPlayer.Restart(save);
 				Assert.True(PopupsManager.Instance.IsDailyRewardPopupActive);
 				Assert.Equal(2, Streak);
+				// A day paying experience: its stars fly to the XP bar and the claim adds the XP.
+				SettingsData.DailyRewards[1].Type = EnumRewards.Experience;
+				int xp = XpLevelManager.Instance.Xp;
+				MenuInput.Click(host, "ClaimButton");
+				Assert.True(host.RunUntil(() => !PopupsManager.Instance.IsDailyRewardPopupActive, 10f));
+				Assert.Equal(xp + SettingsData.DailyRewards[1].Param, XpLevelManager.Instance.Xp);
+				Assert.DoesNotContain(StandInEngine.LoggedExceptions, e => !(e is Belvinia.ServerUnreachableException));
 
 				// Two days missed: the streak starts again.
 				DaysPass(3);
