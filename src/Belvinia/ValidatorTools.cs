@@ -91,9 +91,15 @@ namespace Belvinia
 			
 			if ( fieldValue != null )
 			{
-				// Reset is called on a new enumerator, not the one used above; some enumerators
-				// throw NotSupportedException from Reset.
-				fieldValue.GetEnumerator().Reset();
+				// Reset is called on a new enumerator, not the one used above; an enumerator that
+				// cannot be reset, such as an iterator's, throws NotSupportedException and is left as it is.
+				try
+				{
+					fieldValue.GetEnumerator().Reset();
+				}
+				catch ( NotSupportedException )
+				{
+				}
 			}
 			
 			return ! isEmpty;
@@ -111,8 +117,8 @@ namespace Belvinia
 		{
 			bool isValidId = true;
 			
-			// A null fieldValue throws here since Length is read before any null check.
-			if ( fieldValue.Length != 32 )
+			// A null fieldValue returns false as a wrong length does.
+			if ( fieldValue == null || fieldValue.Length != 32 )
 			{
 				return false;
 			}

@@ -53,7 +53,8 @@ namespace Game.Tests.Backend
 			Assert.Equal("Account.Friend", created.relation_type);
 			string relation = created.relation_id;
 
-			var added = Call<Friend[]>((ok, err) => Sdk.Relations.CreateMultiple(new[] { new Friend { relation_id = relation, element_id = b }, new Friend { relation_id = relation, element_id = c } }, ok, err));
+			// The elements as a query, whose enumerator cannot be reset.
+			var added = Call<Friend[]>((ok, err) => Sdk.Relations.CreateMultiple(new[] { b, c }.Select(id => new Friend { relation_id = relation, element_id = id }), ok, err));
 			Assert.Equal(new[] { b, c }, added.Select(f => f.element_id));
 			Assert.All(added, f => Assert.Equal(relation, f.relation_id));
 
