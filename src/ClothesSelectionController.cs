@@ -1275,9 +1275,10 @@ public class ClothesSelectionController : MonoBehaviour
         }
 
         // The 2x2 size is only a placeholder, because LoadImageIntoTexture resizes the texture to
-        // the image that was loaded.
+        // the image that was loaded, once the file has been read.
         Texture2D texture = new Texture2D(2, 2, TextureFormat.ARGB32, false);
         WWW www = new WWW("file://" + path + "/" + fileName);
+        while (!www.isDone) { }
         www.LoadImageIntoTexture(texture);
         Rect r = new Rect(0, 0, texture.width, texture.height);
         Vector2 p = new Vector2(texture.width / 2, texture.height / 2);
